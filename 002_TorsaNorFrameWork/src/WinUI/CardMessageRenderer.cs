@@ -1,0 +1,208 @@
+using TorsaNor.Foundation;
+using TorsaNor.Foundation.Implementation;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace TorsaNor.FrameWork.WinUI
+{
+    /// <summary>
+    /// Draws an action card: title, optional content text, then buttons stacked vertically or laid
+    /// out in one row.
+    /// </summary>
+    public class CardMessageRenderer : MessageRenderer
+    {
+        /// <summary>
+        /// A screen-based Graphics used only to measure text in GetItemBorderSize, where no paint
+        /// Graphics is available.
+        /// </summary>
+        private static readonly Graphics graphics = Graphics.FromHwnd(IntPtr.Zero);
+
+        /// <summary>
+        /// Static and shared by every card: button rectangles recorded in the last paint, used for
+        /// hit-testing clicks; entries are never removed.
+        /// </summary>
+        private static Dictionary<ActionCardButton, Rectangle> BTN_REC_DIC = new Dictionary<ActionCardButton, Rectangle>();
+
+        private readonly Font title_font = new Font("微软雅黑", 10.5f);
+
+        /// <summary>
+        /// Last mouse position, shared by all cards; (-1, -1) starts outside every button so none
+        /// is highlighted before the mouse moves.
+        /// </summary>
+        private static Point point = new Point(-1, -1);
+
+        private const int interval = 8;
+
+        private const int width = 360;
+
+        /// <summary>
+        /// The card template must be the first body element; any other content throws
+        /// InvalidCastException.
+        /// </summary>
+        private ActionCardTemplate ToValue(IMsg msg)
+        {
+            if (msg.Source.Body[0].Content is ActionCardTemplate value)
+                return value;
+            throw new InvalidCastException();
+        }
+
+        /// <summary>
+        /// Must match the heights used in OnPaint, or the drawn card overflows or leaves a gap.
+        /// </summary>
+        public override Size GetItemBorderSize(IMsg msg)
+        {
+            int height = 0;
+            var content = ToValue(msg);
+            // Title band is the font height plus three intervals, the same rectangle OnPaint uses
+            // for the title.
+            height += title_font.Height + interval * 3;
+            height += interval;
+            if (content.Content != null)
+            {
+                height += interval;
+                // Wraps at width - 20 = 340, the same wrap width OnPaint measures with, so both
+                // compute the same text height.
+                var measure = graphics.MeasureString(content.Content, title_font, width - 20).ToSize();
+                height += Math.Max(title_font.Height, measure.Height);
+                height += interval;
+            }
+            height += interval;
+            // Each button row is 40 pixels high, as fontHeight is in OnPaint; e.g. three vertical
+            // buttons add 120.
+            var height2 = 40;
+            if (content.Orientation == ActionCardOrientation.Vertical)
+            {
+                height += content.ButtonList.Count * height2;
+            }
+            else if (content.Orientation == ActionCardOrientation.Horizontal)
+            {
+                // Horizontal cards take a single 40-pixel row whatever the button count.
+                height += height2;
+            }
+            return new Size(width, height);
+        }
+
+        public override void OnPaint(ChatUIMessageRendererEventArgs e)
+        {
+            base.OnPaint(e);
+            e.Graphics.FillRectangle(Brushes.White, e.ClipRectangle);
+            e.Graphics.DrawRectangle(Pens.Gainsboro, e.ClipRectangle);
+            var content = ToValue(e.Msg);
+
+            int offset_height = 0;
+            int offset_width = 10;
+            var fontHeight = 40;
+
+            // Title text is inset 10 pixels on the left; a missing title is drawn as "undefined".
+            Rectangle forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y, e.ClipRectangle.Width - offset_width, title_font.Height + interval * 3);
+            offset_height += forCRect.Height;
+            TextRenderer.DrawText(e.Graphics, string.IsNullOrEmpty(content.Title) ? "undefined" : content.Title, title_font,
+                forCRect, Color.Black, Color.Transparent,
+                TextFormatFlags.VerticalCenter);
+            e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Right - offset_width, e.ClipRectangle.Y + offset_height);
+
+            // These two 8-pixel steps match the two interval additions after the title in
+            // GetItemBorderSize.
+            offset_height += 8;
+
+            offset_height += 8;
+            if (content.Content != null)
+            {
+                var measure = graphics.MeasureString(content.Content, title_font, 340).ToSize();
+
+                // Content is indented 20 on each side and 20 narrower again, inside the 340-pixel
+                // measuring width.
+                forCRect = new Rectangle(e.ClipRectangle.X + offset_width * 2, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width * 4, measure.Height);
+                using (SolidBrush wordBrush = new SolidBrush(Color.FromArgb(120, 120, 120)))
+                {
+                    e.Graphics.DrawString(content.Content, title_font, wordBrush, forCRect);
+                }
+
+                offset_height += 8 + measure.Height;
+            }
+            offset_height += 8;
+            e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Right - offset_width, e.ClipRectangle.Y + offset_height);
+
+            if (content.Orientation == ActionCardOrientation.Vertical)
+            {
+                foreach (var item in content.ButtonList)
+                {
+                    forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width - offset_width, fontHeight);
+                    // The button under the last mouse position is drawn blue as a hover highlight.
+                    var pointColor = forCRect.Contains(point) ? Color.Blue : Color.Black;
+                    TextRenderer.DrawText(e.Graphics, item.Title, title_font, forCRect, pointColor,
+                        TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                    offset_height += fontHeight;
+                    // No separator under the last button; Last() compares by reference, so a
+                    // repeated button instance would also skip its line.
+                    if (item != content.ButtonList.Last())
+                    {
+                        e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Right - offset_width, e.ClipRectangle.Y + offset_height);
+                    }
+                    // Rectangles are stored in control coordinates so OnMouseDown can match them
+                    // against the mouse location.
+                    BTN_REC_DIC[item] = forCRect;
+                }
+            }
+            else if (content.Orientation == ActionCardOrientation.Horizontal)
+            {
+                // One horizontal button fills the full row; with two or more, only the first two
+                // are drawn, each half the row width.
+                if (content.ButtonList.Count == 1)
+                {
+                    var item = content.ButtonList[0];
+                    forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width * 2, fontHeight);
+                    var pointColor = forCRect.Contains(point) ? Color.Blue : Color.Black;
+                    TextRenderer.DrawText(e.Graphics, item.Title, title_font, forCRect, pointColor,
+                        TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                    BTN_REC_DIC[item] = forCRect;
+                }
+                else if (content.ButtonList.Count > 1)
+                {
+                    // E.g. a 360 wide clip gives (360 - 20) / 2 = 170 per button.
+                    var forCWidth = (e.ClipRectangle.Width - offset_width * 2) / 2;
+                    var item = content.ButtonList[0];
+                    forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, forCWidth, fontHeight);
+                    var pointColor = forCRect.Contains(point) ? Color.Blue : Color.Black;
+                    TextRenderer.DrawText(e.Graphics, item.Title, title_font, forCRect, pointColor,
+                        TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+
+                    e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + offset_width + forCWidth, e.ClipRectangle.Y + offset_height, e.ClipRectangle.X + offset_width + forCWidth, e.ClipRectangle.Y + offset_height + fontHeight);
+
+                    item = content.ButtonList[1];
+                    var forCRect1 = new Rectangle(e.ClipRectangle.X + offset_width + forCWidth, e.ClipRectangle.Y + offset_height, forCWidth, fontHeight);
+                    var pointColor1 = forCRect1.Contains(point) ? Color.Blue : Color.Black;
+                    TextRenderer.DrawText(e.Graphics, item.Title, title_font, forCRect1, pointColor1,
+                        TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                    BTN_REC_DIC[content.ButtonList[0]] = forCRect;
+                    BTN_REC_DIC[content.ButtonList[1]] = forCRect1;
+                }
+            }
+        }
+
+        public override void OnMouseDown(object sender, MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Left)
+            {
+                var btn = BTN_REC_DIC.FirstOrDefault(x => x.Value.Contains(e.Location)).Key;
+                if(btn != null)
+                {
+
+                }
+            }
+        }
+        public override void OnMouseMove(object sender, MouseEventArgs e)
+        {
+            // Stored before invalidating so the repaint highlights the button now under the
+            // cursor.
+            point = e.Location;
+            base.OnMouseMove(sender, e);
+            var rect = BTN_REC_DIC.Values.FirstOrDefault(x => x.Contains(point));
+            // The whole ChatUI is repainted on every move so hover colours update.
+            this.ChatUI.Invalidate();
+        }
+    }
+}

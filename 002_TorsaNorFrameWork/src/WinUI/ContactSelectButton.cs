@@ -1,0 +1,140 @@
+using Marmat.Forms.Skin;
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+namespace TorsaNor.FrameWork.WinUI
+{
+    internal class ContactButtonConfig
+    {
+        public string Name { get; set; }
+        public Rectangle? Bounds { get; set; }
+        public Image Icon { get; set; }
+    }
+    /// <summary>
+    /// Two-segment toggle: the left half selects the department view and the right half selects the
+    /// group view. SelectGroup records which half is selected.
+    /// </summary>
+    internal class ContactSelectButton : UserControl
+    {
+        public ContactSelectButton()
+        {
+            InitializeComponent();
+            // The control is fully user-painted and double-buffered, because OnMouseMove forces a
+            // synchronous repaint on every mouse move.
+            SetStyle(ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.DoubleBuffer, true);
+            SetStyle(ControlStyles.Opaque, false);
+        }
+
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            this.BackColor = System.Drawing.Color.White;
+            this.Name = "ContactSelectButton";
+            this.Size = new System.Drawing.Size(224, 31);
+            this.ResumeLayout(false);
+        }
+
+        private System.Collections.Generic.Dictionary<string, Rectangle> selectRecs = new System.Collections.Generic.Dictionary<string, Rectangle>();
+
+        [Description("值变化之后调用")]
+        public event EventHandler<bool> ValueChanged;
+
+        Point mouseLotn = Point.Empty;
+        [Description("是否选中了群组")]
+        [DefaultValue(typeof(bool), "false")]
+        public bool SelectGroup
+        {
+            get => _select_group;
+            set
+            {
+                // Every assignment raises ValueChanged, even when the value is unchanged. The
+                // setter does not repaint, so callers must refresh the control themselves.
+                _select_group = value;
+                ValueChanged?.Invoke(this, value);
+            }
+        }
+        bool _select_group = false;
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
+            e.Graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+            Rectangle outer = new Rectangle(0, 0, Width, Height);
+            using (var backBrush = new SolidBrush(Color.FromArgb(240, 240, 240)))
+            {
+                e.Graphics.FillRectangle(backBrush, outer);
+                using (Pen pen = new Pen(Color.FromArgb(230, 230, 230)))
+                {
+                    Rectangle innerRectangle = new Rectangle(outer.X + 1, outer.Y + 1, outer.Width - 4, outer.Height - 4);
+                    pen.Width = 2;
+                    e.Graphics.DrawRectangle(pen, innerRectangle);
+                    // With the default 224x31 size, innerRectangle is (1,1,220,27), rightRec is
+                    // (110,2,110,25) and leftRec is (3,2,110,25).
+                    Rectangle rightRec = new Rectangle(innerRectangle.Width / 2, innerRectangle.Y + 1, innerRectangle.Width / 2, innerRectangle.Height - 2);
+                    // Hit areas are stored only on the first paint. Later paints reuse those first
+                    // rectangles for mouse clicks.
+                    if (!selectRecs.ContainsKey("group"))
+                        selectRecs["group"] = rightRec;
+                    Rectangle leftRec = new Rectangle(innerRectangle.X + 2, innerRectangle.Y + 1, innerRectangle.Width / 2, innerRectangle.Height - 2);
+                    if (!selectRecs.ContainsKey("dep"))
+                        selectRecs["dep"] = leftRec;
+                    using (var selctBrush = new SolidBrush(Color.FromArgb(255, 255, 255)))
+                    {
+                        // The white rounded fill marks whichever half is currently selected.
+                        e.Graphics.FillPath(selctBrush, (SelectGroup ? rightRec : leftRec).GetRoundPath(3));
+                        var colorTemp = Color.Empty;
+                        var colorFont = Color.Empty;
+                        if (SelectGroup)
+                        {
+                            colorTemp = Color.Black;
+                            colorFont = Color.FromArgb(136, 140, 132);
+                        }
+                        else
+                        {
+                            colorFont = Color.Black;
+                            colorTemp = Color.FromArgb(136, 140, 132);
+                        }
+                        var font = new Font("微软雅黑", 9);
+                        // Hovering over a half turns its label black, overriding the grey used for
+                        // the unselected half.
+                        if (rightRec.Contains(mouseLotn))
+                            colorTemp = Color.Black;
+                        else if (leftRec.Contains(mouseLotn))
+                            colorFont = Color.Black;
+                        TextRenderer.DrawText(e.Graphics, "部门", font, leftRec, colorFont, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                        TextRenderer.DrawText(e.Graphics, "群组", font, rightRec, colorTemp, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                    }
+                }
+            }
+        }
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            this.mouseLotn = e.Location;
+            this.Refresh();
+        }
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            // The first stored rectangle that contains the click decides the result. A click
+            // outside both halves does nothing.
+            foreach (var item in selectRecs)
+            {
+                if (item.Value.Contains(e.Location))
+                {
+                    // The value flips only when the clicked half is not the selected one. Clicking
+                    // the selected half just repaints without raising ValueChanged.
+                    if ((SelectGroup && item.Key != "group")
+                         || (!SelectGroup && item.Key != "dep"))
+                    {
+                        this.SelectGroup = !this.SelectGroup;
+                    }
+                    this.Refresh();
+                    return;
+                }
+            }
+        }
+    }
+}

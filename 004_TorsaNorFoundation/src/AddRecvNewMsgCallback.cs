@@ -1,0 +1,7 @@
+namespace TorsaNor.Foundation
+{
+    /// <summary>
+    /// Receives a batch of messages in one call.
+    /// </summary>
+    public delegate void AddRecvNewMsgCallback(IMessage[] message);
+}

@@ -1,0 +1,13 @@
+namespace TorsaNor.Foundation
+{
+    public enum NetworkStatus
+    {
+        /// <summary>
+        /// Connection states.
+        /// </summary>
+        Connected,
+        Disconnected,
+        Connecting,
+        ConnectFailed
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorsaNor.Foundation
+{
+    /// <summary>
+    /// Receives a batch of conversations in one call.
+    /// </summary>
+    public delegate void ReceiveConversationCallback(IConversation[] conversations);
+}
