@@ -30,11 +30,11 @@ namespace TorsaNor.FrameWork
                     ConversationType ct = (ConversationType)0;
                     switch (contact.Type)
                     {
-                        case ContactsType.人员:
-                            ct = ConversationType.单聊;
+                        case ContactsType.Friend:
+                            ct = ConversationType.C2C;
                             break;
-                        case ContactsType.群组:
-                            ct = ConversationType.群聊;
+                        case ContactsType.Group:
+                            ct = ConversationType.Group;
                             break;
                         default:
                             break;
@@ -62,11 +62,11 @@ namespace TorsaNor.FrameWork
                     ConversationType ct = (ConversationType)0;
                     switch (contact.Type)
                     {
-                        case ContactsType.人员:
-                            ct = ConversationType.单聊;
+                        case ContactsType.Friend:
+                            ct = ConversationType.C2C;
                             break;
-                        case ContactsType.群组:
-                            ct = ConversationType.群聊;
+                        case ContactsType.Group:
+                            ct = ConversationType.Group;
                             break;
                         default:
                             break;

@@ -18,7 +18,7 @@ namespace TorsaNor.Template.SignalR
 {
     public class IM : Foundation.IM
     {
-        public LoginStatus Status { get; set; } = LoginStatus.None;
+        public LoginStatus Status { get; set; } = LoginStatus.NotLoggedIn;
         /// <summary>
         /// 用户标识
         /// </summary>
@@ -116,7 +116,7 @@ namespace TorsaNor.Template.SignalR
                 connection.On("RepeatLogin", () =>
                 {
                     connection.StopAsync();
-                    Status = LoginStatus.KickedOffline;
+                    Status = LoginStatus.OffIine;
                     KickedOffline?.Invoke(this, EventArgs.Empty);
                 });
                 connection.On<string>("ReceiveConversation", (conv_list) =>
@@ -142,9 +142,9 @@ namespace TorsaNor.Template.SignalR
             }
             catch (Exception ex)
             {
-                // On failure the status returns to None and the exception is passed on to the
+                // On failure the status returns to NotLoggedIn and the exception is passed on to the
                 // caller.
-                this.Status = LoginStatus.None;
+                this.Status = LoginStatus.NotLoggedIn;
                 throw ex;
             }
         }
@@ -248,6 +248,25 @@ namespace TorsaNor.Template.SignalR
             var result = HttpMessageHelper.Get<GroupMemberInfo[]>(this, "/api/group/Member_List", arg);
             var response = new CommCallbackEventArgs<IGroupMemberInfo[]>(result.Code, result.Message, result.Data);
             callback?.Invoke(response);
+        }
+        public void GroupQuit(string group_id, CommCallback callback = null)
+        {
+            // Quitting removes this user from the group's members.
+            GroupDeleteMember(group_id, new[] { UserID }, callback);
+        }
+        public void GroupInviteMember(string group_id, string[] user_ids, CommCallback callback = null)
+        {
+            GroupAddMember(group_id, user_ids, args => callback?.Invoke(args));
+        }
+        public void GroupModifyGroupInfo(string group_id, ModifyGroupInfoEnum infoEnum, string value, CommCallback callback = null)
+        {
+            // Sent through the dictionary form; Announcement travels under the key "Notification".
+            var args = new Dictionary<string, object>
+            {
+                ["groupID"] = group_id,
+                [infoEnum == ModifyGroupInfoEnum.Announcement ? "Notification" : infoEnum.ToString()] = value
+            };
+            GroupModifyGroupInfo(args, callback);
         }
         public void GroupModifyGroupInfo(Dictionary<string, object> args, CommCallback callback = null)
         {
@@ -501,7 +520,7 @@ namespace TorsaNor.Template.SignalR
                 }
                 var msg = new ServierMessage()
                 {
-                    Body = new[] { new MessageBodyInformation(MessageType.Pic, image_body) },
+                    Body = new[] { new MessageBodyInformation(MessageType.Image, image_body) },
                     Sender = UserID,
                     ClientTime = DateTime.Now,
                     ConvId = conv_id,
@@ -598,6 +617,19 @@ namespace TorsaNor.Template.SignalR
             var result = HttpMessageHelper.Get<UserProfileEty[]>(this, "/api/member/list", null);
             var response = new CommCallbackEventArgs<IUserProfile[]>(result.Code, result.Message, result.Data);
             callback?.Invoke(response);
+        }
+
+        public void ProfileGetUserProfileList(string[] user_ids, CommCallback<IUserProfile[]> callback)
+        {
+            var result = HttpMessageHelper.HostPerform<UserProfileEty[]>(HttpType.POST, this, "/api/member/profile_list", null, JsonConvert.SerializeObject(user_ids));
+            callback?.Invoke(new CommCallbackEventArgs<IUserProfile[]>(result.Code, result.Message, result.Data));
+        }
+
+        public void FriendshipGetFriendProfileList(CommCallback<IFriendProfile[]> callback)
+        {
+            var arg = new Dictionary<string, object> { ["user_id"] = UserID };
+            var result = HttpMessageHelper.Get<FriendProfileEty[]>(this, "/api/friend/list", arg);
+            callback?.Invoke(new CommCallbackEventArgs<IFriendProfile[]>(result.Code, result.Message, result.Data));
         }
 
         public void ModifyUserInfo(string userId, Dictionary<string, object> args, CommCallback callback)

@@ -26,7 +26,7 @@ namespace TorsaNor.Template.SignalR
                 MessageBodyInformation body = null;
                 switch (type)
                 {
-                    case MessageType.Nothing:
+                    case MessageType.Invalid:
                         break;
                     case MessageType.Text:
                         body = new MessageBodyInformation(type, b["Content"].ToObject<TextMessageBody>());

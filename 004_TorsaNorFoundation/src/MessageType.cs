@@ -46,6 +46,10 @@ namespace TorsaNor.Foundation
         /// <summary>
         /// The numbering skips 10 and 11.
         /// </summary>
-        ProfileChange=12
+        ProfileChange=12,
+        /// <summary>
+        /// 模板消息（ITemplateBody）。
+        /// </summary>
+        Template = 13
     }
 }

@@ -23,7 +23,7 @@ namespace TorsaNor.Template.Todo
         /// </summary>
         public ApplicationTypeEnum Type
         {
-            get { return ApplicationTypeEnum.M; }
+            get { return ApplicationTypeEnum.App; }
         }
 
         /// <summary>

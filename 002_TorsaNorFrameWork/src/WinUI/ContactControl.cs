@@ -104,7 +104,7 @@ namespace TorsaNor.FrameWork.WinUI
             int scroll = this.vertical_scroll_value;
             int width = (this.Width - 1);
             var groups = drawCollection.Where(x => x.Type == ContactsType.Group);
-            var contacts = drawCollection.Where(x => x.Type == ContactsType.Contact);
+            var contacts = drawCollection.Where(x => x.Type == ContactsType.Friend);
 
             if (groups.Count() > 0)
             {
@@ -226,7 +226,7 @@ namespace TorsaNor.FrameWork.WinUI
                 face = ColorHelper.CutEllipse(face, new System.Drawing.Rectangle(0, 0, face.Width, face.Height), face.Size);
                 e.Graphics.DrawImage(face, image_rect, new Rectangle(0, 0, face.Width, face.Height), GraphicsUnit.Pixel);
             }
-            else if (item.Type == ContactsType.Contact)
+            else if (item.Type == ContactsType.Friend)
                 ColorHelper.DrawNickName(e.Graphics, image_rect, item.Name, image_size, this.font);
             else
             {

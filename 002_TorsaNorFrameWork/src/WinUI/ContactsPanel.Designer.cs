@@ -299,7 +299,7 @@ namespace TorsaNor.FrameWork.WinUI
 
                         this.layoutView1.Items.Clear();
                         this.layoutView1.Items.AddRange(items);
-                        var items_ = items.Where(x => x.MemberRole == GroupMemberRole.Owner || x.MemberRole == GroupMemberRole.Admin);
+                        var items_ = items.Where(x => x.MemberRole == GroupMemberRole.GroupManager || x.MemberRole == GroupMemberRole.Admin);
                         if (items_.Any(x => x.UserID == IMApp.Instance.UserID))
                             this.layoutView1.Items.Insert(0, "添加成员");
                     }
@@ -359,7 +359,7 @@ namespace TorsaNor.FrameWork.WinUI
                 {
                     Id = x.UserID,
                     Name = (x.NickName ?? x.UserID),
-                    Type = ContactsType.Contact,
+                    Type = ContactsType.Friend,
                     Face = ColorHelper.GetImageForUrl(IMApp.Instance.GetAttachmentUri(x.FaceUrl))
                 });
                 var dlg = SystemCommand.GetService<IUserSelect>();
@@ -393,7 +393,7 @@ namespace TorsaNor.FrameWork.WinUI
                         {
                             Id = x.UserID,
                             Name = user.NickName ?? user.UserID,
-                            Type = ContactsType.Contact,
+                            Type = ContactsType.Friend,
                             Face = user.Face
                         };
                     });
@@ -832,9 +832,9 @@ namespace TorsaNor.FrameWork.WinUI
         {
             //  打开会话窗口
             if (e.Item is IGroupMemberInfo item && item.UserID != IMApp.Instance.UserID)
-                IMApp.MainForm.OpenConversation(item.UserID, ConversationType.Private);
+                IMApp.MainForm.OpenConversation(item.UserID, ConversationType.C2C);
             else if (e.Item is UserProfile user && user.UserID != IMApp.Instance.UserID)
-                IMApp.MainForm.OpenConversation(user.UserID, ConversationType.Private);
+                IMApp.MainForm.OpenConversation(user.UserID, ConversationType.C2C);
         }
         // 按钮离开时需要刷新一下。
         private bool isSelectRefresh = false;

@@ -1090,7 +1090,7 @@ namespace TorsaNor.FrameWork.WinUI
                     {
                         Id = x.UserID,
                         Name = x?.NickName ?? x.UserID,
-                        Type = ContactsType.Friends,
+                        Type = ContactsType.Friend,
                         Face = ColorHelper.GetImageForUrl(IMApp.Instance.GetAttachmentUri(x?.FaceUrl))
                     });
                     var contactSelector = SystemCommand.GetService<IUserSelect>();
@@ -1113,7 +1113,7 @@ namespace TorsaNor.FrameWork.WinUI
         private void LayoutView1_ItemDoubleClick(object sender, ItemEventArgs e)
         {
             if (e.Item is IGroupMemberInfo groupMemberInfo && groupMemberInfo.UserID != IMApp.Instance.UserID)
-                IMApp.MainForm.OpenConversation(groupMemberInfo.UserID, ConversationType.Singleton);
+                IMApp.MainForm.OpenConversation(groupMemberInfo.UserID, ConversationType.C2C);
         }
 
         private void GroupUserPage_MouseMove(object sender, MouseEventArgs e)
@@ -1313,6 +1313,7 @@ namespace TorsaNor.FrameWork.WinUI
 
 
         #region 轻量级接口
+        internal IEnumerable<IConversation> GetUnReadConversation() => conversationUI1.ConversationCollection.Where(x => x.UnReadNum > 0);
         public void OpenConversation(string conv_id, ConversationType conversationType)
         {
             var conList = conversationUI1.ConversationCollection.ToList();
@@ -1331,7 +1332,7 @@ namespace TorsaNor.FrameWork.WinUI
                 System.Drawing.Image Face = null;
                 switch (conversationType)
                 {
-                    case ConversationType.Singleton:
+                    case ConversationType.C2C:
                         var user = GlobalData.GetUserProfile(conv_id, false);
                         // The user id is shown when the nickname is empty.
                         NickName = string.IsNullOrEmpty(user.NickName) ? user.UserID : user.NickName;
@@ -1499,7 +1500,7 @@ namespace TorsaNor.FrameWork.WinUI
         {
             // Fills the name and face asynchronously. The name falls back to the id when it is
             // empty.
-            if (conversation.Type == ConversationType.Singleton)
+            if (conversation.Type == ConversationType.C2C)
             {
                 IMApp.Instance.GetUserProfile(conversation.Id, args =>
                 {
@@ -1539,7 +1540,7 @@ namespace TorsaNor.FrameWork.WinUI
                 {
                     var u = result.ReturenValue.ToList();
                     // Managers are left out of the list of members that can be removed.
-                    u.RemoveAll(x => x.MemberRole == GroupMemberRole.Manager);
+                    u.RemoveAll(x => x.MemberRole == GroupMemberRole.GroupManager);
                     var list = u.Select(x =>
                     {
                         var user = GlobalData.GetUserProfile(x.UserID, false);
@@ -1547,7 +1548,7 @@ namespace TorsaNor.FrameWork.WinUI
                         {
                             Id = x.UserID,
                             Name = user.NickName,
-                            Type = ContactsType.Friends,
+                            Type = ContactsType.Friend,
                             Face = ColorHelper.GetImageForUrl(IMApp.Instance.GetAttachmentUri(user?.FaceUrl))
                         };
                     });

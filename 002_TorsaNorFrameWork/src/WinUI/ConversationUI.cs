@@ -24,6 +24,7 @@ namespace TorsaNor.FrameWork.WinUI
         {
             this.InitializeComponent();
             this.DrawItem += ConversationUI_DrawItem;
+            this.SelectedIndexChanged += (sender, e) => this.SelectConversationChange?.Invoke(this, e);
         }
 
         /// <summary>
@@ -125,7 +126,7 @@ namespace TorsaNor.FrameWork.WinUI
                 string name = conversation.NickName;
                 if (string.IsNullOrEmpty(name))
                     name = conversation.Id;
-                if (conversation.Type == ConversationType.Contact)
+                if (conversation.Type == ConversationType.C2C)
                     ColorHelper.DrawNickName(e.Graphics, picture_rect, name, image_size, font);
                 else if (conversation.Type == ConversationType.Group)
                 {
@@ -270,8 +271,8 @@ namespace TorsaNor.FrameWork.WinUI
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public Conversation SelectConversation
         {
-            // Reads and writes go straight through to ListBox.SelectedItem. Nothing here raises
-            // SelectConversationChange.
+            // Reads and writes go straight through to ListBox.SelectedItem, whose
+            // SelectedIndexChanged raises SelectConversationChange.
             get => this.SelectedItem as Conversation;
             set
             {

@@ -240,7 +240,7 @@ namespace TorsaNor.FrameWork.WinUI
                                 ConversationType type = ConversationType.None;
                                 switch (item.Type)
                                 {
-                                    case ContactsType.User:
+                                    case ContactsType.Friend:
                                         type = ConversationType.C2C;
                                         break;
                                     case ContactsType.Group:

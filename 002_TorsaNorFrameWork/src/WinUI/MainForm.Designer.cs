@@ -77,7 +77,7 @@ namespace TorsaNor.FrameWork.WinUI
             this.conversationUI1 = new TorsaNor.FrameWork.WinUI.ConversationUI();
             this.listBox2 = new ListBox();
             this.panel4 = new System.Windows.Forms.Panel();
-            this.searchTextBox1 = new Marmat.Forms.SearchTextBox();
+            this.searchTextBox1 = new SearchTextBox();
             this.label9 = new System.Windows.Forms.Label();
             this.label7 = new System.Windows.Forms.Label();
             this.splitContainer3 = new System.Windows.Forms.SplitContainer();

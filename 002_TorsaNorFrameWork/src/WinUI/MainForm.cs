@@ -3,6 +3,7 @@ using TorsaNor.FrameWork.WinUI;
 using TorsaNor.Foundation;
 using TorsaNor.FrameWork.Properties;
 using TorsaNor.Foundation.UI;
+using TorsaNor.Foundation.Group.Implementation;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -118,10 +119,10 @@ namespace TorsaNor.FrameWork.WinUI
             bool login;
             switch (im.Status)
             {
-                case LoginStatus.LOGINED:
+                case LoginStatus.Logined:
                     login = true;
                     break;
-                case LoginStatus.LOGINING:
+                case LoginStatus.Logging:
                     login = false;
                     break;
                 default:
@@ -242,7 +243,7 @@ namespace TorsaNor.FrameWork.WinUI
 
             // If login has already finished before the form loads, the UI is filled here.
             // Otherwise Im_Logined calls RefreshUI later.
-            if (im.Status == LoginStatus.LOGINED)
+            if (im.Status == LoginStatus.Logined)
             {
                 RefreshUI();
             }
@@ -279,7 +280,7 @@ namespace TorsaNor.FrameWork.WinUI
 
         private void Get_FriendProfileGroupList()
         {
-            if (im.Status != LoginStatus.LOGINED) return;
+            if (im.Status != LoginStatus.Logined) return;
 
             // The conversation list is loaded only after the contacts arrive, because
             // Get_ConversationList takes names and faces from the contact collection.
@@ -319,7 +320,7 @@ namespace TorsaNor.FrameWork.WinUI
                         {
                             ContactItem contactItem = new ContactItem()
                             {
-                                Type = ContactsType.Friendship,
+                                Type = ContactsType.Friend,
                                 Id = friendProfile.UserID,
                                 Name = friendProfile.UserID,
                                 Face = ColorHelper.GetImageForUrl(IMApp.Instance.GetAttachmentUri(friendProfile.UserProfile?.FaceUrl))
@@ -600,7 +601,7 @@ namespace TorsaNor.FrameWork.WinUI
         /// </summary>
         private void msgReportReaded(Conversation conversation)
         {
-            if (im.Status == LoginStatus.LOGINED && conversation.UnReadNum > 0)
+            if (im.Status == LoginStatus.Logined && conversation.UnReadNum > 0)
             {
                 conversation.UnReadNum = 0;
                 im.MsgReportReaded(conversation.Id, conversation.Type);
@@ -694,7 +695,7 @@ namespace TorsaNor.FrameWork.WinUI
                 chatUI1.EndLoad();
                 chatUI1.ScrollToEnd();
             }
-            else if (im.Status == LoginStatus.LOGINED)
+            else if (im.Status == LoginStatus.Logined)
             {
                 im.GetConversationMessage(conversation.Id, conversation.Type, (CommCallbackEventArgs<IMessage[]> args) =>
                 {
@@ -742,7 +743,7 @@ namespace TorsaNor.FrameWork.WinUI
                 {
                     get_groupDetailInfo();
                 }
-                else if (im.Status == LoginStatus.LOGINED)
+                else if (im.Status == LoginStatus.Logined)
                 {
                     im.GroupGetGroupInfo(conversation.Id, (CommCallbackEventArgs<IGroupDetailInfo> args) =>
                     {
@@ -778,7 +779,7 @@ namespace TorsaNor.FrameWork.WinUI
                 {
                     get_Member();
                 }
-                else if (im.Status == LoginStatus.LOGINED)
+                else if (im.Status == LoginStatus.Logined)
                 {
                     im.GroupGetMemberInfoList(conversation.Id, (CommCallbackEventArgs<IGroupMemberInfo[]> args) =>
                     {
@@ -1113,7 +1114,7 @@ namespace TorsaNor.FrameWork.WinUI
         /// </summary>
         private void chatUI1_LoadMoreNews(object sender, EventArgs e)
         {
-            if (im.Status != LoginStatus.LOGINED) return;
+            if (im.Status != LoginStatus.Logined) return;
 
             IConversation conversation = this.conversationUI1.SelectConversation;
             IMsg msg = chatUI1.MsgCollection.FirstOrDefault(x => x.Status == MessageStatus.Success);
@@ -1165,7 +1166,7 @@ namespace TorsaNor.FrameWork.WinUI
             ConversationType conversationType;
             switch (e.Item.Type)
             {
-                case ContactsType.Friendship:
+                case ContactsType.Friend:
                     conversationType = ConversationType.C2C;
                     break;
                 case ContactsType.Group:
@@ -1427,7 +1428,7 @@ namespace TorsaNor.FrameWork.WinUI
                 }
             }
             TextRenderer.DrawText(e.Graphics, nickname, e.Font, new Rectangle(e.Bounds.X + rect.Width + 16, e.Bounds.Y, e.Bounds.Width - rect.Width-16, e.Bounds.Height), color, TextFormatFlags.VerticalCenter);
-            if (groupMemberInfo.MemberRole == GroupMemberRole.Super)
+            if (groupMemberInfo.MemberRole == GroupMemberRole.GroupManager)
                 e.Graphics.DrawImage(Resources.group_super, new Rectangle(e.Bounds.Right - 16 - 8, e.Bounds.Y + (e.Bounds.Height - 16) / 2, 16, 16), new Rectangle(0, 0, 16, 16), GraphicsUnit.Pixel);
             else if (groupMemberInfo.MemberRole == GroupMemberRole.Admin)
             {
@@ -1474,7 +1475,7 @@ namespace TorsaNor.FrameWork.WinUI
 
         private void label3_Click(object sender, EventArgs e)
         {
-            if (im.Status != LoginStatus.LOGINED) return;
+            if (im.Status != LoginStatus.Logined) return;
 
             UserProfile userProfile = getUserProfile(im.UserID);
 
@@ -1486,7 +1487,7 @@ namespace TorsaNor.FrameWork.WinUI
 
         private void toolStripMenuItem2_Click(object sender, EventArgs e)
         {
-            if (im.Status != LoginStatus.LOGINED) return;
+            if (im.Status != LoginStatus.Logined) return;
             string name;
             GroupAddForm form1 = new GroupAddForm();
             // GroupAddForm returns the id, name and notice. The group is then created on the
@@ -1583,7 +1584,7 @@ namespace TorsaNor.FrameWork.WinUI
             if (Form.ShowForm(out string placard) == DialogResult.OK)
             {
                 string id = this.conversationUI1.SelectConversation.Id;
-                im.GroupModifyGroupInfo(id, ModifyGroupInfoEnum.Notification, placard, (CommCallbackEventArgs args) =>
+                im.GroupModifyGroupInfo(id, ModifyGroupInfoEnum.Announcement, placard, (CommCallbackEventArgs args) =>
                 {
                     if (args.Code == 0)
                     {
@@ -1616,7 +1617,7 @@ namespace TorsaNor.FrameWork.WinUI
         private void AddGroupUser()
         {
             string ID = this.conversationUI1.SelectConversation.Id;
-            var ContactItems = this.contactControl1.ContactCollection.Where(x => x.Type == ContactsType.Friendship).ToList();
+            var ContactItems = this.contactControl1.ContactCollection.Where(x => x.Type == ContactsType.Friend).ToList();
             // The member cache for the selected group must already be loaded, which happens when
             // the group is selected.
             List<GroupMemberInfo> GroupMemberInfos = groupMemberInfoCache[ID];
@@ -1725,7 +1726,7 @@ namespace TorsaNor.FrameWork.WinUI
 
         private void label9_Click(object sender, EventArgs e)
         {
-            if (im.Status != LoginStatus.LOGINED) return;
+            if (im.Status != LoginStatus.Logined) return;
             try
             {
                 // RefreshUI only starts asynchronous requests, so the wait cursor is shown only
@@ -1819,6 +1820,15 @@ namespace TorsaNor.FrameWork.WinUI
         {
             // The result is lazy, so it reflects the unread counts at the time it is enumerated.
             return conversationUI1.ConversationCollection.Where(x => x.UnReadNum > 0);
+        }
+
+        /// <summary>
+        /// This window has no navigation badges; its conversation list draws each unread count,
+        /// so it is repainted.
+        /// </summary>
+        void IMainForm.UpdateNavigationMsgCount(string name, int count)
+        {
+            conversationUI1.Invalidate();
         }
 
         private void chatUI1_DragDrop(object sender, DragEventArgs e)

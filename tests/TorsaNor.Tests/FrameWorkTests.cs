@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using IMethodCallMessage = System.Runtime.Remoting.Messaging.IMethodCallMessage;
+using ReturnMessage = System.Runtime.Remoting.Messaging.ReturnMessage;
+using System.Runtime.Remoting.Proxies;
+using System.Windows.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using TorsaNor.Foundation;
+using TorsaNor.Foundation.Implementation;
+using TorsaNor.Foundation.UI;
+using TorsaNor.FrameWork;
+using TorsaNor.FrameWork.WinUI;
+using Xunit;
+using Message = TorsaNor.Foundation.Implementation.Message;
+
+// The framework keeps its services and caches in static state, so tests must not run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TorsaNor.Tests
+{
+    public class FrameWorkTests
+    {
+        private static Message Of(IMessageBody body) =>
+            new Message { Body = new[] { new MessageBodyInformation(MessageType.Custom, body) } };
+
+        private class OtherBody : IMessageBody { }
+
+        [Fact]
+        public void MessagesAreWrappedByTheKindOfTheirFirstBody()
+        {
+            Assert.IsType<TextMsg>(GlobalData.GetMessageToMsg(Of(new TextMessageBody("hi"))));
+            Assert.IsType<ImageMsg>(GlobalData.GetMessageToMsg(Of(new ImageMessageBody())));
+            Assert.IsType<FaceMsg>(GlobalData.GetMessageToMsg(Of(new FaceMessageBody(1))));
+            Assert.IsType<FileMsg>(GlobalData.GetMessageToMsg(Of(new FileMessageBody())));
+            Assert.IsType<TemplateMsg>(GlobalData.GetMessageToMsg(Of(new ActionCardTemplate())));
+            Assert.IsType<Msg<IMessage>>(GlobalData.GetMessageToMsg(Of(new OtherBody())));
+            Assert.IsType<Msg<IMessage>>(GlobalData.GetMessageToMsg(new Message()));
+            Assert.Null(GlobalData.GetMessageToMsg(null));
+            // History is shown without a status of its own, so a wrapped message counts as sent.
+            Assert.Equal(MessageStatus.Success, GlobalData.GetMessageToMsg(new Message()).Status);
+        }
+
+        private class RendererProbe : ChatUIMessageRenderer
+        {
+            public RendererProbe() : base(null) { }
+            public MessageRenderer For(IMessageBody body) => GetMessageRenderer(GlobalData.GetMessageToMsg(Of(body)));
+        }
+
+        [Fact]
+        public void EachMessageKindAndTemplateGetsItsRenderer()
+        {
+            var probe = new RendererProbe();
+            Assert.IsType<TextMessageRenderer>(probe.For(new TextMessageBody("hi")));
+            Assert.IsType<ImageMessageRenderer>(probe.For(new ImageMessageBody()));
+            Assert.IsType<FaceMessageRenderer>(probe.For(new FaceMessageBody(1)));
+            Assert.IsType<FileMessageRenderer>(probe.For(new FileMessageBody()));
+            Assert.IsType<CardMessageRenderer>(probe.For(new ActionCardTemplate()));
+            Assert.IsType<WeiXinMessageRenderer>(probe.For(new DictionaryMessageTemplate()));
+            Assert.IsType<ImageNotificationRenderer>(probe.For(new ImageNotificationTemplate()));
+            Assert.IsType<UnloadedMessageRenderer>(probe.For(new TemplateBody { TemplateID = "poll" }));
+            Assert.IsType<UnloadedMessageRenderer>(probe.For(new OtherBody()));
+            // Renderers keep download state, so one key always gives the same renderer.
+            Assert.Same(probe.For(new FileMessageBody()), probe.For(new FileMessageBody()));
+        }
+
+        private class PlugInPanel : Control, IApplicationPanel { }
+        private interface IGreeter { }
+        private class Greeter : IGreeter { }
+
+        private class PlugIn : IApplication
+        {
+            public string Name => "plug-in";
+            public System.Drawing.Image Icon => null;
+            public ApplicationTypeEnum Type => ApplicationTypeEnum.App;
+
+            public void Startup(IApplicationContainer container)
+            {
+                container.Register<IApplicationPanel, PlugInPanel>();
+                container.Register<IGreeter, Greeter>();
+            }
+        }
+
+        [Fact]
+        public void StartupRegistersSettingsAndThePlugInsServices()
+        {
+            var services = new ServiceCollection();
+            ServiceCollectionFactory.SetServiceCollection(services);
+            services.Inject("http://127.0.0.1:5000", "key", "secret");
+            services.Configuration(c => c.Host = "http://127.0.0.1:5001");
+            services.EnabledApplication<PlugIn>();
+            ServiceCollectionFactory.SetServiceProvider(services.BuildServiceProvider());
+
+            var settings = SystemCommand.GetServices<IConfiguration>().ToArray();
+            Assert.Equal(new[] { "http://127.0.0.1:5000", "http://127.0.0.1:5001" }, settings.Select(x => x.Host));
+            Assert.Equal("secret", settings[0].AccessSecret);
+            Assert.IsType<PlugIn>(SystemCommand.GetService<IApplication>());
+            Assert.IsType<Greeter>(SystemCommand.GetService<IGreeter>());
+            var entry = Configuration.CustomPanels.Single(x => x.Caption == "plug-in");
+            Assert.IsType<PlugInPanel>(entry.OnBuildApplicationPanel());
+        }
+
+        /// <summary>
+        /// An IM that only records its calls; the test answers the callbacks itself.
+        /// </summary>
+        private class RecordingIM : RealProxy
+        {
+            public readonly List<IMethodCallMessage> Calls = new List<IMethodCallMessage>();
+            public RecordingIM() : base(typeof(IM)) { }
+
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                Calls.Add(call);
+                return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+            }
+
+            public object Callback(string method) => Calls.Last(x => x.MethodName == method).Args[1];
+        }
+
+        [Fact]
+        public void ProfilesAndGroupsAreNeverNullAndFilledInPlace()
+        {
+            var im = new RecordingIM();
+            var services = new ServiceCollection();
+            services.AddSingleton((IM)im.GetTransparentProxy());
+            ServiceCollectionFactory.SetServiceProvider(services.BuildServiceProvider());
+
+            var user = GlobalData.GetUserProfile("u1");
+            Assert.Equal("u1", user.NickName);
+            Assert.Same(user, GlobalData.GetUserProfile("u1", false));
+            Assert.Single(im.Calls, x => x.MethodName == "GetUserProfile");
+            ((CommCallback<IUserProfile>)im.Callback("GetUserProfile"))(
+                new CommCallbackEventArgs<IUserProfile>(0, "", new UserProfile { UserID = "u1", NickName = "Tom" }));
+            Assert.Equal("Tom", user.NickName);
+
+            var group = GlobalData.GetGroupInfo("g1");
+            Assert.Equal("g1", group.Name);
+            ((CommCallback<IGroupDetailInfo>)im.Callback("GroupGetGroupInfo"))(
+                new CommCallbackEventArgs<IGroupDetailInfo>(0, "", new Foundation.Group.Implementation.GroupDetailInfo { Id = "g1", Name = "Team", OwnerAccount = "u1" }));
+            Assert.Equal(("Team", "u1", "暂无群公告!"), (group.Name, group.OwnerAccount, group.Notification));
+
+            GlobalData.UpdateGroupInfo("g1");
+            ((CommCallback<IGroupDetailInfo>)im.Callback("GroupGetGroupInfo"))(
+                new CommCallbackEventArgs<IGroupDetailInfo>(0, "", new Foundation.Group.Implementation.GroupDetailInfo { Id = "g1", Notification = "hi" }));
+            Assert.Equal(("g1", "hi"), (GlobalData.GetGroupInfo("g1").Name, GlobalData.GetGroupInfo("g1").Notification));
+        }
+
+        [Fact]
+        public void ConversationChangesAreAnnouncedOnceAndStartWithoutPanel()
+        {
+            var list = new ConversationUI();
+            Conversation a = new Conversation { Id = "a" }, b = new Conversation { Id = "b" };
+            list.ConversationCollection.AddRange(new[] { a, b });
+            int raised = 0;
+            list.SelectConversationChange += (s, e) => raised++;
+            list.SelectConversation = a;
+            list.SelectConversation = a;
+            list.SelectConversation = b;
+            Assert.Equal(2, raised);
+
+            var args = new ConversationChangeEventArgs { Panel = new Control() };
+            Control shown = null;
+            EventHandler<ConversationChangeEventArgs> handler = (s, e) => shown = e.Panel;
+            Configuration.ConversationChange += handler;
+            Configuration.OnConversationChange(args);
+            Configuration.ConversationChange -= handler;
+            Assert.Null(shown);
+        }
+    }
+}
