@@ -96,6 +96,15 @@ namespace TorsaNor.FrameWork.WinUI
     public class EmojiManager : Collection<Emoji>
     {
         /// <summary>
+        /// The faces the picker offers; their pictures are blank placeholders.
+        /// </summary>
+        public EmojiManager()
+        {
+            for (int i = 0; i < 16; i++)
+                Add(new Emoji { Index = i, Image = Properties.Resources.send_face });
+        }
+
+        /// <summary>
         /// An index not in the set gives an emoji without an image.
         /// </summary>
         public Emoji GetEmoji(int index)
