@@ -53,6 +53,7 @@ namespace TorsaNor.Start
 
             var form = (Form)IMApp.MainForm;
             form.Text = userId;
+            Application.ThreadException += (s, e) => Console.WriteLine("EXC " + e.Exception); //DEBUG
             Application.Run(form);
         }
     }

@@ -502,7 +502,7 @@ namespace TorsaNor.Template.SignalR
                             }
                             // The thumbnail is written to the TEMP folder under the source file's
                             // name. An existing file of that name is reused, not overwritten.
-                            var temp_path = System.Environment.GetEnvironmentVariable("TEMP");
+                            var temp_path = Path.GetTempPath();
                             temp_path = Path.Combine(temp_path, new FileInfo(picPath).Name);
                             if (!File.Exists(temp_path))
                                 bitmap.Save(temp_path);

@@ -64,7 +64,12 @@ namespace TorsaNor.Template.SignalR
             switch (templateID)
             {
                 case "imageNotification":
-                    ret = json.ToObject<ImageNotificationTemplate>();
+                    var notification = json.ToObject<ImageNotificationTemplate>();
+                    // Command is typed object, so it arrives as a JObject; the card runs it as a
+                    // CommandAgentArgument.
+                    if (notification.Command is JObject command)
+                        notification.Command = command.ToObject<CommandAgentArgument>();
+                    ret = notification;
                     break;
                 case "dictionary":
                     ret = json.ToObject<DictionaryMessageTemplate>();

@@ -314,7 +314,6 @@ class MsgHub(State s) : Hub
             string conn, view;
             lock (s) { conn = s.Online.GetValueOrDefault(u); view = new JsonArray(s.View(msg, u)).ToJsonString(); }
             if (conn != null && u != Me) await Clients.Client(conn).SendAsync("ReceiveMessage", view);
-            await PushConversations(u);
         }
         return State.Reply((string)m["Id"]);
     }
@@ -348,10 +347,9 @@ class MsgHub(State s) : Hub
         }
     }
 
-    public async Task<string> ConvMsgRead(string conv_id)
+    public string ConvMsgRead(string conv_id)
     {
         lock (s) s.ReadMarks[Me + "\n" + conv_id] = s.Conversation(Me, conv_id).LastOrDefault()?.Seq ?? 0;
-        await PushConversations(Me);
         return State.Reply(null);
     }
 }

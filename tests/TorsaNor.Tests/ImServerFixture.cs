@@ -45,9 +45,6 @@ namespace TorsaNor.Tests
             for (var start = DateTime.Now; ; Thread.Sleep(100))
                 try { using (new TcpClient("127.0.0.1", port)) break; }
                 catch (SocketException) when (DateTime.Now - start < TimeSpan.FromSeconds(30) && !server.HasExited) { }
-            // SendPic writes its thumbnail under %TEMP%, which only Windows sets.
-            if (Environment.GetEnvironmentVariable("TEMP") == null)
-                Environment.SetEnvironmentVariable("TEMP", Path.GetTempPath());
         }
 
         /// <summary>A 003 IM set up as the program does and logged in as <paramref name="user"/>.</summary>

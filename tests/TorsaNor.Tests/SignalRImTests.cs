@@ -30,13 +30,12 @@ namespace TorsaNor.Tests
             var a = server.Login("zhangsan");
             var b = server.Login("lisi");
             var inbox = Inbox(b);
-            var convs = Conversations(b);
 
             Assert.Equal(0, Send(a, () => a.SendMsg("lisi", ConversationType.C2C, "下午开会")).Code);
             var m = Take(inbox);
             Assert.Equal(("zhangsan", "zhangsan", false, "下午开会"), (m.ConvId, m.Sender, m.IsFromSelf, m.ToString()));
             Assert.InRange(m.ServerTime, DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
-            var conv = Take(convs, l => l.Any(c => c.Id == "zhangsan")).Single(c => c.Id == "zhangsan");
+            var conv = Wait<CommCallbackEventArgs<IConversation[]>>(done => b.GetConversation(x => done(x))).ReturenValue.Single(c => c.Id == "zhangsan");
             Assert.Equal((ConversationType.C2C, 1L, "下午开会"), (conv.Type, conv.UnReadNum, conv.LastMsg.ToString()));
 
             Send(a, () => a.SendFaceMsg("lisi", ConversationType.C2C, 5));
@@ -47,7 +46,7 @@ namespace TorsaNor.Tests
             Assert.Equal((MessageType.Template, "审批"), (card.MsgElem, ((ActionCardTemplate)card.Content).Title));
 
             Assert.Equal(0, Wait<CommCallbackEventArgs>(done => b.MsgReportReaded("zhangsan", ConversationType.C2C, x => done(x))).Code);
-            Take(convs, l => l.Any(c => c.Id == "zhangsan" && c.UnReadNum == 0));
+            Assert.Equal(0, Wait<CommCallbackEventArgs<IConversation[]>>(done => b.GetConversation(x => done(x))).ReturenValue.Single(c => c.Id == "zhangsan").UnReadNum);
         }
 
         [Fact]
@@ -82,7 +81,7 @@ namespace TorsaNor.Tests
             finally
             {
                 Directory.Delete(dir, true);
-                File.Delete(Path.Combine(Environment.GetEnvironmentVariable("TEMP"), Path.GetFileName(pic)));
+                File.Delete(Path.Combine(Path.GetTempPath(), Path.GetFileName(pic)));
             }
         }
 

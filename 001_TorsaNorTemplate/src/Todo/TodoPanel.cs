@@ -15,6 +15,8 @@ namespace TorsaNor.Template.Todo
     public class TodoPanel : UserControl, IApplicationPanel
     {
         private const int PageSize = 10;
+        private const int RowHeight = 66;
+        private static readonly Font bold = new Font(DefaultFont, FontStyle.Bold);
         private readonly RadioButton pending = new RadioButton { Text = "待办", Checked = true, Appearance = Appearance.Button, Size = new Size(80, 28) };
         private readonly RadioButton completed = new RadioButton { Text = "已办", Appearance = Appearance.Button, Size = new Size(80, 28) };
         private readonly Panel list = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
@@ -71,16 +73,17 @@ namespace TorsaNor.Template.Todo
             list.SuspendLayout();
             foreach (Control c in list.Controls.Cast<Control>().ToArray())
                 c.Dispose();
-            // Top-docked rows stack from the last added upwards, so they are added in reverse.
-            foreach (var todo in page.Data.Reverse())
-                list.Controls.Add(BuildItem(todo));
+            list.AutoScrollPosition = Point.Empty;
+            for (int i = 0; i < page.Data.Length; i++)
+                list.Controls.Add(BuildItem(page.Data[i], i * RowHeight));
             list.ResumeLayout();
         }
 
-        private Control BuildItem(TodoEntity todo)
+        private Control BuildItem(TodoEntity todo, int top)
         {
-            var item = new Panel { Dock = DockStyle.Top, Size = new Size(list.ClientSize.Width, 66), Cursor = todo.Command == null ? Cursors.Default : Cursors.Hand };
-            var title = new Label { Text = todo.Title, Location = new Point(10, 6), AutoSize = true, Font = new Font(Font, FontStyle.Bold) };
+            // Anchored rather than docked, so the rows count for the list's scroll bar.
+            var item = new Panel { Bounds = new Rectangle(0, top, list.ClientSize.Width, RowHeight), Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right, Cursor = todo.Command == null ? Cursors.Default : Cursors.Hand };
+            var title = new Label { Text = todo.Title, Location = new Point(10, 6), AutoSize = true, Font = bold };
             var content = new Label { Text = todo.Content, Location = new Point(10, 26), AutoSize = true, ForeColor = Color.DimGray };
             var time = new Label { Text = todo.CreateTime.ToString("yyyy-MM-dd HH:mm"), Image = Resources.time, ImageAlign = ContentAlignment.MiddleLeft, TextAlign = ContentAlignment.MiddleRight, Location = new Point(10, 44), Size = new Size(130, 18), ForeColor = Color.Gray };
             item.Controls.AddRange(new Control[] { title, content, time });

@@ -1,4 +1,5 @@
 using TorsaNor.Foundation;
+using TorsaNor.Foundation.Agent;
 using TorsaNor.Foundation.Implementation;
 using System;
 using System.Collections.Generic;
@@ -33,6 +34,12 @@ namespace TorsaNor.FrameWork.WinUI
         /// is highlighted before the mouse moves.
         /// </summary>
         private static Point point = new Point(-1, -1);
+
+        /// <summary>
+        /// Where each card was last drawn: ChatUI hands mouse events over relative to the card, and
+        /// this turns them back into control coordinates.
+        /// </summary>
+        private static readonly Dictionary<IMsg, Point> CARD_LOC = new Dictionary<IMsg, Point>();
 
         private const int interval = 8;
 
@@ -91,6 +98,7 @@ namespace TorsaNor.FrameWork.WinUI
             e.Graphics.FillRectangle(Brushes.White, e.ClipRectangle);
             e.Graphics.DrawRectangle(Pens.Gainsboro, e.ClipRectangle);
             var content = ToValue(e.Msg);
+            CARD_LOC[e.Msg] = e.ClipRectangle.Location;
 
             int offset_height = 0;
             int offset_width = 10;
@@ -187,10 +195,12 @@ namespace TorsaNor.FrameWork.WinUI
         {
             if (e.Button == MouseButtons.Left)
             {
-                var btn = BTN_REC_DIC.FirstOrDefault(x => x.Value.Contains(e.Location)).Key;
+                // Only this card's buttons: rectangles of cards drawn elsewhere earlier are kept too.
+                var location = ToControl(sender, e.Location);
+                var btn = ToValue((IMsg)sender).ButtonList.FirstOrDefault(x => BTN_REC_DIC.TryGetValue(x, out var rect) && rect.Contains(location));
                 if(btn != null)
                 {
-
+                    SystemCommand.GetService<ICommandAgent>()?.Execution(btn.Command);
                 }
             }
         }
@@ -198,11 +208,17 @@ namespace TorsaNor.FrameWork.WinUI
         {
             // Stored before invalidating so the repaint highlights the button now under the
             // cursor.
-            point = e.Location;
+            point = ToControl(sender, e.Location);
             base.OnMouseMove(sender, e);
             var rect = BTN_REC_DIC.Values.FirstOrDefault(x => x.Contains(point));
             // The whole ChatUI is repainted on every move so hover colours update.
             this.ChatUI.Invalidate();
+        }
+
+        private static Point ToControl(object sender, Point location)
+        {
+            CARD_LOC.TryGetValue((IMsg)sender, out var card);
+            return new Point(location.X + card.X, location.Y + card.Y);
         }
     }
 }

@@ -133,9 +133,9 @@ namespace TorsaNor.FrameWork.WinUI
             if (virtualHeight > Height)
             {
                 AutoScrollMinSize = new Size(0, virtualHeight);
-                // Maximum - 1 because the bottom check in ReceiveMsg compares Value + Height - 1
-                // against Maximum.
-                VerticalScroll.Value = virtualHeight - 1;
+                // The last full page: the bottom check in ReceiveMsg compares Value + Height - 1
+                // against Maximum (virtualHeight - 1). Mono does not clamp a larger Value.
+                VerticalScroll.Value = virtualHeight - Height;
             }
             OnSizeChanged(EventArgs.Empty);
         }

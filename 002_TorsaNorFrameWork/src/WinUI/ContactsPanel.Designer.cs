@@ -256,6 +256,8 @@ namespace TorsaNor.FrameWork.WinUI
                     this.BuildDepeControl(result.ReturenValue);
                 }
             }));
+            // The members shown follow the reloaded lists, as when the view is switched.
+            this.ContactSelectButton1_ValueChanged(this, this.contactSelectButton1.SelectGroup);
         }
 
         private void BuildDepeControl(IDepartmentItem[] deps)

@@ -59,7 +59,8 @@ namespace TorsaNor.FrameWork.WinUI
             IMApp.Instance.Logined += Instance_Logined;
             IMApp.Instance.KickedOffline += Instance_LoggedOut; ;
             IMApp.Instance.MsgSending += IMMsgSending;
-            IMApp.Instance.OnMsgReceive += IMonMsgReceive;
+            // Pushes arrive on the connection's thread; the list and chat are changed on the UI thread.
+            IMApp.Instance.OnMsgReceive += m => BeginInvoke(new Action(() => IMonMsgReceive(m)));
         }
         #region INavigationPanel
         public Image Icon => Resources.conversation_icon;
@@ -70,7 +71,7 @@ namespace TorsaNor.FrameWork.WinUI
         public void initialization(IMainForm chatForm)
         {
             Init();
-            IMApp.Instance.OnReceiveConversation += Instance_OnReceiveConversation;
+            IMApp.Instance.OnReceiveConversation += c => BeginInvoke(new Action(() => Instance_OnReceiveConversation(c)));
         }
 
         private void Instance_LoggedOut(object sender, EventArgs e)
@@ -364,7 +365,7 @@ namespace TorsaNor.FrameWork.WinUI
             // panel's own SelectConversation, which still holds the previous selection until the
             // assignment further down.
             if (SelectConversation != null && !string.IsNullOrEmpty(newText.Trim()))
-                conversationUI1.SetDraft(conversationUI1.SelectConversation, newText);
+                conversationUI1.SetDraft((Conversation)SelectConversation, newText);
             var newSelectCon = conversationUI1.SelectConversation;
             // Updating this property raises Configuration.OnConversationChange, so this must stay
             // before the early return for a null selection. Otherwise clearing the selection would

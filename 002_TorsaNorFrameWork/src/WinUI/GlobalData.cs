@@ -103,6 +103,8 @@ namespace TorsaNor.FrameWork.WinUI
             info.FaceUrl = value.FaceUrl;
             info.Intro = value.Intro;
             info.OwnerAccount = value.OwnerAccount;
+            // GroupDetailInfo keeps the IGroupBaseInfo owner apart; callers read it through both.
+            ((IGroupBaseInfo)info).OwnerAccount = value.OwnerAccount;
             info.Notification = !string.IsNullOrEmpty(value.Notification) ? value.Notification : "暂无群公告!";
             return info;
         }

@@ -37,6 +37,9 @@ namespace TorsaNor.FrameWork.WinUI
         public void Initialization(IM im)
         {
             this.im = im;
+            // The panels create their handles in their constructors; the content area needs one
+            // first, or Mono leaves a panel that is hidden when added outside the window.
+            _ = content.Handle;
             conversationPanel = new ConversationPanel();
             // The two built-in strip items come first, in the same order as the panels.
             Add(pageControl1.items[0], conversationPanel, "Conversation");

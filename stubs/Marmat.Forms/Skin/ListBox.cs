@@ -45,7 +45,8 @@ namespace Marmat.Forms.Skin
         public event EventHandler SelectedIndexChanged;
 
         /// <summary>
-        /// The selected item while it is still in Items; it keeps its selection when moved.
+        /// The selected item while it is still in Items; it keeps its selection when moved. Setting
+        /// null after the item was removed still reports the change.
         /// </summary>
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -56,7 +57,7 @@ namespace Marmat.Forms.Skin
             {
                 if (value != null && !this.Items.Contains(value))
                     value = null;
-                if (Equals(this.SelectedItem, value))
+                if (Equals(this.selectedItem, value))
                     return;
                 this.selectedItem = value;
                 this.Invalidate();

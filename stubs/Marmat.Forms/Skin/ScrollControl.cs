@@ -16,6 +16,16 @@ namespace Marmat.Forms.Skin
             this.SetStyle(ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint, true);
         }
 
+        /// <summary>
+        /// Repaints on every OnSizeChanged call, as ResizeRedraw does on .NET (Mono repaints only on
+        /// a real bounds change); callers raise OnSizeChanged to refresh the view.
+        /// </summary>
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            this.Invalidate();
+        }
+
         protected override void OnScroll(ScrollEventArgs se)
         {
             base.OnScroll(se);
