@@ -19,6 +19,8 @@ namespace Marmat.Forms.Skin
         public ListBox()
         {
             this.Items = new ObjectCollection(this.Invalidate);
+            // An item replaced at its index keeps the selection it had.
+            this.Items.Replaced = (old, item) => { if (Equals(old, this.selectedItem)) this.selectedItem = item; };
             this.AutoScroll = true;
         }
 

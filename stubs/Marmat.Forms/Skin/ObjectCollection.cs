@@ -18,10 +18,15 @@ namespace Marmat.Forms.Skin
             this.changed = changed;
         }
 
+        /// <summary>
+        /// Told of an item replaced through the indexer (old, new), so a selection can follow it.
+        /// </summary>
+        internal Action<object, object> Replaced;
+
         public object this[int index]
         {
             get => this.items[index];
-            set { this.items[index] = value; this.changed(); }
+            set { var old = this.items[index]; this.items[index] = value; this.Replaced?.Invoke(old, value); this.changed(); }
         }
 
         public int Count => this.items.Count;

@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using TorsaNor.Foundation;
+using TorsaNor.Foundation.Agent;
+using TorsaNor.Foundation.Implementation;
+using TorsaNor.FrameWork;
+using TorsaNor.FrameWork.WinUI;
+using Xunit;
+using static TorsaNor.Tests.ExtensionTests;
+using static TorsaNor.Tests.ImServerFixture;
+
+namespace TorsaNor.Tests
+{
+    /// <summary>
+    /// Emoji, picture and file sending from the chat, every message kind drawn by its renderer, and
+    /// the history window, against the stand-in server.
+    /// </summary>
+    [Collection("server")]
+    public class MessageKindsTests
+    {
+        private readonly ImServerFixture server;
+
+        public MessageKindsTests(ImServerFixture server) => this.server = server;
+
+        private static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+        private static void Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+
+        private static void Paint(ChatUI chat)
+        {
+            using (var bitmap = new Bitmap(chat.Width, chat.Height))
+                chat.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chat.Size));
+        }
+
+        private static void Click(ChatUI chat, Rectangle r) => Call(chat, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0));
+
+        private static Rectangle Drawn(ChatUI chat, IMsg msg) => Field<Dictionary<IMsg, Rectangle>>(chat, "_msgCollectionRectangle")[msg];
+
+        /// <summary>The main window shown for <paramref name="user"/> with the conversation opened and loaded, and its chat view.</summary>
+        private Form Open(Foundation.IM im, string conversation, ConversationType type, out ConversationPanel panel, out ChatUI chat)
+        {
+            IMServiceCore.Initialization(im);
+            var form = (Form)IMApp.MainForm;
+            form.Show();
+            panel = (ConversationPanel)form.Controls.Find("Conversation", true).Single();
+            var view = chat = Field<ChatUI>(panel, "chatUI1");
+            IMApp.MainForm.OpenConversation(conversation, type);
+            Until(() => !Field<bool>(view, "loading"));
+            return form;
+        }
+
+        [Fact]
+        public void EmojiPictureAndFileGoOutSendingThenSentAndThePeerOpensThePicture()
+        {
+            var inbox = Inbox(server.Login("lisi"));
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            string pic = Path.Combine(dir, dir.GetHashCode() + ".png"), txt = Path.Combine(dir, "纪要.txt");
+            using (var bmp = new Bitmap(400, 300)) bmp.Save(pic, ImageFormat.Png);
+            File.WriteAllText(txt, "纪要");
+            try
+            {
+                using (Open(Start(server, "zhangsan"), "lisi", ConversationType.C2C, out var panel, out var chat))
+                {
+                    int before = chat.MsgCollection.Count;
+                    var strip = Field<ChatToolStrip>(panel, "chatToolStrip1");
+                    Call(panel, "ChatToolStrip1_ItemClick", strip, new ChatToolStripItemEventArgs(strip.items.Single(x => x.Name == "send_face")));
+                    Call(Application.OpenForms.OfType<ChatEmoticonForm>().Single().Controls[0].Controls[2], "OnClick", EventArgs.Empty);
+                    Call(panel, "SendPic", pic);
+                    Call(panel, "SendFile", txt);
+                    var sent = chat.MsgCollection.Skip(before).ToArray();
+                    Assert.Equal(new[] { typeof(FaceMsg), typeof(ImageMsg), typeof(FileMsg) }, sent.Select(x => x.GetType()));
+                    Assert.All(sent, x => Assert.Equal(MessageStatus.Sending, x.Status));
+                    Until(() => sent.All(x => x.Status == MessageStatus.Success));
+                }
+
+                var got = new[] { Take(inbox), Take(inbox), Take(inbox) };
+                Assert.Equal((MessageType.Face, 2), (got[0].Body[0].MsgElem, ((IFaceMessageBody)got[0].Body[0].Content).ElemIndex));
+                Assert.Equal("纪要.txt", ((IFileMessageBody)got[2].Body[0].Content).FileName);
+                // The peer's chat view draws them, fetches the thumbnail and opens the picture on a click.
+                var view = new ChatUI { Size = new Size(600, 800) };
+                view.MsgCollection.AddRange(got.Select(GlobalData.GetMessageToMsg));
+                var image = (ImageMsg)view.MsgCollection[1];
+                Until(() => { Paint(view); return image.Image != null; });
+                Click(view, Drawn(view, image));
+                using (var shown = Application.OpenForms.OfType<PicturesShowForm>().Single())
+                    Until(() => Field<PictureBox>(shown, "pictureBox").Image?.Width == 400);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+                File.Delete(Path.Combine(Path.GetTempPath(), Path.GetFileName(pic)));
+            }
+        }
+
+        [Fact]
+        public void AFailedSendIsRetriedFromItsFailureMark()
+        {
+            var owner = server.Login("lisi");
+            Wait<CommCallbackEventArgs<IGroupDetailInfo>>(done => owner.GroupCreate("kinds", "消息组", "", x => done(x)));
+            var inbox = Inbox(owner);
+            var im = Start(server, "zhaoliu");
+            try
+            {
+                using (Open(im, "kinds", ConversationType.Group, out _, out var chat))
+                {
+                    im.SendFaceMsg("kinds", ConversationType.Group, 1);
+                    var failed = chat.MsgCollection.Last();
+                    Until(() => failed.Status == MessageStatus.Failure);
+                    Assert.Equal("会话不存在", failed.Error);
+
+                    owner.GroupAddMember("kinds", new[] { "zhaoliu" });
+                    var marks = Field<Dictionary<IMsg, Rectangle>>(chat, "_failureRectangle");
+                    Until(() => { chat.Refresh(); return marks.ContainsKey(failed); });
+                    Click(chat, marks[failed]);
+                    Until(() => chat.MsgCollection.Last().Status == MessageStatus.Success);
+                    Assert.DoesNotContain(failed, chat.MsgCollection);
+                    Assert.Equal(MessageType.Face, Take(inbox).Body[0].MsgElem);
+                }
+            }
+            finally
+            {
+                owner.GroupDelete("kinds");
+            }
+        }
+
+        /// <summary>Records the commands it is asked to run.</summary>
+        private class Agent : ICommandAgent
+        {
+            public readonly List<string> Ran = new List<string>();
+            public void Execution(CommandAgentArgument e) => Ran.Add(string.Format(e.Template, e.Arguments));
+        }
+
+        [Fact]
+        public void EveryKindIsDrawnAndCardsRunTheirCommandsThroughTheAgent()
+        {
+            var agent = new Agent();
+            var inbox = Inbox(Start(server, "wangwu", s => s.AddSingleton<ICommandAgent>(agent)));
+            var peer = server.Login("lisi");
+            var card = new ActionCardTemplate { Title = "请假", Content = "两天" };
+            card.AddButton("同意", new CommandAgentArgument("agree"));
+            card.AddButton("拒绝", new CommandAgentArgument("refuse"));
+            var form = new DictionaryMessageTemplate { Title = "报销", Command = new CommandAgentArgument("form") };
+            form["金额"] = "300 元";
+            Send(peer, () => peer.SendMsg("wangwu", ConversationType.C2C, "https://example.com/a"));
+            foreach (var template in new ITemplateBody[] { card, form, new ImageNotificationTemplate { Text = "停机", Command = new CommandAgentArgument("notice") }, new TemplateBody { TemplateID = "poll" } })
+                Send(peer, () => peer.SendTemplate("wangwu", ConversationType.C2C, template));
+
+            var view = new ChatUI { Size = new Size(600, 1200) };
+            view.MsgCollection.AddRange(Enumerable.Range(0, 5).Select(_ => GlobalData.GetMessageToMsg(Take(inbox))));
+            Paint(view);
+            Assert.True(((TextMsg)view.MsgCollection[0]).IsURL);
+            Assert.Equal(new Size(220, 36), view.Renderer.GetItemBorderSize(view.MsgCollection[4]));
+            var buttons = (Dictionary<ActionCardButton, Rectangle>)typeof(CardMessageRenderer).GetField("BTN_REC_DIC", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Click(view, buttons[((ActionCardTemplate)view.MsgCollection[1].Source.Body[0].Content).ButtonList[1]]);
+            Click(view, Drawn(view, view.MsgCollection[2]));
+            Click(view, Drawn(view, view.MsgCollection[3]));
+            Assert.Equal(new[] { "refuse", "form", "notice" }, agent.Ran);
+        }
+
+        [Fact]
+        public void HistoryFindsMessagesByKeywordPageByPage()
+        {
+            Start(server, "zhaoliu");
+            var peer = server.Login("lisi");
+            for (int i = 1; i <= 21; i++)
+                Send(peer, () => peer.SendMsg("zhaoliu", ConversationType.C2C, $"记录{i}"));
+            // Without the keyword the last page ends with this one.
+            Send(peer, () => peer.SendMsg("zhaoliu", ConversationType.C2C, "完"));
+            using (var form = new HistoryForm(new Conversation { Id = "lisi", Type = ConversationType.C2C }))
+            {
+                form.Show();
+                var chat = Field<ChatUI>(form, "chatUI1");
+                var page = Field<Label>(form, "label1");
+                string[] Shown() => chat.MsgCollection.Select(x => x.ToString()).ToArray();
+                Field<SearchTextBox>(form, "searchTextBox1").Value = "记录";
+                Until(() => Shown().SequenceEqual(new[] { "记录21" }));
+                Assert.Equal("2/2", page.Text);
+                Field<ChatButton>(form, "chatButton2").PerformClick();
+                Until(() => page.Text == "1/2");
+                Assert.Equal(Enumerable.Range(1, 20).Select(i => $"记录{i}"), Shown());
+                Field<SearchTextBox>(form, "searchTextBox1").Value = "记录2";
+                Until(() => page.Text == "1/1");
+                Assert.Equal(new[] { "记录2", "记录20", "记录21" }, Shown());
+            }
+        }
+    }
+}
