@@ -53,7 +53,6 @@ namespace TorsaNor.Start
 
             var form = (Form)IMApp.MainForm;
             form.Text = userId;
-            Application.ThreadException += (s, e) => Console.WriteLine("EXC " + e.Exception); //DEBUG
             Application.Run(form);
         }
     }

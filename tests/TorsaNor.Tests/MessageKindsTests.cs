@@ -39,11 +39,20 @@ namespace TorsaNor.Tests
                 chat.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chat.Size));
         }
 
+        /// <summary>A chat view of these messages, with the senders' profiles as the program supplies them.</summary>
+        private static ChatUI View(int height, IEnumerable<IMessage> messages)
+        {
+            var view = new ChatUI { Size = new Size(600, height) };
+            view.LoadUserInfoing += (s, e) => e.User = GlobalData.GetUserProfile(e.UserId);
+            view.MsgCollection.AddRange(messages.Select(GlobalData.GetMessageToMsg));
+            return view;
+        }
+
         private static void Click(ChatUI chat, Rectangle r) => Call(chat, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0));
 
         private static Rectangle Drawn(ChatUI chat, IMsg msg) => Field<Dictionary<IMsg, Rectangle>>(chat, "_msgCollectionRectangle")[msg];
 
-        /// <summary>The main window shown for <paramref name="user"/> with the conversation opened and loaded, and its chat view.</summary>
+        /// <summary>The main window shown over <paramref name="im"/> with the conversation opened and loaded, and its chat view.</summary>
         private Form Open(Foundation.IM im, string conversation, ConversationType type, out ConversationPanel panel, out ChatUI chat)
         {
             IMServiceCore.Initialization(im);
@@ -59,14 +68,14 @@ namespace TorsaNor.Tests
         [Fact]
         public void EmojiPictureAndFileGoOutSendingThenSentAndThePeerOpensThePicture()
         {
-            var inbox = Inbox(server.Login("lisi"));
+            var inbox = Inbox(server.Login("wangwu"));
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
             string pic = Path.Combine(dir, dir.GetHashCode() + ".png"), txt = Path.Combine(dir, "纪要.txt");
             using (var bmp = new Bitmap(400, 300)) bmp.Save(pic, ImageFormat.Png);
             File.WriteAllText(txt, "纪要");
             try
             {
-                using (Open(Start(server, "zhangsan"), "lisi", ConversationType.C2C, out var panel, out var chat))
+                using (Open(Start(server, "zhangsan"), "wangwu", ConversationType.C2C, out var panel, out var chat))
                 {
                     int before = chat.MsgCollection.Count;
                     var strip = Field<ChatToolStrip>(panel, "chatToolStrip1");
@@ -80,13 +89,13 @@ namespace TorsaNor.Tests
                     Until(() => sent.All(x => x.Status == MessageStatus.Success));
                 }
 
+                // The uploads run side by side, so the picture and the file may come in either order.
                 var got = new[] { Take(inbox), Take(inbox), Take(inbox) };
-                Assert.Equal((MessageType.Face, 2), (got[0].Body[0].MsgElem, ((IFaceMessageBody)got[0].Body[0].Content).ElemIndex));
-                Assert.Equal("纪要.txt", ((IFileMessageBody)got[2].Body[0].Content).FileName);
+                Assert.Equal(2, got.Select(m => m.Body[0].Content).OfType<IFaceMessageBody>().Single().ElemIndex);
+                Assert.Equal("纪要.txt", got.Select(m => m.Body[0].Content).OfType<IFileMessageBody>().Single().FileName);
                 // The peer's chat view draws them, fetches the thumbnail and opens the picture on a click.
-                var view = new ChatUI { Size = new Size(600, 800) };
-                view.MsgCollection.AddRange(got.Select(GlobalData.GetMessageToMsg));
-                var image = (ImageMsg)view.MsgCollection[1];
+                var view = View(800, got);
+                var image = view.MsgCollection.OfType<ImageMsg>().Single();
                 Until(() => { Paint(view); return image.Image != null; });
                 Click(view, Drawn(view, image));
                 using (var shown = Application.OpenForms.OfType<PicturesShowForm>().Single())
@@ -152,8 +161,7 @@ namespace TorsaNor.Tests
             foreach (var template in new ITemplateBody[] { card, form, new ImageNotificationTemplate { Text = "停机", Command = new CommandAgentArgument("notice") }, new TemplateBody { TemplateID = "poll" } })
                 Send(peer, () => peer.SendTemplate("wangwu", ConversationType.C2C, template));
 
-            var view = new ChatUI { Size = new Size(600, 1200) };
-            view.MsgCollection.AddRange(Enumerable.Range(0, 5).Select(_ => GlobalData.GetMessageToMsg(Take(inbox))));
+            var view = View(1200, Enumerable.Range(0, 5).Select(_ => Take(inbox)).ToArray());
             Paint(view);
             Assert.True(((TextMsg)view.MsgCollection[0]).IsURL);
             Assert.Equal(new Size(220, 36), view.Renderer.GetItemBorderSize(view.MsgCollection[4]));
@@ -162,6 +170,12 @@ namespace TorsaNor.Tests
             Click(view, Drawn(view, view.MsgCollection[2]));
             Click(view, Drawn(view, view.MsgCollection[3]));
             Assert.Equal(new[] { "refuse", "form", "notice" }, agent.Ran);
+            // Scrolled to the end, a shorter view shows the last message.
+            view.CreateControl();
+            view.Height = 300;
+            view.ScrollToEnd();
+            Paint(view);
+            Assert.InRange(Drawn(view, view.MsgCollection[4]).Top, 0, 300);
         }
 
         [Fact]
