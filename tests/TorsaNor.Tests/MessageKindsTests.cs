@@ -75,9 +75,13 @@ namespace TorsaNor.Tests
             File.WriteAllText(txt, "纪要");
             try
             {
-                using (Open(Start(server, "zhangsan"), "wangwu", ConversationType.C2C, out var panel, out var chat))
+                var im = Start(server, "zhangsan");
+                using (Open(im, "wangwu", ConversationType.C2C, out var panel, out var chat))
                 {
                     int before = chat.MsgCollection.Count;
+                    // Each message is shown, as sending, before it goes out; the answer comes later.
+                    var shown = new List<MessageStatus>();
+                    im.MsgSending += (s, e) => shown.Add(chat.MsgCollection.Last().Status);
                     var strip = Field<ChatToolStrip>(panel, "chatToolStrip1");
                     Call(panel, "ChatToolStrip1_ItemClick", strip, new ChatToolStripItemEventArgs(strip.items.Single(x => x.Name == "send_face")));
                     Call(Application.OpenForms.OfType<ChatEmoticonForm>().Single().Controls[0].Controls[2], "OnClick", EventArgs.Empty);
@@ -85,7 +89,7 @@ namespace TorsaNor.Tests
                     Call(panel, "SendFile", txt);
                     var sent = chat.MsgCollection.Skip(before).ToArray();
                     Assert.Equal(new[] { typeof(FaceMsg), typeof(ImageMsg), typeof(FileMsg) }, sent.Select(x => x.GetType()));
-                    Assert.All(sent, x => Assert.Equal(MessageStatus.Sending, x.Status));
+                    Assert.Equal(new[] { MessageStatus.Sending, MessageStatus.Sending, MessageStatus.Sending }, shown.ToArray());
                     Until(() => sent.All(x => x.Status == MessageStatus.Success));
                 }
 
@@ -193,6 +197,8 @@ namespace TorsaNor.Tests
                 var chat = Field<ChatUI>(form, "chatUI1");
                 var page = Field<Label>(form, "label1");
                 string[] Shown() => chat.MsgCollection.Select(x => x.ToString()).ToArray();
+                // The window opens on the last page; the search starts once it is shown, as a user's would.
+                Until(() => Shown().LastOrDefault() == "完");
                 Field<SearchTextBox>(form, "searchTextBox1").Value = "记录";
                 Until(() => Shown().SequenceEqual(new[] { "记录21" }));
                 Assert.Equal("2/2", page.Text);
