@@ -25,10 +25,6 @@ namespace TorsaNor.Tests
 
         public ContactsAndGroupsTests(ImServerFixture server) => this.server = server;
 
-        private static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-
-        private static void Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
-
         /// <summary>A click in the middle of a painted button (after waiting for the paint that places it).</summary>
         private static MouseEventArgs At(Func<Rectangle> button)
         {

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
@@ -45,6 +46,12 @@ namespace TorsaNor.Tests
             ServiceCollectionFactory.SetServiceProvider(services.BuildServiceProvider());
             return im;
         }
+
+        /// <summary>A private field of a window or panel, as its own handlers see it.</summary>
+        internal static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+        /// <summary>Calls a private handler of a window or panel, as its event would.</summary>
+        internal static void Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
 
         /// <summary>Pumps the UI thread until the condition holds (at most 20 s).</summary>
         internal static void Until(Func<bool> condition)

@@ -28,10 +28,6 @@ namespace TorsaNor.Tests
 
         public MainForm2Tests(ImServerFixture server) => this.server = server;
 
-        private static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-
-        private static void Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
-
         /// <summary>The main window shown, then <paramref name="user"/> logged in, as Start/Program.cs does.</summary>
         private Form Show(string user, out IM im, out ConversationPanel panel)
         {

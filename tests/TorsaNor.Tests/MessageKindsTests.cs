@@ -29,10 +29,6 @@ namespace TorsaNor.Tests
 
         public MessageKindsTests(ImServerFixture server) => this.server = server;
 
-        private static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-
-        private static void Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
-
         private static void Paint(ChatUI chat)
         {
             using (var bitmap = new Bitmap(chat.Width, chat.Height))
