@@ -5,11 +5,12 @@ using System.Windows.Forms;
 namespace TorsaNor.FrameWork.WinUI
 {
     /// <summary>
-    /// Button whose text takes FocusForeColor while the pointer is over it.
+    /// Button that is filled with the accent colour, its text in FocusForeColor, while the pointer
+    /// is over it.
     /// </summary>
     public class ChatButton : Button
     {
-        private Color normalForeColor;
+        private Color normalForeColor, normalBackColor;
 
         /// <summary>
         /// 鼠标悬停时的前景色。
@@ -19,13 +20,16 @@ namespace TorsaNor.FrameWork.WinUI
         protected override void OnMouseEnter(EventArgs e)
         {
             normalForeColor = ForeColor;
+            normalBackColor = BackColor;
             ForeColor = FocusForeColor;
+            BackColor = Color.FromArgb(31, 148, 214);
             base.OnMouseEnter(e);
         }
 
         protected override void OnMouseLeave(EventArgs e)
         {
             ForeColor = normalForeColor;
+            BackColor = normalBackColor;
             base.OnMouseLeave(e);
         }
     }
