@@ -20,9 +20,8 @@ namespace Marmat.Forms.Skin
     /// Items laid out left to right in rows of ItemSize cells inside the Padding, spaced by
     /// ColumnSpacing and RowSpacing, scrolled vertically; each cell is drawn by DrawItem.
     /// </summary>
-    public class LayoutView : ScrollControl
+    public class LayoutView : ItemsControl
     {
-        private int hotIndex = -1;
 
         public LayoutView()
         {
@@ -55,7 +54,7 @@ namespace Marmat.Forms.Skin
                 this.Padding.Top + index / columns * (this.ItemSize.Height + this.RowSpacing), this.ItemSize.Width, this.ItemSize.Height);
         }
 
-        private int IndexFromPoint(Point point)
+        protected override int IndexFromPoint(Point point)
         {
             point.Y += this.VerticalScroll.Value;
             for (int i = 0; i < this.Items.Count; i++)
@@ -88,24 +87,6 @@ namespace Marmat.Forms.Skin
                 using (var pen = new Pen(this.BorderColor))
                     e.Graphics.DrawRectangle(pen, 0, 0, this.Width - 1, this.Height - 1);
             base.OnPaint(e);
-        }
-
-        protected override void OnMouseMove(MouseEventArgs e)
-        {
-            int index = this.IndexFromPoint(e.Location);
-            if (index != this.hotIndex)
-            {
-                this.hotIndex = index;
-                this.Invalidate();
-            }
-            base.OnMouseMove(e);
-        }
-
-        protected override void OnMouseLeave(EventArgs e)
-        {
-            this.hotIndex = -1;
-            this.Invalidate();
-            base.OnMouseLeave(e);
         }
 
         protected override void OnMouseClick(MouseEventArgs e)

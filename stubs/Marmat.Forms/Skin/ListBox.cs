@@ -10,11 +10,10 @@ namespace Marmat.Forms.Skin
     /// Vertically scrolling list of rows ItemHeight high, drawn by DrawItem (or as text of
     /// DisplayMember); a left click selects the row under the mouse.
     /// </summary>
-    public class ListBox : ScrollControl
+    public class ListBox : ItemsControl
     {
         private object selectedItem;
         private int itemHeight = 20;
-        private int hotIndex = -1;
 
         public ListBox()
         {
@@ -86,7 +85,7 @@ namespace Marmat.Forms.Skin
             this.ScrollIntoView(index * this.itemHeight, (index + 1) * this.itemHeight);
         }
 
-        private int IndexFromPoint(Point point)
+        protected override int IndexFromPoint(Point point)
         {
             int index = (point.Y + this.VerticalScroll.Value) / this.itemHeight;
             return point.Y >= 0 && index < this.Items.Count ? index : -1;
@@ -134,24 +133,6 @@ namespace Marmat.Forms.Skin
                     this.SelectedIndex = index;
             }
             base.OnMouseDown(e);
-        }
-
-        protected override void OnMouseMove(MouseEventArgs e)
-        {
-            int index = this.IndexFromPoint(e.Location);
-            if (index != this.hotIndex)
-            {
-                this.hotIndex = index;
-                this.Invalidate();
-            }
-            base.OnMouseMove(e);
-        }
-
-        protected override void OnMouseLeave(EventArgs e)
-        {
-            this.hotIndex = -1;
-            this.Invalidate();
-            base.OnMouseLeave(e);
         }
     }
 }

@@ -61,4 +61,35 @@ namespace Marmat.Forms.Skin
             this.Invalidate();
         }
     }
+
+    /// <summary>
+    /// A scrolling control of owner-drawn items that tracks the item under the pointer (hotIndex).
+    /// </summary>
+    public abstract class ItemsControl : ScrollControl
+    {
+        protected int hotIndex = -1;
+
+        /// <summary>
+        /// The item at a point of the client area, or -1.
+        /// </summary>
+        protected abstract int IndexFromPoint(System.Drawing.Point point);
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            int index = this.IndexFromPoint(e.Location);
+            if (index != this.hotIndex)
+            {
+                this.hotIndex = index;
+                this.Invalidate();
+            }
+            base.OnMouseMove(e);
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            this.hotIndex = -1;
+            this.Invalidate();
+            base.OnMouseLeave(e);
+        }
+    }
 }
