@@ -153,9 +153,10 @@ namespace TorsaNor.Template.SignalR
         /// </summary>
         public void Logout(CommCallback callback = null)
         {
+            this.Status = LoginStatus.NotLoggedIn;
             LoggedOut?.Invoke(this, EventArgs.Empty);
             connection.StopAsync();
-
+            callback?.Invoke(new CommCallbackEventArgs(0, ""));
         }
         public async void Uninit()
         {

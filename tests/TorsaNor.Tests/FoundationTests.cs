@@ -30,6 +30,7 @@ namespace TorsaNor.Tests
             Assert.Equal("[文件]", new FileMessageBody { FileName = "a.txt" }.ToString());
             Assert.Equal("[表单消息]：报销", new DictionaryMessageTemplate { Title = "报销" }.ToString());
             Assert.Equal("[图文通知]：新闻", new ImageNotificationTemplate { Text = "新闻" }.ToString());
+            Assert.Equal("[卡片消息]：审批", new ActionCardTemplate { Title = "审批" }.ToString());
         }
 
         [Fact]

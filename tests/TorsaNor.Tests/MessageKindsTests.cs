@@ -155,6 +155,7 @@ namespace TorsaNor.Tests
             var card = new ActionCardTemplate { Title = "请假", Content = "两天" };
             card.AddButton("同意", new CommandAgentArgument("agree"));
             card.AddButton("拒绝", new CommandAgentArgument("refuse"));
+            card.AddButton("忽略", null);
             var form = new DictionaryMessageTemplate { Title = "报销", Command = new CommandAgentArgument("form") };
             form["金额"] = "300 元";
             Send(peer, () => peer.SendMsg("wangwu", ConversationType.C2C, "https://example.com/a"));
@@ -166,7 +167,10 @@ namespace TorsaNor.Tests
             Assert.True(((TextMsg)view.MsgCollection[0]).IsURL);
             Assert.Equal(new Size(220, 36), view.Renderer.GetItemBorderSize(view.MsgCollection[4]));
             var buttons = (Dictionary<ActionCardButton, Rectangle>)typeof(CardMessageRenderer).GetField("BTN_REC_DIC", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            Click(view, buttons[((ActionCardTemplate)view.MsgCollection[1].Source.Body[0].Content).ButtonList[1]]);
+            var drawnCard = (ActionCardTemplate)view.MsgCollection[1].Source.Body[0].Content;
+            Click(view, buttons[drawnCard.ButtonList[1]]);
+            // A button without a command does nothing.
+            Click(view, buttons[drawnCard.ButtonList[2]]);
             Click(view, Drawn(view, view.MsgCollection[2]));
             Click(view, Drawn(view, view.MsgCollection[3]));
             Assert.Equal(new[] { "refuse", "form", "notice" }, agent.Ran);
@@ -176,6 +180,11 @@ namespace TorsaNor.Tests
             view.ScrollToEnd();
             Paint(view);
             Assert.InRange(Drawn(view, view.MsgCollection[4]).Top, 0, 300);
+            // A short list shown next is drawn from the top, whatever the view was scrolled to.
+            view.MsgCollection.RemoveRange(1, 4);
+            view.ScrollToEnd();
+            Paint(view);
+            Assert.InRange(Drawn(view, view.MsgCollection[0]).Top, 0, 300);
         }
 
         [Fact]
@@ -204,6 +213,13 @@ namespace TorsaNor.Tests
                 Field<SearchTextBox>(form, "searchTextBox1").Value = "记录2";
                 Until(() => page.Text == "1/1");
                 Assert.Equal(new[] { "记录2", "记录20", "记录21" }, Shown());
+                // On the only page 上一页 keeps the label; the next search's answer comes after any it asked for.
+                var labels = new List<string>();
+                page.TextChanged += (s, e) => labels.Add(page.Text);
+                Field<ChatButton>(form, "chatButton2").PerformClick();
+                Field<SearchTextBox>(form, "searchTextBox1").Value = "记录";
+                Until(() => page.Text == "2/2");
+                Assert.Equal(new[] { "2/2" }, labels);
             }
         }
     }

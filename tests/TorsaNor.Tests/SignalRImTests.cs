@@ -161,7 +161,7 @@ namespace TorsaNor.Tests
         }
 
         [Fact]
-        public void RefusalsAndRepeatLogin()
+        public void RefusalsRepeatLoginAndLogout()
         {
             var im = new Template.SignalR.IM { ServerAddress = server.Address, AccessKey = server.AccessKey };
             Assert.IsType<ArgumentNullException>(Thrown(() => im.Login("zhaoliu")));
@@ -172,12 +172,15 @@ namespace TorsaNor.Tests
 
             var first = server.Login("zhaoliu");
             Assert.Equal("不能发送空消息", Thrown(() => first.SendMsg("lisi", ConversationType.C2C, "  ")).Message);
+            Template.SignalR.IM second = null;
             Wait<bool>(done =>
             {
                 first.KickedOffline += (s, e) => done(true);
-                server.Login("zhaoliu");
+                second = server.Login("zhaoliu");
             });
             Assert.Equal(LoginStatus.OffIine, first.Status);
+            Assert.Equal(0, Wait<CommCallbackEventArgs>(done => second.Logout(x => done(x))).Code);
+            Assert.Equal(LoginStatus.NotLoggedIn, second.Status);
         }
 
         /// <summary>Runs a call with a context that catches what an async void method throws, and returns it.</summary>

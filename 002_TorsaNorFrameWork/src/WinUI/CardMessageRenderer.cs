@@ -198,7 +198,7 @@ namespace TorsaNor.FrameWork.WinUI
                 // Only this card's buttons: rectangles of cards drawn elsewhere earlier are kept too.
                 var location = ToControl(sender, e.Location);
                 var btn = ToValue((IMsg)sender).ButtonList.FirstOrDefault(x => BTN_REC_DIC.TryGetValue(x, out var rect) && rect.Contains(location));
-                if(btn != null)
+                if(btn != null && btn.Command != null)
                 {
                     SystemCommand.GetService<ICommandAgent>()?.Execution(btn.Command);
                 }

@@ -137,6 +137,7 @@ namespace TorsaNor.FrameWork.WinUI
                 // against Maximum (virtualHeight - 1). Mono does not clamp a larger Value.
                 VerticalScroll.Value = virtualHeight - Height;
             }
+            else VerticalScroll.Value = 0;
             OnSizeChanged(EventArgs.Empty);
         }
         /// <summary>

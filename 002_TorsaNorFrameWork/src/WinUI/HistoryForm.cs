@@ -72,7 +72,7 @@ namespace TorsaNor.FrameWork.WinUI
 
         private void chatButton2_Click(object sender, EventArgs e)
         {
-            if (page == 1) return;
+            if (page == 1 || pageCount <= 1) return;
             if (page > 1)
             {
                 page--;

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -109,8 +109,8 @@ namespace TorsaNor.FrameWork.WinUI
                     var uri = new Uri(msg.Uri);
                     wc.DownloadDataAsync(uri);
                     image = loading;
-                    // The handler only fills the shared caches; image is not drawn again in this
-                    // paint, so a later repaint picks up the result.
+                    // The handler fills the shared caches and repaints the chat, which then draws
+                    // the result.
                     wc.DownloadDataCompleted +=
                         (sender, args) =>
                         {
@@ -134,6 +134,7 @@ namespace TorsaNor.FrameWork.WinUI
                                     image = Resources.image_load_failure;
                                 } 
                             }
+                            ChatUI.Invalidate();
                         };
                 }
 

@@ -37,5 +37,13 @@ namespace TorsaNor.Foundation.Implementation
                 Command = command,
             });
         }
+
+        /// <summary>
+        /// Preview text; a null Title produces just the prefix.
+        /// </summary>
+        public override string ToString()
+        {
+            return "[卡片消息]：" + Title;
+        }
     }
 }
