@@ -125,6 +125,8 @@ namespace TorsaNor.Tests
                 EditGroup("改名组");
                 Call(panel, "GroupUserPage_MouseDown", null, At(() => Field<Rectangle>(panel, "edit_group_rec")));
                 Assert.Equal("改名组", GlobalData.GetGroupInfo("tab-group").Name);
+                // A group without a notice keeps none through the edit.
+                Assert.Equal("", Wait<CommCallbackEventArgs<IGroupDetailInfo>>(done => im.GroupGetGroupInfo("tab-group", x => done(x))).ReturenValue.Notification ?? "");
 
                 Answer<Form>(box => box.DialogResult = DialogResult.OK);
                 Call(panel, "GroupUserPage_MouseDown", null, At(() => Field<Rectangle>(panel, "editBtnRec")));
@@ -151,7 +153,9 @@ namespace TorsaNor.Tests
                 Call(panel, "LayoutView1_ItemDoubleClick", members, new ItemEventArgs(members.Items[0]));
                 Assert.Equal("zhangsan", IMApp.MainForm.SelectConversation.Id);
 
+                // Coming back shows the first department again, not the one selected before.
                 Call(form, "Open", Field<PageControl>(form, "pageControl1").items[1]);
+                Assert.Equal("zhaoliu", Shown(members).Single());
                 Field<ContactSelectButton>(panel, "contactSelectButton1").SelectGroup = true;
                 var groups = Field<Marmat.Forms.Skin.ListBox>(panel, "listBox1");
                 groups.SelectedItem = groups.Items.Cast<IGroupBaseInfo>().Single(g => g.Id == "team");
@@ -160,17 +164,22 @@ namespace TorsaNor.Tests
                 Call(panel, "Panel2_MouseDown", null, At(() => Field<Rectangle>(panel, "Button_rec")));
                 Assert.Equal(("team", ConversationType.Group), (IMApp.MainForm.SelectConversation.Id, IMApp.MainForm.SelectConversation.Type));
 
-                string[] found = null;
+                string[] found = null, pinyin = null;
                 Answer<SearchForm>(f =>
                 {
                     var key = f.Controls.OfType<TextBox>().Single();
+                    var list = f.Controls.OfType<System.Windows.Forms.ListBox>().Single();
+                    // The pinyin of the name finds the contact too.
+                    key.Text = "zs";
+                    pinyin = list.Items.Cast<IContacts>().Select(x => x.Id).ToArray();
                     key.Text = "wang";
-                    found = f.Controls.OfType<System.Windows.Forms.ListBox>().Single().Items.Cast<IContacts>().Select(x => x.Id).ToArray();
+                    found = list.Items.Cast<IContacts>().Select(x => x.Id).ToArray();
                     Call(key, "OnKeyDown", new KeyEventArgs(Keys.Enter));
                 });
                 Call(form, "Open", Field<PageControl>(form, "pageControl1").items[1]);
                 Call(panel, "Panel1_MouseDown", null, At(() => Field<Rectangle>(panel, "SearchRec")));
                 Assert.Equal(new[] { "wangwu" }, found);
+                Assert.Equal(new[] { "zhangsan" }, pinyin);
                 Assert.Equal("wangwu", IMApp.MainForm.SelectConversation.Id);
             }
         }
@@ -199,8 +208,10 @@ namespace TorsaNor.Tests
                 Call(panel, "LayoutView1_ItemClick", members, new ItemEventArgs("添加成员"));
                 Assert.Equal(new[] { "添加成员", "wangwu", "zhaoliu" }, Shown(members));
 
-                Pick("zhaoliu");
+                // The owner is not offered for removal.
+                var offered = Pick("zhaoliu");
                 Call(panel, "Panel2_MouseDown", null, At(() => Field<Rectangle>(panel, "delete_group_user_rec")));
+                Assert.Equal(new[] { "zhaoliu" }, offered());
                 Assert.Equal(new[] { "wangwu" }, Members(im, "wang-group"));
                 Assert.Equal(new[] { "添加成员", "wangwu" }, Shown(members));
             }

@@ -138,7 +138,7 @@ namespace TorsaNor.Tests
             Assert.Equal("g1", group.Name);
             ((CommCallback<IGroupDetailInfo>)im.Callback("GroupGetGroupInfo"))(
                 new CommCallbackEventArgs<IGroupDetailInfo>(0, "", new Foundation.Group.Implementation.GroupDetailInfo { Id = "g1", Name = "Team", OwnerAccount = "u1" }));
-            Assert.Equal(("Team", "u1", "暂无群公告!"), (group.Name, group.OwnerAccount, group.Notification));
+            Assert.Equal(("Team", "u1", (string)null), (group.Name, group.OwnerAccount, group.Notification));
 
             GlobalData.UpdateGroupInfo("g1");
             ((CommCallback<IGroupDetailInfo>)im.Callback("GroupGetGroupInfo"))(

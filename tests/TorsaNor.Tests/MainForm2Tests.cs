@@ -159,7 +159,7 @@ namespace TorsaNor.Tests
         {
             IMApp.Config = new IMConfig { AllowCreateGroup = false };
             using (var form = Show("zhaoliu", out _, out _))
-                Assert.Equal(new[] { "账号设置" }, Field<System.Windows.Forms.ContextMenuStrip>(form, "settingMenu").Items.Cast<ToolStripItem>().Select(x => x.Text));
+                Assert.Equal(new[] { "账号设置", "关于" }, Field<System.Windows.Forms.ContextMenuStrip>(form, "settingMenu").Items.Cast<ToolStripItem>().Select(x => x.Text));
             IMApp.Config = new IMConfig();
 
             using (var form = Show("zhaoliu", out var im, out _))

@@ -62,7 +62,7 @@ namespace TorsaNor.FrameWork.WinUI
         /// </summary>
         /// <param name="str"></param>
         /// <returns></returns>
-        private static string GetPinYin(string str)
+        internal static string GetPinYin(string str)
         {
             string result = "";
 

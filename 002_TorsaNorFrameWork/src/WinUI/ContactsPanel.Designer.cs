@@ -388,7 +388,8 @@ namespace TorsaNor.FrameWork.WinUI
             {
                 if (res.Code == 0)
                 {
-                    var contacts = res.ReturenValue.Select(x =>
+                    // Managers are left out of the list of members that can be removed.
+                    var contacts = res.ReturenValue.Where(x => x.MemberRole != GroupMemberRole.GroupManager).Select(x =>
                     {
                         var user = GlobalData.GetUserProfile(x.UserID);
                         return new ContactItem()

@@ -105,7 +105,7 @@ namespace TorsaNor.FrameWork.WinUI
             info.OwnerAccount = value.OwnerAccount;
             // GroupDetailInfo keeps the IGroupBaseInfo owner apart; callers read it through both.
             ((IGroupBaseInfo)info).OwnerAccount = value.OwnerAccount;
-            info.Notification = !string.IsNullOrEmpty(value.Notification) ? value.Notification : "暂无群公告!";
+            info.Notification = value.Notification;
             return info;
         }
     }

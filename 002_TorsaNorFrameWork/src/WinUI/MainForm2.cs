@@ -62,6 +62,9 @@ namespace TorsaNor.FrameWork.WinUI
                     if (im.Status == LoginStatus.Logined)
                         ChatAccountSetForm.ShowForm(GlobalData.GetUserProfile(im.UserID), im, () => content.Refresh());
                 });
+            // The "about" menu item is added only for the Free user type.
+            if (Project.Verify() == UserTypeEnum.Free)
+                settingMenu.Items.Add("关于", null, (s, e) => new AboutUsForm().ShowDialog());
             Open(pageControl1.items[0]);
         }
 

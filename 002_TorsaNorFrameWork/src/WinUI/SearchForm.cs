@@ -7,7 +7,7 @@ using TorsaNor.Foundation;
 namespace TorsaNor.FrameWork.WinUI
 {
     /// <summary>
-    /// 搜索联系人：按名称或账号筛选用户和群组，双击或回车打开会话。
+    /// 搜索联系人：按名称、名称拼音或账号筛选用户和群组，双击或回车打开会话。
     /// </summary>
     public class SearchForm : Form
     {
@@ -38,7 +38,8 @@ namespace TorsaNor.FrameWork.WinUI
             listBox.Items.Clear();
             if (key.Length == 0) return;
             listBox.Items.AddRange(contacts.Where(x => (x.Name ?? "").IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0
-                || (x.Id ?? "").IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0).ToArray());
+                || (x.Id ?? "").IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0
+                || ContactControl.GetPinYin(x.Name ?? "").IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0).ToArray());
             if (listBox.Items.Count > 0) listBox.SelectedIndex = 0;
         }
 

@@ -66,6 +66,9 @@ namespace Marmat.Forms.Skin
         protected override void ClearItems()
         {
             base.ClearItems();
+            // The tree's own nodes take the selection with them.
+            if (this.view != null)
+                this.view.SelectedNode = null;
             (this.view ?? this.owner.TreeView)?.Invalidate();
         }
     }
