@@ -196,8 +196,13 @@ namespace TorsaNor.Tests
             {
                 var input = Field<Panel>(panel, "panel4");
                 Assert.True(input.Enabled);
+                // An open chat puts the caret in the input box; being kicked takes it out.
+                IMApp.MainForm.OpenConversation("zhangsan", ConversationType.C2C);
+                var box = Field<TextBox>(panel, "chatTextBox1");
+                Assert.True(box.Focused);
                 System.Threading.Tasks.Task.Run(() => server.Login("lisi"));
                 Until(() => !input.Enabled);
+                Assert.False(box.Focused);
             }
         }
     }

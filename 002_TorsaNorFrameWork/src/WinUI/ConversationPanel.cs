@@ -80,6 +80,9 @@ namespace TorsaNor.FrameWork.WinUI
             // thread and blocks the caller until it is done.
             Invoke(new Action(() =>
             {
+                // Focus leaves the input box first: under Mono a disabled box that keeps the
+                // focus still takes keys.
+                chatUI1.Focus();
                 panel4.Enabled = false;
                 GroupUserPage.Enabled = false;
             }));
