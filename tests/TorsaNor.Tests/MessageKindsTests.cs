@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -162,7 +163,8 @@ namespace TorsaNor.Tests
             foreach (var template in new ITemplateBody[] { card, form, new ImageNotificationTemplate { Text = "停机", Command = new CommandAgentArgument("notice") }, new TemplateBody { TemplateID = "poll" } })
                 Send(peer, () => peer.SendTemplate("wangwu", ConversationType.C2C, template));
 
-            var view = View(1200, Enumerable.Range(0, 5).Select(_ => Take(inbox)).ToArray());
+            var got = Enumerable.Range(0, 5).Select(_ => Take(inbox)).ToArray();
+            var view = View(1200, got);
             Paint(view);
             Assert.True(((TextMsg)view.MsgCollection[0]).IsURL);
             Assert.Equal(new Size(220, 36), view.Renderer.GetItemBorderSize(view.MsgCollection[4]));
@@ -185,6 +187,17 @@ namespace TorsaNor.Tests
             view.ScrollToEnd();
             Paint(view);
             Assert.InRange(Drawn(view, view.MsgCollection[0]).Top, 0, 300);
+            // Older messages paged into an empty view show from its last page.
+            var empty = View(300, new IMessage[0]);
+            empty.CreateControl();
+            empty.Append(got.Select(GlobalData.GetMessageToMsg));
+            Paint(empty);
+            Assert.InRange(Drawn(empty, empty.MsgCollection[4]).Top, 0, 300);
+            // A message of an earlier year in this week's number is shown with its date.
+            var gc = new GregorianCalendar();
+            int Week(DateTime d) => gc.GetWeekOfYear(d, CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
+            var old = Enumerable.Range(1, 800).Select(i => DateTime.Today.AddDays(-i)).First(d => d.Year < DateTime.Today.Year && Week(d) == Week(DateTime.Today));
+            Assert.Equal(old.ToString("yyyy-MM-dd HH:mm"), view.MtimeToString(old));
         }
 
         [Fact]

@@ -461,13 +461,14 @@ namespace TorsaNor.FrameWork.WinUI
         {
             GregorianCalendar gc = new GregorianCalendar();
 
-            // Checked in order: today, yesterday, same week (weeks start on Sunday), same year,
-            // other years. Yesterday wins over the weekday name.
+            // Checked in order: today, yesterday, same week of this year (weeks start on Sunday),
+            // same year, other years. Yesterday wins over the weekday name.
             if (dt.Date == DateTime.Today)
                 return dt.ToString("HH:mm");
             else if (dt.Date == DateTime.Today.AddDays(-1))
                 return "昨天 " + dt.ToString("HH:mm");
-            else if (gc.GetWeekOfYear(dt, CalendarWeekRule.FirstDay, DayOfWeek.Sunday) ==
+            else if (dt.Year == DateTime.Today.Year &&
+                     gc.GetWeekOfYear(dt, CalendarWeekRule.FirstDay, DayOfWeek.Sunday) ==
                      gc.GetWeekOfYear(DateTime.Today, CalendarWeekRule.FirstDay, DayOfWeek.Sunday))
             {
                 string[] weekDays = { "星期天", "星期一", "星期二", "星期三", "星期四", "星期五", "星期六" };
@@ -649,8 +650,9 @@ namespace TorsaNor.FrameWork.WinUI
                     // Keeps the same messages on screen after older ones are inserted above them.
                     // For example, if the old height was 1000, the new height is 1600 and the view
                     // was at 0, the value becomes 600, so the view stays on the message that was
-                    // at the top.
-                    VerticalScroll.Value += difference;
+                    // at the top. It goes no further than the last full page, as in ScrollToEnd:
+                    // after a load or into an empty view the old height is 0.
+                    VerticalScroll.Value = Math.Min(VerticalScroll.Value + difference, current - Height);
                 }
             }
             OnSizeChanged(EventArgs.Empty);
