@@ -23,7 +23,7 @@ namespace TorsaNor.FrameWork.WinUI
             {
                 var result = false;
                 if (Source.Body[0].Content is ITextMessageBody body)
-                    result = new Regex(@"^[a-zA-z]+://[^\s]*$").IsMatch(body.Text);
+                    result = new Regex(@"^[a-zA-Z]+://[^\s]*$").IsMatch(body.Text);
                 return result;
             }
         }
