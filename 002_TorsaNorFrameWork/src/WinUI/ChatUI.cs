@@ -243,6 +243,7 @@ namespace TorsaNor.FrameWork.WinUI
                             more_news_rect.Left + resource.Width,
                             more_news_rect.Top);
                     }
+                    resource.Dispose();
                     currentY += more_news_font.Height + 8;   //再加上边距
                 }
                 else more_news_rect = new Rectangle();
@@ -332,9 +333,11 @@ namespace TorsaNor.FrameWork.WinUI
                 }
                 else
                 {
-                    // The face is cut to an ellipse each time it is drawn.
+                    // The face is cut to an ellipse each time it is drawn, and the cut copy is
+                    // released after drawing.
                     image = ColorHelper.CutEllipse(image, new Rectangle(0, 0, image.Width, image.Height), image.Size);
                     e.Graphics.DrawImage(image, iconRect, new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
+                    image.Dispose();
                 }
 
                 offset = e.ClipRectangle.X + PORTRAIT_WIDTH + PADDING;
@@ -359,6 +362,7 @@ namespace TorsaNor.FrameWork.WinUI
                     // The tail image sits 1px into the bubble's left edge, 8px below its top.
                     Rectangle picRectangle = new Rectangle(backRectangle.X - pic.Width + 1, backRectangle.Y + 8, pic.Width, pic.Height);
                     e.Graphics.DrawImage(pic, picRectangle);
+                    pic.Dispose();
 
                     GdiHelper.FillRoundRectangle(e.Graphics, backRectangle, brush, 8);
                 }
@@ -387,6 +391,7 @@ namespace TorsaNor.FrameWork.WinUI
                 {
                     image = ColorHelper.CutEllipse(image, new Rectangle(0, 0, image.Width, image.Height), image.Size);
                     e.Graphics.DrawImage(image, iconRect, new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
+                    image.Dispose();
                 }
 
                 offset = PADDING;
@@ -397,6 +402,7 @@ namespace TorsaNor.FrameWork.WinUI
                     // Mirror of the left tail: it overlaps the right edge of the bubble by 1px.
                     Rectangle picRectangle = new Rectangle(backRectangle.X + backRectangle.Width - 1, backRectangle.Y + 8, pic.Width, pic.Height);
                     e.Graphics.DrawImage(pic, picRectangle);
+                    pic.Dispose();
 
                     GdiHelper.FillRoundRectangle(e.Graphics, backRectangle, brush, 8);
                 }
@@ -420,6 +426,7 @@ namespace TorsaNor.FrameWork.WinUI
                         Rectangle iconRectangle = new Rectangle(e.ClipRectangle.Left - resource.Width - PADDING,
                             e.ClipRectangle.Top + (e.ClipRectangle.Height - resource.Height) / 2, resource.Width, resource.Height);
                         e.Graphics.DrawImage(resource, iconRectangle);
+                        resource.Dispose();
                         _failureRectangle[e.Msg] = iconRectangle;
                         break;
                     case MessageStatus.Sending:

@@ -14,6 +14,8 @@ namespace TorsaNor.FrameWork.WinUI
     /// </summary>
     public class ChatUIMessageRenderer : MessageRenderer
     {
+        private ContextMenu menu;
+
         public ChatUIMessageRenderer(ChatUI chatUI)
         {
             this.ChatUI = chatUI;
@@ -71,7 +73,9 @@ namespace TorsaNor.FrameWork.WinUI
                 {
                     var items = SystemCommand.GetServices<IMessageMenuItem>();
 
-                    ContextMenu menu = new ContextMenu();
+                    // The previous right click's menu is closed by now, so it is released here.
+                    menu?.Dispose();
+                    menu = new ContextMenu();
 
                     foreach (var item in items)
                     {

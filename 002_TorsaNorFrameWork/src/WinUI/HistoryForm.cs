@@ -165,7 +165,8 @@ namespace TorsaNor.FrameWork.WinUI
             Rectangle cRectangle = new Rectangle(10, 0, 200, 30);
             // The skinned form draws its own title in the 30-pixel top padding, and long names are
             // cut with an ellipsis.
-            TextRenderer.DrawText(e.Graphics, this.Text, new Font("微软雅黑", 10.5f), cRectangle, Color.Black, TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
+            using (Font font = new Font("微软雅黑", 10.5f))
+                TextRenderer.DrawText(e.Graphics, this.Text, font, cRectangle, Color.Black, TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
 
         }
 

@@ -26,6 +26,7 @@ namespace TorsaNor.FrameWork.WinUI
                 stringFormat.FormatFlags = StringFormatFlags.NoClip;
 
                 var textSize = graphics.MeasureString(body.Text, this.ChatUI.Font, maxWidth, stringFormat).ToSize();
+                stringFormat.Dispose();
 
                 // One extra pixel of width stops the last character from wrapping at draw time.
                 textSize = new Size(textSize.Width + 1, textSize.Height);
@@ -44,19 +45,20 @@ namespace TorsaNor.FrameWork.WinUI
             if (msg.IsURL)
             {
                 useColor = Color.FromArgb(31,148,214);
-                // The underlined font is created on every paint and not disposed here.
+                // The underlined font is created on every paint and disposed after drawing.
                 useFont = new Font(useFont.Name, useFont.Size, FontStyle.Underline);
             }
 
             using (Brush b = new SolidBrush(useColor))
+            using (var stringFormat = new StringFormat())
             {
-
-                var stringFormat = new StringFormat();
                 stringFormat.FormatFlags = StringFormatFlags.NoClip;
 
                 var body = msg.Source.Body[0].Content as ITextMessageBody;
                 e.Graphics.DrawString(body.Text, useFont, b, e.ClipRectangle, stringFormat);
             }
+            if (msg.IsURL)
+                useFont.Dispose();
                
         }
 
