@@ -115,13 +115,12 @@ namespace TorsaNor.Template.SignalR
                     wc.Encoding = System.Text.Encoding.UTF8;
                     if (args != null)
                     {
-                        // Query values are appended without URL encoding, so a value holding '&',
-                        // '=' or spaces changes the query. A trailing '&' is always left, as in
-                        // "?a=1&b=2&".
+                        // Query values are URL-encoded, so a value holding '&', '=' or spaces
+                        // stays one value. A trailing '&' is always left, as in "?a=1&b=2&".
                         url_string += "?";
                         foreach (var item in args)
                         {
-                            url_string += string.Format("{0}={1}&", item.Key, item.Value);
+                            url_string += string.Format("{0}={1}&", item.Key, System.Net.WebUtility.UrlEncode(Convert.ToString(item.Value)));
                         }
                     }
                     switch (type)
@@ -155,8 +154,9 @@ namespace TorsaNor.Template.SignalR
                 // message. Network failures have no response and are rethrown unchanged.
                 if (exc.Response != null)
                 {
-                    var reader = new System.IO.StreamReader(exc.Response.GetResponseStream());
-                    ex = new System.Exception(reader.ReadToEnd(), exc);
+                    using (exc.Response)
+                    using (var reader = new System.IO.StreamReader(exc.Response.GetResponseStream()))
+                        ex = new System.Exception(reader.ReadToEnd(), exc);
                 }
                 else ex = exc;
             }
@@ -193,7 +193,7 @@ namespace TorsaNor.Template.SignalR
                         url_string += "?";
                         foreach (var item in args)
                         {
-                            url_string += string.Format("{0}={1}&", item.Key, item.Value);
+                            url_string += string.Format("{0}={1}&", item.Key, System.Net.WebUtility.UrlEncode(Convert.ToString(item.Value)));
                         }
                     }
                     switch (type)
@@ -219,8 +219,9 @@ namespace TorsaNor.Template.SignalR
             {
                 if (exc.Response != null)
                 {
-                    var reader = new System.IO.StreamReader(exc.Response.GetResponseStream());
-                    ex = new System.Exception(reader.ReadToEnd(), exc);
+                    using (exc.Response)
+                    using (var reader = new System.IO.StreamReader(exc.Response.GetResponseStream()))
+                        ex = new System.Exception(reader.ReadToEnd(), exc);
                 }
                 else ex = exc;
             }

@@ -138,6 +138,11 @@ namespace TorsaNor.Tests
 
             Assert.Equal(0, Wait<CommCallbackEventArgs>(done => owner.GroupDelete("weekly", x => done(x))).Code);
             Assert.NotEqual(0, Wait<CommCallbackEventArgs<IGroupDetailInfo>>(done => owner.GroupGetGroupInfo("weekly", x => done(x))).Code);
+
+            // A typed group ID may hold '&' or a space; it goes in the query as one value.
+            Wait<CommCallbackEventArgs<IGroupDetailInfo>>(done => owner.GroupCreate("R&D 1", "研发", "", x => done(x)));
+            Assert.Equal("研发", Wait<CommCallbackEventArgs<IGroupDetailInfo>>(done => owner.GroupGetGroupInfo("R&D 1", x => done(x))).ReturenValue?.Name);
+            Assert.Equal(0, Wait<CommCallbackEventArgs>(done => owner.GroupDelete("R&D 1", x => done(x))).Code);
         }
 
         [Fact]

@@ -78,6 +78,10 @@ namespace TorsaNor.Tests
             todo.Complete("expense", "7");
             Assert.Empty(todo.GetList(false));
             Assert.Equal(id, todo.GetList(true).Single().Id);
+            // A key holding '&' or '=' goes in the query as one value.
+            todo.Create(new TodoEntity { Title = "出差", Content = "审批出差单", Handler = "zhaoliu", Model = "trip", Key = "a&b=c" });
+            todo.Complete("trip", "a&b=c");
+            Assert.Empty(todo.GetList(false));
         }
 
         [Fact]

@@ -69,13 +69,12 @@ namespace TorsaNor.Template.Todo
 
                     if (args != null)
                     {
-                        // Keys and values are neither escaped nor encoded, and a trailing "&" is
-                        // always left, e.g. {Id:5} gives "?Id=5&"; an empty dictionary still adds
-                        // "?".
+                        // Values are URL-encoded, keys are not, and a trailing "&" is always
+                        // left, e.g. {Id:5} gives "?Id=5&"; an empty dictionary still adds "?".
                         uri += "?";
                         foreach (var item in args)
                         {
-                            uri += $"{item.Key}={item.Value}&";
+                            uri += $"{item.Key}={WebUtility.UrlEncode(Convert.ToString(item.Value))}&";
                         }
                     }
 
@@ -156,7 +155,7 @@ namespace TorsaNor.Template.Todo
                         uri += "?";
                         foreach (var item in args)
                         {
-                            uri += $"{item.Key}={item.Value}&";
+                            uri += $"{item.Key}={WebUtility.UrlEncode(Convert.ToString(item.Value))}&";
                         }
                     }
 
