@@ -142,20 +142,19 @@ namespace TorsaNor.Template.SignalR
             }
             catch (Exception ex)
             {
-                // On failure the status returns to NotLoggedIn and the exception is passed on to the
-                // caller.
+                // On failure the status returns to NotLoggedIn and the error goes to the callback.
                 this.Status = LoginStatus.NotLoggedIn;
-                throw ex;
+                callback?.Invoke(new CommCallbackEventArgs(-1, ex.Message));
             }
         }
         /// <summary>
         /// 退出登录
         /// </summary>
-        public void Logout(CommCallback callback = null)
+        public async void Logout(CommCallback callback = null)
         {
             this.Status = LoginStatus.NotLoggedIn;
             LoggedOut?.Invoke(this, EventArgs.Empty);
-            connection.StopAsync();
+            await connection.StopAsync();
             callback?.Invoke(new CommCallbackEventArgs(0, ""));
         }
         public async void Uninit()
@@ -442,6 +441,11 @@ namespace TorsaNor.Template.SignalR
                     // The file is uploaded first, and the returned server value becomes the body's
                     // Url before the message is serialized.
                     var result = await HttpMessageHelper.HostPerformAsync<string>(HttpType.Upload, this, "/api/file", null, fileName);
+                    if (result.Code != 0)
+                    {
+                        args?.Callback(new CommCallbackEventArgs<IMessage>(result.Code, result.Message, msg));
+                        return;
+                    }
                     fill_body.Url = result.Data;
                     var res_json = await connection.InvokeAsync<string>("SendMessage", JsonConvert.SerializeObject(msg));
                     var msg_result = JsonConvert.DeserializeObject<HttpResult<string>>(res_json);
@@ -501,10 +505,10 @@ namespace TorsaNor.Template.SignalR
                                 g.SmoothingMode = SmoothingMode.AntiAlias;
                                 g.DrawImage(image, new Rectangle(0, 0, bitmap.Width, bitmap.Height), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
                             }
-                            // The thumbnail is written to the TEMP folder under the source file's
-                            // name. An existing file of that name is reused, not overwritten.
+                            // The thumbnail is written to the TEMP folder under a new name, so
+                            // pictures of the same name from other folders each get their own.
                             var temp_path = Path.GetTempPath();
-                            temp_path = Path.Combine(temp_path, new FileInfo(picPath).Name);
+                            temp_path = Path.Combine(temp_path, Guid.NewGuid().ToString() + Path.GetExtension(picPath));
                             if (!File.Exists(temp_path))
                                 bitmap.Save(temp_path);
                             image_body.ThumbUrl = temp_path;
@@ -533,6 +537,11 @@ namespace TorsaNor.Template.SignalR
                 // The image is uploaded before the message goes to the hub, so the message carries
                 // the server ids for the original, large and thumbnail copies.
                 var result = await HttpMessageHelper.HostPerformAsync<JObject>(HttpType.Upload, this, "/api/file/upload_image", null, picPath);
+                if (result.Code != 0)
+                {
+                    args?.Callback(new CommCallbackEventArgs<IMessage>(result.Code, result.Message, msg));
+                    return;
+                }
                 image_body.OrigUrl = result.Data["orig_id"].ToString();
                 image_body.LargeUrl = result.Data["large_id"].ToString();
                 image_body.ThumbId = result.Data["thumb_id"].ToString();
@@ -651,11 +660,12 @@ namespace TorsaNor.Template.SignalR
             if (file.Exists)
             {
                 // A face image must be at most 256 * 1024 = 262,144 bytes. Larger files are shrunk
-                // into a uniquely named file under the temp "thumbnail" folder.
+                // into a uniquely named file under the temp "thumbnail" folder, created if missing.
                 long len = Convert.ToInt64(256 * 1024 * 1.0d);
                 if (file.Length > len)
                 {
-                    string tempPath = Path.Combine(Path.GetTempPath(), "thumbnail") + "\\" + Guid.NewGuid().ToString() + Path.GetExtension(path);
+                    string tempPath = Path.Combine(Path.GetTempPath(), "thumbnail", Guid.NewGuid().ToString() + Path.GetExtension(path));
+                    Directory.CreateDirectory(Path.GetDirectoryName(tempPath));
                     double percent;
                     // Files over 0.8 MB (838,860.8 bytes) are scaled to 30% per side, about 9% of
                     // the pixels. Smaller oversize files are scaled to 80% per side, about 64% of
@@ -664,7 +674,9 @@ namespace TorsaNor.Template.SignalR
                         percent = 0.3;
                     else
                         percent = 0.8;
-                    var res = this.GetReducedImage(this.ReadImageFile(path), percent, tempPath);
+                    bool res;
+                    using (var image = this.ReadImageFile(path))
+                        res = this.GetReducedImage(image, percent, tempPath);
                     // If the reduction fails, the original file is uploaded unchanged.
                     if (res)
                     {
@@ -708,16 +720,18 @@ namespace TorsaNor.Template.SignalR
             else
             {
                 // 将图片以字节流形式保存在缓冲区       
-                FileStream fs = File.OpenRead(path);
-                int filelength = 0;
-                filelength = (int)fs.Length;
-                Byte[] image = new Byte[filelength];
-                // The whole file is read into memory, and the image is built from that copy rather
-                // than from the file.
-                fs.Read(image, 0, filelength);
-                System.Drawing.Image result = System.Drawing.Image.FromStream(new MemoryStream(image));
-                fs.Close();
-                return result;
+                using (FileStream fs = File.OpenRead(path))
+                {
+                    int filelength = 0;
+                    filelength = (int)fs.Length;
+                    Byte[] image = new Byte[filelength];
+                    // The whole file is read into memory, and the image is built from that copy
+                    // rather than from the file.
+                    fs.Read(image, 0, filelength);
+                    System.Drawing.Image result = System.Drawing.Image.FromStream(new MemoryStream(image));
+                    fs.Close();
+                    return result;
+                }
             }
         }
         private bool GetReducedImage(Image img, double Percent, string targetFilePath)

@@ -5,7 +5,10 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.SignalR.Client;
 using TorsaNor.Foundation;
 using TorsaNor.Foundation.Implementation;
 using Xunit;
@@ -75,13 +78,21 @@ namespace TorsaNor.Tests
                 Assert.Equal((MessageType.File, Path.GetFileName(txt), new FileInfo(txt).Length), (file.MsgElem, body.FileName, body.FileSize));
                 Assert.Equal(File.ReadAllBytes(txt), new WebClient().DownloadData(b.GetAttachmentUri(body.Url)));
 
+                // An upload the server refuses fails the message; nothing is sent without its file.
+                using (Refusing(out var refusing))
+                {
+                    a.ServerAddress = refusing;
+                    Assert.Equal(500, Send(a, () => Thrown(() => a.SendPic("wangwu", ConversationType.C2C, pic))).Code);
+                    Assert.Equal(500, Send(a, () => a.SendFile("wangwu", ConversationType.C2C, txt)).Code);
+                    a.ServerAddress = server.Address;
+                }
+
                 var refused = Wait<CommCallbackEventArgs<IMessage>>(done => a.SendFile("wangwu", ConversationType.C2C, big, x => done(x)));
                 Assert.Equal(7005, refused.Code);
             }
             finally
             {
                 Directory.Delete(dir, true);
-                File.Delete(Path.Combine(Path.GetTempPath(), Path.GetFileName(pic)));
             }
         }
 
@@ -163,6 +174,21 @@ namespace TorsaNor.Tests
             im.ModifyUserInfo("zhaoliu", new Dictionary<string, object> { ["NickName"] = "小赵" }, null);
             Assert.Equal("小赵", Wait<CommCallbackEventArgs<IUserProfile>>(done => im.GetUserProfile("zhaoliu", x => done(x))).ReturenValue.NickName);
             Assert.Equal(4, Wait<CommCallbackEventArgs<IUserProfile[]>>(done => im.GetAllUserProfile(x => done(x))).ReturenValue.Length);
+
+            // A face over 256 KB is shrunk before it is uploaded.
+            var face = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".bmp");
+            using (var bmp = new Bitmap(300, 300, PixelFormat.Format24bppRgb)) bmp.Save(face, ImageFormat.Bmp);
+            try
+            {
+                Assert.Equal(0, Wait<CommCallbackEventArgs>(done => im.ModifyUserFace("zhaoliu", face, x => done(x))).Code);
+                var url = Wait<CommCallbackEventArgs<IUserProfile>>(done => im.GetUserProfile("zhaoliu", x => done(x))).ReturenValue.FaceUrl;
+                Assert.InRange(new WebClient().DownloadData(im.GetAttachmentUri(url)).Length, 1, 256 * 1024);
+            }
+            finally
+            {
+                File.Delete(face);
+                im.ModifyUserInfo("zhaoliu", new Dictionary<string, object> { ["FaceUrl"] = null }, null);
+            }
         }
 
         [Fact]
@@ -174,6 +200,10 @@ namespace TorsaNor.Tests
             im.AccessKey = null;
             im.AccessSecret = server.AccessSecret;
             Assert.IsType<ArgumentNullException>(Thrown(() => im.Login("zhaoliu")));
+            // A server that rejects the connection answers through the callback.
+            var rejected = new Template.SignalR.IM { ServerAddress = server.Address, AccessKey = server.AccessKey, AccessSecret = "wrong" };
+            Assert.NotEqual(0, Wait<CommCallbackEventArgs>(done => Thrown(() => rejected.Login("zhaoliu", x => done(x)))).Code);
+            Assert.Equal(LoginStatus.NotLoggedIn, rejected.Status);
 
             var first = server.Login("zhaoliu");
             Assert.Equal("不能发送空消息", Thrown(() => first.SendMsg("lisi", ConversationType.C2C, "  ")).Message);
@@ -184,8 +214,33 @@ namespace TorsaNor.Tests
                 second = server.Login("zhaoliu");
             });
             Assert.Equal(LoginStatus.OffIine, first.Status);
-            Assert.Equal(0, Wait<CommCallbackEventArgs>(done => second.Logout(x => done(x))).Code);
+            // The callback comes once the connection has stopped.
+            Assert.Equal((0, HubConnectionState.Disconnected), Wait<(int, HubConnectionState)>(done => second.Logout(x => done((x.Code, ExtensionTests.Field<HubConnection>(second, "connection").State)))));
             Assert.Equal(LoginStatus.NotLoggedIn, second.Status);
+        }
+
+        /// <summary>A server at <paramref name="address"/> that answers every call with code 500 and no data.</summary>
+        private static HttpListener Refusing(out string address)
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            address = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add(address + "/");
+            listener.Start();
+            // Ends with the exception GetContext throws once the listener is closed.
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    var context = listener.GetContext();
+                    context.Request.InputStream.CopyTo(Stream.Null);
+                    using (var writer = new StreamWriter(context.Response.OutputStream))
+                        writer.Write("{\"Code\":500,\"Message\":\"存储已满\",\"Data\":null}");
+                }
+            });
+            return listener;
         }
 
         /// <summary>Runs a call with a context that catches what an async void method throws, and returns it.</summary>
