@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
@@ -100,6 +102,20 @@ namespace TorsaNor.Tests
                 Click(view, Drawn(view, image));
                 using (var shown = Application.OpenForms.OfType<PicturesShowForm>().Single())
                     Until(() => Field<PictureBox>(shown, "pictureBox").Image?.Width == 400);
+                // A download of the file that fails offers it again, without the prompt of a finished one.
+                var file = view.MsgCollection.OfType<FileMsg>().Single();
+                var renderer = Configuration.GetMessageRenderer("file");
+                var prompted = false;
+                using (var client = new WebClient())
+                using (var closer = new Timer { Interval = 100, Enabled = true })
+                {
+                    closer.Tick += (s, e) => Application.OpenForms.OfType<DownloadPromptForm>().ToList().ForEach(f => { prompted = true; f.Close(); });
+                    Field<Dictionary<WebClient, FileMsg>>(renderer, "Files")[client] = file;
+                    file.DownloadStatus = FileDownloadStatus.DuringDownload;
+                    Call(renderer, "Client_DownloadFileCompleted", client, new AsyncCompletedEventArgs(new WebException("连接已断开"), false, null));
+                }
+                Assert.Equal(FileDownloadStatus.Failure, file.DownloadStatus);
+                Assert.False(prompted);
             }
             finally
             {

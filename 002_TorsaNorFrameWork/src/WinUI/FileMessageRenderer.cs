@@ -61,13 +61,18 @@ namespace TorsaNor.FrameWork.WinUI
             // A downloaded file gives its real associated icon; otherwise an icon is taken from a
             // placeholder with the same extension.
             if (!string.IsNullOrEmpty(body.FilePath) && File.Exists(body.FilePath))
-                icon = System.Drawing.Icon.ExtractAssociatedIcon(body.FilePath)?.ToBitmap();
+            {
+                using (var associated = System.Drawing.Icon.ExtractAssociatedIcon(body.FilePath))
+                    icon = associated?.ToBitmap();
+            }
             else
                 icon = getTempIcon(Path.GetFileName(body.FileName));
-            // Draws the whole icon bitmap scaled into the 40 x 40 box.
-            e.Graphics.DrawImage(icon,
-                rect,
-                new Rectangle(0, 0, icon.Width, icon.Height), GraphicsUnit.Pixel);
+            // Draws the whole icon bitmap scaled into the 40 x 40 box; the bitmap is made for this
+            // paint and freed after it.
+            using (icon)
+                e.Graphics.DrawImage(icon,
+                    rect,
+                    new Rectangle(0, 0, icon.Width, icon.Height), GraphicsUnit.Pixel);
 
             // The name line runs from right of the icon to one interval short of the right edge.
             rect = new Rectangle(rect.Right + interval, rect.Top, e.ClipRectangle.Right - rect.Right - interval * 2, file_font.Height);
@@ -128,6 +133,7 @@ namespace TorsaNor.FrameWork.WinUI
             TextRenderer.DrawText(e.Graphics, info, file_size_font, rect, Color.FromArgb(31, 148, 214), TextFormatFlags.Right);
 
             e.Graphics.DrawRectangle(pen, e.ClipRectangle);
+            pen.Dispose();
         }
 
         public override void OnMouseMove(object sender, MouseEventArgs e)
@@ -139,9 +145,9 @@ namespace TorsaNor.FrameWork.WinUI
             // what is left.
             var offset = 40 + interval * 2;
             var size = GetItemBorderSize(fileMsg);
-            // The hit area is sized to the text for the download label, whatever label is actually
-            // shown.
-            var textSize = TextRenderer.MeasureText("下载", file_size_font);
+            // The hit area is sized to the label shown: the longer retry label after a failure, else
+            // a two-character one.
+            var textSize = TextRenderer.MeasureText(fileMsg.DownloadStatus == FileDownloadStatus.Failure ? "重新下载" : "下载", file_size_font);
             offset += (size.Height - offset - textSize.Height) / 2;
             // Uses item-relative coordinates from GetItemBorderSize, so e.Location is expected
             // relative to the item.
@@ -263,11 +269,20 @@ namespace TorsaNor.FrameWork.WinUI
             if (Files.ContainsKey(webClient))
             {
                 var msg = Files[webClient];
-                // Success is set whatever e reports, so an errored or cancelled download is also
-                // marked done.
-                msg.DownloadStatus = FileDownloadStatus.Success;
+                Files.Remove(webClient);
                 var body = msg.Source.Body[0].Content as IFileMessageBody;
-                DownloadPromptForm.ShowForm(body.FilePath);
+                // An errored or cancelled download is marked failed, as a failed start is, so the
+                // link offers it again instead of opening a missing or partial file.
+                if (e.Error != null || e.Cancelled)
+                {
+                    body.FilePath = string.Empty;
+                    msg.DownloadStatus = FileDownloadStatus.Failure;
+                }
+                else
+                {
+                    msg.DownloadStatus = FileDownloadStatus.Success;
+                    DownloadPromptForm.ShowForm(body.FilePath);
+                }
             }
             this.ChatUI.Invalidate();
         }
@@ -329,7 +344,8 @@ namespace TorsaNor.FrameWork.WinUI
 
                 }
             }
-            return System.Drawing.Icon.ExtractAssociatedIcon(fileName)?.ToBitmap();
+            using (var icon = System.Drawing.Icon.ExtractAssociatedIcon(fileName))
+                return icon?.ToBitmap();
         }
     }
 }
