@@ -31,11 +31,7 @@ namespace TorsaNor.Tests
 
         public MessageKindsTests(ImServerFixture server) => this.server = server;
 
-        private static void Paint(ChatUI chat)
-        {
-            using (var bitmap = new Bitmap(chat.Width, chat.Height))
-                chat.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chat.Size));
-        }
+        private static void Paint(ChatUI chat) => Shot(chat).Dispose();
 
         /// <summary>A chat view of these messages, with the senders' profiles as the program supplies them.</summary>
         private static ChatUI View(int height, IEnumerable<IMessage> messages)
@@ -44,6 +40,32 @@ namespace TorsaNor.Tests
             view.LoadUserInfoing += (s, e) => e.User = GlobalData.GetUserProfile(e.UserId);
             view.MsgCollection.AddRange(messages.Select(GlobalData.GetMessageToMsg));
             return view;
+        }
+
+        /// <summary>The chat view as drawn on screen.</summary>
+        private static Bitmap Shot(ChatUI chat)
+        {
+            var bitmap = new Bitmap(chat.Width, chat.Height);
+            chat.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chat.Size));
+            return bitmap;
+        }
+
+        /// <summary>For each pixel row of <paramref name="r"/>, whether anything darker than the grey of dividers and borders is drawn in it.</summary>
+        private static bool[] Ink(Bitmap shot, Rectangle r) => Enumerable.Range(r.Top, r.Height).Select(y => Enumerable.Range(r.Left, r.Width).Any(x => shot.GetPixel(x, y).R < 200)).ToArray();
+
+        /// <summary>How many pixel rows hold ink when <paramref name="text"/> is drawn whole, as the chat view draws it, wrapped in a box <paramref name="width"/> wide.</summary>
+        private static int TextInk(string text, int width, Color color)
+        {
+            using (var bitmap = new Bitmap(width, 200))
+            using (var g = Graphics.FromImage(bitmap))
+            using (var font = new Font("微软雅黑", 10.5f))
+            using (var brush = new SolidBrush(color))
+            {
+                g.Clear(Color.White);
+                g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
+                g.DrawString(text, font, brush, new RectangleF(0, 0, width, 200));
+                return Ink(bitmap, new Rectangle(0, 0, width, 200)).Count(x => x);
+            }
         }
 
         private static void Click(ChatUI chat, Rectangle r) => Call(chat, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0));
@@ -168,14 +190,16 @@ namespace TorsaNor.Tests
             var agent = new Agent();
             var inbox = Inbox(Start(server, "wangwu", s => s.AddSingleton<ICommandAgent>(agent)));
             var peer = server.Login("lisi");
-            var card = new ActionCardTemplate { Title = "请假", Content = "两天" };
+            const string reason = "家中老人生病住院需要回老家照顾几天，申请从明天起请假两天，手头的工作已经交接给同组的同事了。";
+            const string notice = "服务器将于今晚十点开始停机维护，维护期间消息暂停收发，请大家提前保存好手头的工作，给大家带来的不便敬请谅解，疑问请联系管理员。";
+            var card = new ActionCardTemplate { Title = "请假", Content = reason };
             card.AddButton("同意", new CommandAgentArgument("agree"));
             card.AddButton("拒绝", new CommandAgentArgument("refuse"));
             card.AddButton("忽略", null);
             var form = new DictionaryMessageTemplate { Title = "报销", Command = new CommandAgentArgument("form") };
             form["金额"] = "300 元";
             Send(peer, () => peer.SendMsg("wangwu", ConversationType.C2C, "https://example.com/a"));
-            foreach (var template in new ITemplateBody[] { card, form, new ImageNotificationTemplate { Text = "停机", Command = new CommandAgentArgument("notice") }, new TemplateBody { TemplateID = "poll" } })
+            foreach (var template in new ITemplateBody[] { card, form, new ImageNotificationTemplate { Text = notice, Command = new CommandAgentArgument("notice") }, new TemplateBody { TemplateID = "poll" }, new ImageNotificationTemplate { Text = "新版本", Uri = "images/banner.png" } })
                 Send(peer, () => peer.SendTemplate("wangwu", ConversationType.C2C, template));
 
             var view = View(1200, Enumerable.Range(0, 5).Select(_ => Take(inbox)).ToArray());
@@ -184,6 +208,18 @@ namespace TorsaNor.Tests
             Assert.Equal(new Size(220, 36), view.Renderer.GetItemBorderSize(view.MsgCollection[4]));
             var buttons = (Dictionary<ActionCardButton, Rectangle>)typeof(CardMessageRenderer).GetField("BTN_REC_DIC", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             var drawnCard = (ActionCardTemplate)view.MsgCollection[1].Source.Body[0].Content;
+            using (var shot = Shot(view))
+            {
+                // Wrapped text shows all its lines: the card's content below its title, in its 320-pixel box...
+                var drawn = Drawn(view, view.MsgCollection[1]);
+                var rows = Ink(shot, Rectangle.FromLTRB(drawn.Left, drawn.Top, drawn.Right, buttons[drawnCard.ButtonList[0]].Top));
+                Assert.Equal(TextInk(reason, 320, Color.FromArgb(120, 120, 120)), rows.SkipWhile(x => !x).SkipWhile(x => x).Count(x => x));
+                // ...and the notification's text above its command row, in its 292-pixel box, with nothing drawn below the item.
+                drawn = Drawn(view, view.MsgCollection[3]);
+                rows = Ink(shot, new Rectangle(drawn.Left, drawn.Top, drawn.Width, drawn.Height + 16));
+                Assert.DoesNotContain(true, rows.Skip(drawn.Height));
+                Assert.Equal(TextInk(notice, 292, Color.Black), rows.Take(drawn.Height).Reverse().SkipWhile(x => !x).SkipWhile(x => x).Count(x => x));
+            }
             Click(view, buttons[drawnCard.ButtonList[1]]);
             // A button without a command does nothing.
             Click(view, buttons[drawnCard.ButtonList[2]]);
@@ -201,6 +237,8 @@ namespace TorsaNor.Tests
             view.ScrollToEnd();
             Paint(view);
             Assert.InRange(Drawn(view, view.MsgCollection[0]).Top, 0, 300);
+            // A notification whose picture address is relative still draws.
+            Paint(View(300, new[] { Take(inbox) }));
         }
 
         [Fact]

@@ -70,9 +70,9 @@ namespace TorsaNor.FrameWork.WinUI
             if (content.Content != null)
             {
                 height += interval;
-                // Wraps at width - 20 = 340, the same wrap width OnPaint measures with, so both
-                // compute the same text height.
-                var measure = graphics.MeasureString(content.Content, title_font, width - 20).ToSize();
+                // Wraps at width - 40 = 320, the width of the box OnPaint draws the content in, so
+                // both compute the same text height.
+                var measure = graphics.MeasureString(content.Content, title_font, width - 40).ToSize();
                 height += Math.Max(title_font.Height, measure.Height);
                 height += interval;
             }
@@ -112,17 +112,17 @@ namespace TorsaNor.FrameWork.WinUI
                 TextFormatFlags.VerticalCenter);
             e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Right - offset_width, e.ClipRectangle.Y + offset_height);
 
-            // These two 8-pixel steps match the two interval additions after the title in
-            // GetItemBorderSize.
+            // These 8-pixel steps match the interval additions after the title in
+            // GetItemBorderSize; the second one only comes with content.
             offset_height += 8;
 
-            offset_height += 8;
             if (content.Content != null)
             {
-                var measure = graphics.MeasureString(content.Content, title_font, 340).ToSize();
+                offset_height += 8;
+                var measure = graphics.MeasureString(content.Content, title_font, e.ClipRectangle.Width - offset_width * 4).ToSize();
 
-                // Content is indented 20 on each side and 20 narrower again, inside the 340-pixel
-                // measuring width.
+                // Content is indented 20 on each side and measured at that width, so every line
+                // it wraps to fits the box.
                 forCRect = new Rectangle(e.ClipRectangle.X + offset_width * 2, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width * 4, measure.Height);
                 using (SolidBrush wordBrush = new SolidBrush(Color.FromArgb(120, 120, 120)))
                 {

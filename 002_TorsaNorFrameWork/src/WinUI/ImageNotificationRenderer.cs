@@ -28,9 +28,11 @@ namespace TorsaNor.FrameWork.WinUI
         private static readonly Font font = new Font("微软雅黑", 10.5f);
         private static readonly Size ImageSize = new Size(300,120);
         private readonly Bitmap loading;
+        private readonly Bitmap failure;
         public ImageNotificationRenderer()
         {
             loading = Resources.loading;
+            failure = Resources.image_load_failure;
             ImageAnimator.Animate(loading, null);
         }
 
@@ -55,9 +57,10 @@ namespace TorsaNor.FrameWork.WinUI
 
             var stringFormat = new StringFormat();
             stringFormat.FormatFlags = StringFormatFlags.NoClip;
-            // The text is measured here with ChatUI.Font, while OnPaint draws it with the 10.5
-            // point font.
-            var textSize = graphics.MeasureString(content.Text, ChatUI.Font, maxWidth, stringFormat).ToSize();
+            // The text is measured as OnPaint draws it: in the 10.5 point font, one interval
+            // narrower than the item.
+            var textSize = graphics.MeasureString(content.Text, font, maxWidth - interval, stringFormat).ToSize();
+            stringFormat.Dispose();
             height += textSize.Height;
 
             height += 8;
@@ -94,11 +97,18 @@ namespace TorsaNor.FrameWork.WinUI
                 }
                 else if (fallimages.Contains(msg.Uri))
                 {
-                    image = Resources.image_load_failure;
+                    image = failure;
                 }
                 else if (downmsgs.Contains(msg.Uri))
                 {
                     image = loading;
+                }
+                else if (!Uri.TryCreate(msg.Uri, UriKind.Absolute, out var uri))
+                {
+                    // An address that is malformed or relative cannot be requested, so it fails at
+                    // once.
+                    fallimages.Add(msg.Uri);
+                    image = failure;
                 }
                 else if (!images.ContainsKey(msg.Uri))
                 {
@@ -106,7 +116,6 @@ namespace TorsaNor.FrameWork.WinUI
                     // show the loading image and do not request it again.
                     downmsgs.Add(msg.Uri);
                     var wc = new WebClient { Proxy = null };
-                    var uri = new Uri(msg.Uri);
                     wc.DownloadDataAsync(uri);
                     image = loading;
                     // The handler fills the shared caches and repaints the chat, which then draws
@@ -115,10 +124,11 @@ namespace TorsaNor.FrameWork.WinUI
                         (sender, args) =>
                         {
                             downmsgs.Remove(msg.Uri);
+                            wc.Dispose();
                             if (args.Error != null)
                             {
                                 fallimages.Add(msg.Uri); 
-                                image = Resources.image_load_failure;
+                                image = failure;
                             }
                             else
                             {
@@ -131,7 +141,7 @@ namespace TorsaNor.FrameWork.WinUI
                                 catch (Exception)
                                 {
                                     fallimages.Add(msg.Uri);
-                                    image = Resources.image_load_failure;
+                                    image = failure;
                                 } 
                             }
                             ChatUI.Invalidate();
@@ -173,12 +183,13 @@ namespace TorsaNor.FrameWork.WinUI
 
             var stringFormat = new StringFormat();
             stringFormat.FormatFlags = StringFormatFlags.NoClip;
-            var textSize = e.Graphics.MeasureString(msg.Text, font, e.ClipRectangle.Width, stringFormat).ToSize();
+            var textSize = e.Graphics.MeasureString(msg.Text, font, e.ClipRectangle.Width - interval, stringFormat).ToSize();
             var textRectangle = new Rectangle(e.ClipRectangle.Left + interval, e.ClipRectangle.Top + lszw_height, e.ClipRectangle.Width - interval, textSize.Height);
             using (Brush b = new SolidBrush(Color.Black))
             {
                 e.Graphics.DrawString(msg.Text, font, b, textRectangle, stringFormat);
             }
+            stringFormat.Dispose();
 
             lszw_height += textRectangle.Height;
 
@@ -202,11 +213,13 @@ namespace TorsaNor.FrameWork.WinUI
                 color = Color.Gainsboro;
             TextRenderer.DrawText(e.Graphics, text, useFont, textRectangle, color, Color.Transparent, TextFormatFlags.VerticalCenter);
 
-            var arrowimg = Resources.weixin_jiantou;
-            textRectangle = new Rectangle(e.ClipRectangle.Right - arrowimg.Width - interval,
-                e.ClipRectangle.Y + lszw_height + (textRectangle.Height - arrowimg.Height) / 2,
-                arrowimg.Width, arrowimg.Height);
-            e.Graphics.DrawImage(arrowimg, textRectangle);
+            using (var arrowimg = Resources.weixin_jiantou)
+            {
+                textRectangle = new Rectangle(e.ClipRectangle.Right - arrowimg.Width - interval,
+                    e.ClipRectangle.Y + lszw_height + (textRectangle.Height - arrowimg.Height) / 2,
+                    arrowimg.Width, arrowimg.Height);
+                e.Graphics.DrawImage(arrowimg, textRectangle);
+            }
 
 
 
