@@ -62,7 +62,7 @@ namespace TorsaNor.FrameWork.WinUI
 
                 // A message with no id reads its image straight from ThumbUrl instead of from the
                 // thumbnail cache.
-                if (!download_msg.Contains(msg) && ((temp_img_path != null && File.Exists(temp_img_path)) || msg.Source.Id == null))
+                if (!download_msg.Contains(msg) && !download_failure.Contains(msg) && ((temp_img_path != null && File.Exists(temp_img_path)) || msg.Source.Id == null))
                 {
                     if (msg.Source.Id == null) temp_img_path = body.ThumbUrl;
                     FileStream fsRead = null;
@@ -204,9 +204,11 @@ namespace TorsaNor.FrameWork.WinUI
             var uri = new Uri(IMApp.Instance.GetAttachmentUri(body.ThumbUrl));
             wc.DownloadFileCompleted += (sender, e) =>
             { 
+                wc.Dispose();
+                // A failed download fails every message waiting on this id, not only the first.
                 if (e.Error != null)
                 {
-                    download_failure.Add(msg);
+                    download_failure.AddRange(download_list[body.ThumbId]);
                 }
 
 
