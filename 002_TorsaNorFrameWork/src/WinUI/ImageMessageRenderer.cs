@@ -16,6 +16,7 @@ namespace TorsaNor.FrameWork.WinUI
     public class ImageMessageRenderer : MessageRenderer
     {
         private readonly Bitmap loading;
+        private readonly Bitmap failure;
         private readonly List<ImageMsg> download_msg = new List<ImageMsg>();
         /// <summary>
         /// Keyed by thumb id, so messages sharing one thumbnail wait on a single download.
@@ -25,6 +26,7 @@ namespace TorsaNor.FrameWork.WinUI
         public ImageMessageRenderer()
         {
             loading = Resources.loading;
+            failure = Resources.image_load_failure;
             ImageAnimator.Animate(loading, null);
         }
 
@@ -85,7 +87,7 @@ namespace TorsaNor.FrameWork.WinUI
                     }
                     catch (Exception)
                     {
-                        image = Resources.image_load_failure;
+                        image = failure;
                         // After a read failure the message is never read again and always shows
                         // the failure image.
                         download_failure.Add(msg);
@@ -97,7 +99,7 @@ namespace TorsaNor.FrameWork.WinUI
                 }
                 else if (download_failure.Contains(msg))
                 {
-                    image = Resources.image_load_failure;
+                    image = failure;
                 }
                 else if (!download_msg.Contains(msg))
                 {
