@@ -151,6 +151,18 @@ namespace TorsaNor.Tests
 
                 lisi.SendMsg("wangwu", ConversationType.C2C, "收到");
                 Until(() => chat.MsgCollection.Last().ToString() == "收到");
+
+                // A reply in a chat that had no history is still there when the chat is opened again.
+                Wait<CommCallbackEventArgs<IGroupDetailInfo>>(done => lisi.GroupCreate("reply-group", "回复组", "", x => done(x)));
+                Wait<CommCallbackEventArgs<string[]>>(done => lisi.GroupAddMember("reply-group", new[] { "wangwu" }, x => done(x)));
+                IMApp.MainForm.OpenConversation("reply-group", ConversationType.Group);
+                Until(() => !Field<bool>(chat, "loading"));
+                lisi.SendMsg("reply-group", ConversationType.Group, "群里收到");
+                Until(() => chat.MsgCollection.LastOrDefault()?.ToString() == "群里收到");
+                IMApp.MainForm.OpenConversation("lisi", ConversationType.C2C);
+                IMApp.MainForm.OpenConversation("reply-group", ConversationType.Group);
+                Assert.Equal("群里收到", chat.MsgCollection.LastOrDefault()?.ToString());
+                lisi.GroupDelete("reply-group");
             }
         }
 

@@ -641,8 +641,7 @@ namespace TorsaNor.FrameWork.WinUI
                 }
 
                 //追加到缓存
-                if (GlobalData.MsgCollectionCache.ContainsKey(con) &&
-                        GlobalData.MsgCollectionCache[con].Count > 0)
+                if (GlobalData.MsgCollectionCache.ContainsKey(con))
                     GlobalData.MsgCollectionCache[con].Add(msg);
                 //刷新会话列表
                 conversationUI1.OnSizeChanged();
