@@ -85,6 +85,8 @@ namespace TorsaNor.Tests
             var peer = server.Login("zhangsan");
             for (int i = 1; i <= 25; i++)
                 Send(peer, () => peer.SendMsg("zhaoliu", ConversationType.C2C, "第" + i + "次"));
+            var lisi = server.Login("lisi");
+            Send(lisi, () => lisi.SendMsg("zhaoliu", ConversationType.C2C, "离线前的话"));
 
             using (var form = Show("zhaoliu", out var im, out var panel))
             {
@@ -114,6 +116,13 @@ namespace TorsaNor.Tests
                 Call(panel, "ChatUI1_LoadMoreNews", chat, EventArgs.Empty);
                 Until(() => chat.MsgCollection.Count > 20);
                 Assert.Contains("第1次", chat.MsgCollection.Select(m => m.ToString()));
+
+                // A chat first opened offline caches no history; once online, 查看更多消息 still pages it in.
+                im.Status = LoginStatus.OffIine;
+                IMApp.MainForm.OpenConversation("lisi", ConversationType.C2C);
+                im.Status = LoginStatus.Logined;
+                Call(panel, "ChatUI1_LoadMoreNews", chat, EventArgs.Empty);
+                Until(() => chat.MsgCollection.Any(m => m.ToString() == "离线前的话"));
             }
         }
 

@@ -486,8 +486,10 @@ namespace TorsaNor.FrameWork.WinUI
                             if (msg != null) list.Add(msg);
                         }
                         // The cache is updated even when the user has already switched to another
-                        // conversation. Only the on-screen list is guarded below.
-                        GlobalData.MsgCollectionCache[selectConversation].InsertRange(0, list);
+                        // conversation. Only the on-screen list is guarded below. A first load that
+                        // failed or ran offline left no cache, so then there is none to update.
+                        if (GlobalData.MsgCollectionCache.ContainsKey(selectConversation))
+                            GlobalData.MsgCollectionCache[selectConversation].InsertRange(0, list);
                         // The user may have changed conversation while the request was in flight.
                         // Messages are only added to chatUI1 when the captured conversation is
                         // still the selected one.
@@ -518,7 +520,8 @@ namespace TorsaNor.FrameWork.WinUI
                             if (msg != null) list.Add(msg);
                         }
 
-                        GlobalData.MsgCollectionCache[selectConversation].InsertRange(0, list);
+                        if (GlobalData.MsgCollectionCache.ContainsKey(selectConversation))
+                            GlobalData.MsgCollectionCache[selectConversation].InsertRange(0, list);
                         if (conversationUI1.SelectConversation == selectConversation)
                         {
                             if (list.Count == 0)
