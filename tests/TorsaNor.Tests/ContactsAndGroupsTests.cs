@@ -133,6 +133,15 @@ namespace TorsaNor.Tests
                 Assert.Null(Members(im, "tab-group"));
                 Assert.Null(IMApp.MainForm.SelectConversation);
                 Assert.False(tabs.Visible);
+
+                // Dissolved elsewhere while its member tab is open: adding offers nobody, the tab still opens.
+                Wait<CommCallbackEventArgs<IGroupDetailInfo>>(done => im.GroupCreate("tab-group", "临时组", "", x => done(x)));
+                IMApp.MainForm.OpenConversation("tab-group", ConversationType.Group);
+                tabs.SelectedTab = Field<Marmat.Forms.Skin.TabPage>(panel, "GroupUserPage");
+                Wait<CommCallbackEventArgs>(done => im.GroupDelete("tab-group", x => done(x)));
+                Call(panel, "LayoutView1_ItemClick", Field<LayoutView>(panel, "layoutView1"), new ItemEventArgs("添加成员"));
+                tabs.SelectedTab = Field<Marmat.Forms.Skin.TabPage>(panel, "tabPage1");
+                tabs.SelectedTab = Field<Marmat.Forms.Skin.TabPage>(panel, "GroupUserPage");
             }
         }
 
@@ -214,6 +223,10 @@ namespace TorsaNor.Tests
                 Assert.Equal(new[] { "zhaoliu" }, offered());
                 Assert.Equal(new[] { "wangwu" }, Members(im, "wang-group"));
                 Assert.Equal(new[] { "添加成员", "wangwu" }, Shown(members));
+
+                // Dissolved elsewhere: adding members offers nobody.
+                Wait<CommCallbackEventArgs>(done => im.GroupDelete("wang-group", x => done(x)));
+                Call(panel, "LayoutView1_ItemClick", members, new ItemEventArgs("添加成员"));
             }
         }
     }

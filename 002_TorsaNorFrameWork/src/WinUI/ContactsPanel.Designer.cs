@@ -357,6 +357,7 @@ namespace TorsaNor.FrameWork.WinUI
             var g = group as IGroupBaseInfo;
             IMApp.Instance.AddibleMemberList(g.Id, new CommCallback<IUserProfile[]>((CommCallbackEventArgs<IUserProfile[]> result) =>
             {
+                if (result.Code != 0) return;
                 var contacts = result.ReturenValue.Select(x => new ContactItem()
                 {
                     Id = x.UserID,

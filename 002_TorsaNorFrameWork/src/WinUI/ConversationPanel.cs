@@ -1092,6 +1092,7 @@ namespace TorsaNor.FrameWork.WinUI
                 var ID = conversationUI1.SelectConversation.Id;
                 IMApp.Instance.AddibleMemberList(ID, result =>
                 {
+                    if (result.Code != 0) return;
                     var list = result.ReturenValue.Select(x => new ContactItem()
                     {
                         Id = x.UserID,
@@ -1477,7 +1478,7 @@ namespace TorsaNor.FrameWork.WinUI
             }
             IMApp.Instance.GroupGetMemberInfoList(ID, res =>
             {
-                var list = res.ReturenValue.Select(x =>
+                var list = res.ReturenValue?.Select(x =>
                 {
                     return new GroupMemberInfo()
                     {
