@@ -227,6 +227,14 @@ namespace TorsaNor.Tests
                 // Dissolved elsewhere: adding members offers nobody.
                 Wait<CommCallbackEventArgs>(done => im.GroupDelete("wang-group", x => done(x)));
                 Call(panel, "LayoutView1_ItemClick", members, new ItemEventArgs("添加成员"));
+
+                // A group created without a name is drawn in the list like any other.
+                Wait<CommCallbackEventArgs<IGroupDetailInfo>>(done => im.GroupCreate("nameless-group", "", "", x => done(x)));
+                Call(panel, "BottomBar_MouseDown", null, At(() => Field<Rectangle>(panel, "refresh_rec")));
+                int index = groups.Items.Cast<IGroupBaseInfo>().ToList().FindIndex(g => g.Id == "nameless-group");
+                using (var bitmap = new Bitmap(groups.Width, groups.ItemHeight))
+                using (var graphics = Graphics.FromImage(bitmap))
+                    Call(panel, "ListBox1_DrawItem", groups, new DrawItemEventArgs(graphics, groups.Font, new Rectangle(0, 0, groups.Width, groups.ItemHeight), index, DrawItemState.Default));
             }
         }
     }

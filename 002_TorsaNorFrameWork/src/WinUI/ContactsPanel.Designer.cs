@@ -462,7 +462,7 @@ namespace TorsaNor.FrameWork.WinUI
             var head = 28;
             var y = (e.Bounds.Height - head) / 2;
             Rectangle rect_c = new Rectangle(y, y + e.Bounds.Y, head, head);
-            ColorHelper.DrawNickName(e.Graphics, rect_c, item.Name.First().ToString(), Size.Empty, def_font);
+            ColorHelper.DrawNickName(e.Graphics, rect_c, item.Name?.FirstOrDefault().ToString(), Size.Empty, def_font);
             //  text
             var rect_t = e.Bounds;
             rect_t.X += head;
