@@ -165,7 +165,7 @@ namespace TorsaNor.FrameWork.WinUI
             {
                 if (index.ContainsKey(key.ToString()))
                 {
-                    Pen pen = new Pen(Color.FromArgb(150, 218, 218, 219));
+                    using Pen pen = new Pen(Color.FromArgb(150, 218, 218, 219));
                     Rectangle rect = new Rectangle(8, y - scroll, width - 8, 1);
                     using (System.Drawing.Drawing2D.LinearGradientBrush brush = new System.Drawing.Drawing2D.LinearGradientBrush(rect, Color.FromArgb(100, 218, 218, 219), Color.FromArgb(5, 31, 148, 214), System.Drawing.Drawing2D.LinearGradientMode.Horizontal))
                         e.Graphics.FillRectangle(brush, rect);
@@ -221,10 +221,11 @@ namespace TorsaNor.FrameWork.WinUI
             Rectangle image_rect = new Rectangle(space + 5, e.ClipRectangle.Top + space, image_size.Width, image_size.Height);
             if (face != null)
             {
-                // Face is replaced by a clipped copy on every paint. The stored Face is left as
-                // is.
+                // Face is replaced by a clipped copy on every paint, disposed once drawn. The
+                // stored Face is left as is.
                 face = ColorHelper.CutEllipse(face, new System.Drawing.Rectangle(0, 0, face.Width, face.Height), face.Size);
                 e.Graphics.DrawImage(face, image_rect, new Rectangle(0, 0, face.Width, face.Height), GraphicsUnit.Pixel);
+                face.Dispose();
             }
             else if (item.Type == ContactsType.Friend)
                 ColorHelper.DrawNickName(e.Graphics, image_rect, item.Name, image_size, this.font);

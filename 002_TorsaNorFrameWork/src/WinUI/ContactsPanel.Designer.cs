@@ -606,8 +606,8 @@ namespace TorsaNor.FrameWork.WinUI
                     ColorHelper.DrawNickName(c.e.Graphics, rect_h, user.NickName, new Size(head, head), def_font);
                 else
                 {
-                    var img = ColorHelper.CutEllipse(user.Face, new Rectangle(0, 0, user.Face.Width, user.Face.Height), user.Face.Size);
-                    c.e.Graphics.DrawImage(img, rect_h, new Rectangle(0, 0, user.Face.Width, user.Face.Height), GraphicsUnit.Pixel);
+                    using (var img = ColorHelper.CutEllipse(user.Face, new Rectangle(0, 0, user.Face.Width, user.Face.Height), user.Face.Size))
+                        c.e.Graphics.DrawImage(img, rect_h, new Rectangle(0, 0, user.Face.Width, user.Face.Height), GraphicsUnit.Pixel);
                 }
                 var rect_t = rect_h;
                 rect_t.X += head + 10;
@@ -662,7 +662,7 @@ namespace TorsaNor.FrameWork.WinUI
                 var head = 80;
                 var y = (rect_s.Height - head) / 2;
                 var rect_h = new Rectangle(y, y, head, head);
-                var font_t = new Font("微软雅黑", 11.5f);
+                using var font_t = new Font("微软雅黑", 11.5f);
                 if (this.contactSelectButton1.SelectGroup)
                 {
                     IGroupBaseInfo item = null;
@@ -673,7 +673,7 @@ namespace TorsaNor.FrameWork.WinUI
                     if (item != null)
                     {
                         item = GlobalData.GetGroupInfo(item.Id);
-                        var font_c = new Font("微软雅黑", 10f);
+                        using var font_c = new Font("微软雅黑", 10f);
                         ColorHelper.DrawNickName(e.Graphics, rect_h, item.Name?.FirstOrDefault().ToString(), new Size(head, head), font_t);
                         var size_t = TextRenderer.MeasureText(item.Name, font_t);
                         var rect_st = new Rectangle(y + head + 10, y + 5, rect_s.Width - 20, size_t.Height);
@@ -695,13 +695,13 @@ namespace TorsaNor.FrameWork.WinUI
                             e.Graphics.DrawImage(TorsaNor.FrameWork.Properties.Resources.群组编辑, rec_);
                         }
                         var rect_id = new Rectangle(y + head + 10, y + 5 + size_t.Height, rect_st.Width, size_t.Height);
-                        TextRenderer.DrawText(e.Graphics, item.Id, new Font("微软雅黑", 9f), rect_id, Color.Gray, TextFormatFlags.VerticalCenter);
+                        TextRenderer.DrawText(e.Graphics, item.Id, def_font, rect_id, Color.Gray, TextFormatFlags.VerticalCenter);
                         var rect_intro = new Rectangle(y + head + 10, y + 5 + size_t.Height + rect_id.Height, rect_st.Width - 140 - 110, 45);
-                        var format = new StringFormat
+                        using var format = new StringFormat
                         {
                             Trimming = StringTrimming.EllipsisWord,
                         };
-                        e.Graphics.DrawString($"简介：{item.Intro}", new Font("微软雅黑", 9f), Brushes.Gray, rect_intro, format);
+                        e.Graphics.DrawString($"简介：{item.Intro}", def_font, Brushes.Gray, rect_intro, format);
 
                         var rect_btn = new Rectangle(rect_s.Width - 100 - 20, rect_s.Height - 40 - 10, 100, 40);
                         this.Button_rec = rect_btn;
@@ -908,7 +908,8 @@ namespace TorsaNor.FrameWork.WinUI
             var rect_icon = new Rectangle(SearchRec.X + 8, SearchRec.Y + (SearchRec.Height - 16) / 2, 16, 16);
             e.Graphics.DrawIcon(TorsaNor.FrameWork.Properties.Resources.search, rect_icon);
             var rect_text = new Rectangle(rect_icon.X + rect_icon.Width, SearchRec.Y, SearchRec.Width, SearchRec.Height);
-            TextRenderer.DrawText(e.Graphics, "搜索", new Font("微软雅黑", 10), rect_text, Color.FromArgb(100, 100, 100), TextFormatFlags.VerticalCenter);
+            using (var font = new Font("微软雅黑", 10))
+                TextRenderer.DrawText(e.Graphics, "搜索", font, rect_text, Color.FromArgb(100, 100, 100), TextFormatFlags.VerticalCenter);
         }
 
         private void Panel1_MouseDown(object sender, MouseEventArgs e)

@@ -857,7 +857,8 @@ namespace TorsaNor.FrameWork.WinUI
                 {
                     var rp = Btn_rec.GetRoundPath(5);
                     e.Graphics.FillPath(brush, rp);
-                    e.Graphics.DrawPath(new Pen(brush), rp);
+                    using (var pen = new Pen(brush))
+                        e.Graphics.DrawPath(pen, rp);
                     TextRenderer.DrawText(e.Graphics, "发送", Font, Btn_rec, Color.White);
                 }
             }
@@ -978,8 +979,8 @@ namespace TorsaNor.FrameWork.WinUI
                     ColorHelper.DrawNickName(e.Graphics, face_rec, member.UserInfo.NickName, new Size(size, size), def_font);
                 else
                 {
-                    Image face = ColorHelper.CutEllipse(member.UserInfo.Face, new Rectangle(0, 0, member.UserInfo.Face.Width, member.UserInfo.Face.Height), new Size(size, size));
-                    e.Graphics.DrawImage(face, face_rec);
+                    using (Image face = ColorHelper.CutEllipse(member.UserInfo.Face, new Rectangle(0, 0, member.UserInfo.Face.Width, member.UserInfo.Face.Height), new Size(size, size)))
+                        e.Graphics.DrawImage(face, face_rec);
                 }
                 face_rec.X += size + 10;
                 // The name takes the width right of the avatar. For a 160 px item it is 160 - 40 -
@@ -1004,7 +1005,7 @@ namespace TorsaNor.FrameWork.WinUI
             // and left.
             int left_top = (rectangle.Height - size) / 2;
             Rectangle left_rectangle = new Rectangle(left_top, left_top, size, size);
-            Font font = new Font("微软雅黑", 11.5f);
+            using var font = new Font("微软雅黑", 11.5f);
             //加载群信息
             if (conversationUI1.SelectConversation == null || !(conversationUI1.SelectConversation.Type == ConversationType.Group))
             {
@@ -1033,13 +1034,14 @@ namespace TorsaNor.FrameWork.WinUI
                     e.Graphics.DrawImage(Resources.群组编辑, edit_rec);
                 }
                 Rectangle textRect_id = new Rectangle(left_top + size + 10, left_top + 5 + size_region.Height, textRect_name.Width, size_region.Height);
-                TextRenderer.DrawText(e.Graphics, groupInfo.Id, new Font("微软雅黑", 10f), textRect_id, Color.Gray, TextFormatFlags.VerticalCenter);
+                TextRenderer.DrawText(e.Graphics, groupInfo.Id, def_font, textRect_id, Color.Gray, TextFormatFlags.VerticalCenter);
                 // The description width leaves room for the owner's buttons on the right. That is
                 // 250 px less than the name area.
                 Rectangle textRect_desc = new Rectangle(left_top + size + 10, left_top + 5 + size_region.Height + textRect_id.Height, textRect_name.Width - 140 - 110, 45);
                 using (StringFormat sf = new StringFormat() { Trimming = StringTrimming.EllipsisWord })
+                using (var font_desc = new Font("微软雅黑", 9F))
                 {
-                    e.Graphics.DrawString("简介：" + groupInfo.Intro, new Font("微软雅黑", 9F), Brushes.Gray, textRect_desc, sf);
+                    e.Graphics.DrawString("简介：" + groupInfo.Intro, font_desc, Brushes.Gray, textRect_desc, sf);
                 }
             }
             if (groupInfo != null && IMApp.Instance.UserID == groupInfo.OwnerAccount)
@@ -1063,7 +1065,7 @@ namespace TorsaNor.FrameWork.WinUI
                 using (var brush3 = new SolidBrush(color1))
                 {
                     e.Graphics.FillRectangle(brush3, editBtnRec);
-                    TextRenderer.DrawText(e.Graphics, "解散群组", new Font("微软雅黑", 10F), editBtnRec, color2, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                    TextRenderer.DrawText(e.Graphics, "解散群组", def_font, editBtnRec, color2, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                     // The remove button sits above the dissolve button: Y = 120 - 35 - 10 - 10 -
                     // 28 = 37, and 70 px wide, 10 px from the right edge.
                     remove_bun_rec = new Rectangle(rectangle.Width - 70 - 10, rectangle.Height - editBtnRec.Height - 10 - 10 - 28, 70, 28);
@@ -1077,7 +1079,7 @@ namespace TorsaNor.FrameWork.WinUI
                         }
                     }
                     else color = Color.Gray;
-                    TextRenderer.DrawText(e.Graphics, "移除成员", new Font("微软雅黑", 10F), remove_bun_rec, color, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                    TextRenderer.DrawText(e.Graphics, "移除成员", def_font, remove_bun_rec, color, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                 }
             }
         }
@@ -1261,7 +1263,7 @@ namespace TorsaNor.FrameWork.WinUI
             Rectangle iconBmpRec = new Rectangle(SearchRec.X + 8, SearchRec.Y + (SearchRec.Height - 16) / 2, 16, 16);
             e.Graphics.DrawIcon(Resources.search, iconBmpRec);
             Rectangle textRec = new Rectangle(iconBmpRec.X + iconBmpRec.Width, SearchRec.Y, SearchRec.Width, SearchRec.Height);
-            TextRenderer.DrawText(e.Graphics, "搜索", new Font("微软雅黑", 10), textRec, Color.FromArgb(100, 100, 100), TextFormatFlags.VerticalCenter);
+            TextRenderer.DrawText(e.Graphics, "搜索", def_font, textRec, Color.FromArgb(100, 100, 100), TextFormatFlags.VerticalCenter);
         }
         private Rectangle SearchRec = new Rectangle();
         private Point SearchPoint = new Point(-1, -1);

@@ -92,8 +92,8 @@ namespace TorsaNor.FrameWork.WinUI
             e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             int space = 8;
-            Font font = new System.Drawing.Font("微软雅黑", 9);
-            Font font2 = new System.Drawing.Font("微软雅黑", 9);
+            using Font font = new System.Drawing.Font("微软雅黑", 9);
+            using Font font2 = new System.Drawing.Font("微软雅黑", 9);
             // e.Index indexes ConversationCollection, so it must map one-to-one with Items;
             // drawing with index -1 on an empty list would throw.
             var conversation = this.ConversationCollection[e.Index];
@@ -147,6 +147,7 @@ namespace TorsaNor.FrameWork.WinUI
             {
                 face = ColorHelper.CutEllipse(face, new System.Drawing.Rectangle(0, 0, face.Width, face.Height), face.Size);
                 e.Graphics.DrawImage(face, picture_rect, new Rectangle(0, 0, face.Width, face.Height), GraphicsUnit.Pixel);
+                face.Dispose();
             }
 
             // 绘制未读消息提示
