@@ -736,7 +736,7 @@ namespace TorsaNor.FrameWork.WinUI
                         if (img != null)
                             Clipboard.Clear();//清除剪贴板
                                               //开启截图
-                        System.Diagnostics.Process process = new System.Diagnostics.Process();
+                        using var process = new System.Diagnostics.Process();
                         process.StartInfo.FileName = path;
                         process.EnableRaisingEvents = true;
                         process.Start();
