@@ -103,8 +103,6 @@ namespace TorsaNor.FrameWork.WinUI
             info.FaceUrl = value.FaceUrl;
             info.Intro = value.Intro;
             info.OwnerAccount = value.OwnerAccount;
-            // GroupDetailInfo keeps the IGroupBaseInfo owner apart; callers read it through both.
-            ((IGroupBaseInfo)info).OwnerAccount = value.OwnerAccount;
             info.Notification = value.Notification;
             return info;
         }

@@ -16,9 +16,8 @@ namespace TorsaNor.Foundation.Group.Implementation
         public string Intro { get; set; }
 
         /// <summary>
-        /// Explicit implementation for IGroupBaseInfo. It is a separate auto-property, so it does
-        /// not share a value with the public OwnerAccount.
+        /// Explicit implementation for IGroupBaseInfo. It reads and writes the public OwnerAccount.
         /// </summary>
-        string IGroupBaseInfo.OwnerAccount { get; set; }
+        string IGroupBaseInfo.OwnerAccount { get => OwnerAccount; set => OwnerAccount = value; }
     }
 }
