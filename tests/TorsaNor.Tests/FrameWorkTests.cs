@@ -12,6 +12,7 @@ using TorsaNor.Foundation.UI;
 using TorsaNor.FrameWork;
 using TorsaNor.FrameWork.WinUI;
 using Xunit;
+using static TorsaNor.Tests.ExtensionTests;
 using Message = TorsaNor.Foundation.Implementation.Message;
 
 // The framework keeps its services and caches in static state, so tests must not run at once.
@@ -106,13 +107,16 @@ namespace TorsaNor.Tests
         private class RecordingIM : RealProxy
         {
             public readonly List<IMethodCallMessage> Calls = new List<IMethodCallMessage>();
+            /// <summary>What a call of this name (e.g. get_Status) returns; null when absent.</summary>
+            public readonly Dictionary<string, object> Answers = new Dictionary<string, object>();
             public RecordingIM() : base(typeof(IM)) { }
 
             public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
             {
                 var call = (IMethodCallMessage)msg;
                 Calls.Add(call);
-                return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+                Answers.TryGetValue(call.MethodName, out object answer);
+                return new ReturnMessage(answer, null, 0, call.LogicalCallContext, call);
             }
 
             public object Callback(string method) => Calls.Last(x => x.MethodName == method).Args[1];
@@ -144,6 +148,36 @@ namespace TorsaNor.Tests
             ((CommCallback<IGroupDetailInfo>)im.Callback("GroupGetGroupInfo"))(
                 new CommCallbackEventArgs<IGroupDetailInfo>(0, "", new Foundation.Group.Implementation.GroupDetailInfo { Id = "g1", Notification = "hi" }));
             Assert.Equal(("g1", "hi"), (GlobalData.GetGroupInfo("g1").Name, GlobalData.GetGroupInfo("g1").Notification));
+        }
+
+        [Fact]
+        public void TheOlderMainWindowPagesAfterAFailedFirstLoadAndShowsGroupSettingsOnlyToTheOwner()
+        {
+            var im = new RecordingIM();
+            im.Answers["get_Status"] = LoginStatus.Logined;
+            im.Answers["get_UserID"] = "zhangsan";
+            var services = new ServiceCollection();
+            services.AddSingleton((IM)im.GetTransparentProxy());
+            ServiceCollectionFactory.SetServiceProvider(services.BuildServiceProvider());
+            using (var form = new MainForm())
+            {
+                form.Initialization((IM)im.GetTransparentProxy());
+                form.Show();
+                CommCallback<IMessage[]> Answer() => (CommCallback<IMessage[]>)im.Calls.Last(x => x.MethodName == "GetConversationMessage").Args.Last();
+                ((IMainForm)form).OpenConversation("lisi", ConversationType.C2C);
+                Answer()(new CommCallbackEventArgs<IMessage[]>(1, "busy", new IMessage[0]));
+                // Asking for more after the failed first load shows what the server sends.
+                var chat = Field<ChatUI>(form, "chatUI1");
+                var older = Of(new TextMessageBody("older"));
+                older.Sender = "lisi";
+                Call(form, "chatUI1_LoadMoreNews", chat, EventArgs.Empty);
+                Answer()(new CommCallbackEventArgs<IMessage[]>(0, "", new IMessage[] { older }));
+                Assert.Equal("older", chat.MsgCollection.Single().ToString());
+
+                // Back on the message tab, a one-to-one chat offers no group settings.
+                Call(form, "pageControl1_ItemClick", null, new PageControlItemEventArgs(Field<PageControl>(form, "pageControl1").items[0]));
+                Assert.False(Field<Label>(form, "label7").Visible);
+            }
         }
 
         [Fact]

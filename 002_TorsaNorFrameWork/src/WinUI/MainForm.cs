@@ -1064,7 +1064,8 @@ namespace TorsaNor.FrameWork.WinUI
                         this.label1.Visible = true;
                         this.splitContainer3.Visible = true;
                        
-                        this.label7.Visible = true;
+                        // The group settings menu is shown only to the owner, as in UpdateGroupAdmin.
+                        this.label7.Visible = groupDetailInfoCache.ContainsKey(selectConversation.Id) && im.UserID == groupDetailInfoCache[selectConversation.Id]?.OwnerAccount;
                         panel3.Visible = true;
                         if (selectConversation.Type == ConversationType.Group)
                         {
@@ -1139,9 +1140,10 @@ namespace TorsaNor.FrameWork.WinUI
                         if (chatUIItem != null) chatUIItems.Add(chatUIItem);
                     }
 
-                    // Older messages go in front of the cache. This assumes the conversation
-                    // already has a cache entry from its first load.
-                    this.cacheMsgCollection[conversation].InsertRange(0, chatUIItems);
+                    // Older messages go in front of the cache. Without an entry (the first load
+                    // failed), the next selection fetches the messages from the server instead.
+                    if (this.cacheMsgCollection.ContainsKey(conversation))
+                        this.cacheMsgCollection[conversation].InsertRange(0, chatUIItems);
 
                     // The view is updated only if the user is still on the same conversation when
                     // the reply arrives.
