@@ -977,12 +977,14 @@ namespace TorsaNor.FrameWork.WinUI
                             Image old = Clipboard.GetImage();
                             if (old != null) Clipboard.Clear();
 
-                            System.Diagnostics.Process p = new System.Diagnostics.Process();
-                            p.StartInfo.FileName = fullName;
-                            p.EnableRaisingEvents = true;
-                            p.Start();
-                            // This blocks the UI thread until the capture tool exits.
-                            p.WaitForExit();
+                            using (System.Diagnostics.Process p = new System.Diagnostics.Process())
+                            {
+                                p.StartInfo.FileName = fullName;
+                                p.EnableRaisingEvents = true;
+                                p.Start();
+                                // This blocks the UI thread until the capture tool exits.
+                                p.WaitForExit();
+                            }
 
                             Image image = Clipboard.GetImage();
                             if (image == null) {
@@ -1301,7 +1303,10 @@ namespace TorsaNor.FrameWork.WinUI
 
             {//用户列表区域
                 control = this.panel3;
-                e.Graphics.DrawLine(new Pen(this.borderColor),this.Width-control.Width-8,this.Height-8, this.Width - control.Width - 8,this.Height);
+                using (Pen pen = new Pen(this.borderColor))
+                {
+                    e.Graphics.DrawLine(pen,this.Width-control.Width-8,this.Height-8, this.Width - control.Width - 8,this.Height);
+                }
             }
         }
 
@@ -1359,8 +1364,10 @@ namespace TorsaNor.FrameWork.WinUI
             Image image = control.Tag as Image;
             if (image != null)
             {
-                image = ColorHelper.CutEllipse(image, new Rectangle(0, 0, image.Width, image.Height), image.Size);
-                e.Graphics.DrawImage(image, rect, new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
+                using (Image ellipse = ColorHelper.CutEllipse(image, new Rectangle(0, 0, image.Width, image.Height), image.Size))
+                {
+                    e.Graphics.DrawImage(ellipse, rect, new Rectangle(0, 0, ellipse.Width, ellipse.Height), GraphicsUnit.Pixel);
+                }
             }
             else
             {
@@ -1370,7 +1377,10 @@ namespace TorsaNor.FrameWork.WinUI
 
         private void label2_Paint(object sender, PaintEventArgs e)
         {
-            e.Graphics.DrawLine(new Pen(this.borderColor), 0, label2.Height - 1, label2.Width, label2.Height - 1);
+            using (Pen pen = new Pen(this.borderColor))
+            {
+                e.Graphics.DrawLine(pen, 0, label2.Height - 1, label2.Width, label2.Height - 1);
+            }
         }
 
         /// <summary>
@@ -1443,7 +1453,10 @@ namespace TorsaNor.FrameWork.WinUI
 
         private void panel3_Paint(object sender, PaintEventArgs e)
         {
-            e.Graphics.DrawRectangle(new Pen(borderColor), new Rectangle(0, -1, panel3.Width, panel3.Height+1));
+            using (Pen pen = new Pen(borderColor))
+            {
+                e.Graphics.DrawRectangle(pen, new Rectangle(0, -1, panel3.Width, panel3.Height+1));
+            }
         }
 
         private void listBox1_SelectedIndexChanged(object sender, EventArgs e)
@@ -1889,14 +1902,19 @@ namespace TorsaNor.FrameWork.WinUI
                 Rectangle rectangle = new Rectangle(e.Bounds.X + 10, e.Bounds.Y + (e.Bounds.Height - itemHeight) / 2, itemHeight, itemHeight);
                 e.Graphics.DrawImage(applicationInfo.Icon, rectangle);
 
-                Font font= new Font("微软雅黑", 10.5f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(134)));
-                TextRenderer.DrawText(e.Graphics, applicationInfo.Caption , font, new Rectangle(e.Bounds.X + 50, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height), Color.Black, TextFormatFlags.VerticalCenter);
+                using (Font font= new Font("微软雅黑", 10.5f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(134))))
+                {
+                    TextRenderer.DrawText(e.Graphics, applicationInfo.Caption , font, new Rectangle(e.Bounds.X + 50, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height), Color.Black, TextFormatFlags.VerticalCenter);
+                }
             }
         }
 
         private void CustomForm_Paint(object sender, PaintEventArgs e)
         {
-            e.Graphics.DrawRectangle(new Pen(borderColor), new Rectangle(0, 0, CustomForm.Width, CustomForm.Height));
+            using (Pen pen = new Pen(borderColor))
+            {
+                e.Graphics.DrawRectangle(pen, new Rectangle(0, 0, CustomForm.Width, CustomForm.Height));
+            }
         }
 
         #region private method
