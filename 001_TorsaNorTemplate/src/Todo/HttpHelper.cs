@@ -69,13 +69,12 @@ namespace TorsaNor.Template.Todo
 
                     if (args != null)
                     {
-                        // Keys and values are neither escaped nor encoded, and a trailing "&" is
-                        // always left, e.g. {Id:5} gives "?Id=5&"; an empty dictionary still adds
-                        // "?".
+                        // Values are URL-encoded, and a trailing "&" is always left, e.g. {Id:5}
+                        // gives "?Id=5&"; an empty dictionary still adds "?".
                         uri += "?";
                         foreach (var item in args)
                         {
-                            uri += $"{item.Key}={item.Value}&";
+                            uri += $"{item.Key}={Uri.EscapeDataString(Convert.ToString(item.Value))}&";
                         }
                     }
 
@@ -109,8 +108,11 @@ namespace TorsaNor.Template.Todo
                 // exception.
                 if (ex.Response != null)
                 {
-                    System.IO.StreamReader reader = new System.IO.StreamReader(ex.Response.GetResponseStream());
-                    exception = new Exception(reader.ReadToEnd(), ex);
+                    using (WebResponse response = ex.Response)
+                    using (System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream()))
+                    {
+                        exception = new Exception(reader.ReadToEnd(), ex);
+                    }
                 }
                 else
                     exception = ex;
@@ -156,7 +158,7 @@ namespace TorsaNor.Template.Todo
                         uri += "?";
                         foreach (var item in args)
                         {
-                            uri += $"{item.Key}={item.Value}&";
+                            uri += $"{item.Key}={Uri.EscapeDataString(Convert.ToString(item.Value))}&";
                         }
                     }
 
@@ -185,8 +187,11 @@ namespace TorsaNor.Template.Todo
             {
                 if (ex.Response != null)
                 {
-                    System.IO.StreamReader reader = new System.IO.StreamReader(ex.Response.GetResponseStream());
-                    exception = new Exception(reader.ReadToEnd(), ex);
+                    using (WebResponse response = ex.Response)
+                    using (System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream()))
+                    {
+                        exception = new Exception(reader.ReadToEnd(), ex);
+                    }
                 }
                 else
                     exception = ex;
