@@ -109,7 +109,7 @@ namespace TorsaNor.Template.Todo
             left_rec = new Rectangle(10, (this.Height - (this.Height - 20)) / 2, this.Height - 21, this.Height - 21);
             if (left_rec.Contains(left_point))
             {
-                GraphicsPath path = left_rec.GetRoundPath(4);
+                using (GraphicsPath path = left_rec.GetRoundPath(4))
                 using (SolidBrush brush = new SolidBrush(FocusColor))
                 {
                     e.Graphics.FillPath(brush, path);
@@ -125,7 +125,7 @@ namespace TorsaNor.Template.Todo
             next_rec = new Rectangle(left_rec.X + left_rec.Width + 10, (this.Height - (this.Height - 20)) / 2, this.Height - 21, this.Height - 21);
             if (next_rec.Contains(next_point))
             {
-                GraphicsPath path = next_rec.GetRoundPath(4);
+                using (GraphicsPath path = next_rec.GetRoundPath(4))
                 using (SolidBrush brush = new SolidBrush(FocusColor))
                 {
                     e.Graphics.FillPath(brush, path);
@@ -190,6 +190,16 @@ namespace TorsaNor.Template.Todo
                 }
 
             }
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            base.OnMouseLeave(e);
+
+            // Leaving the control straight from a button takes its highlight away.
+            left_point = next_point = new Point(-1, -1);
+            back_left = back_next = true;
+            this.Invalidate();
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
