@@ -163,7 +163,8 @@ namespace TorsaNor.Tests
             {
                 form.Initialization((IM)im.GetTransparentProxy());
                 form.Show();
-                CommCallback<IMessage[]> Answer() => (CommCallback<IMessage[]>)im.Calls.Last(x => x.MethodName == "GetConversationMessage").Args.Last();
+                T Last<T>(string method) => (T)im.Calls.Last(x => x.MethodName == method).Args.Last();
+                CommCallback<IMessage[]> Answer() => Last<CommCallback<IMessage[]>>("GetConversationMessage");
                 ((IMainForm)form).OpenConversation("lisi", ConversationType.C2C);
                 Answer()(new CommCallbackEventArgs<IMessage[]>(1, "busy", new IMessage[0]));
                 // Asking for more after the failed first load shows what the server sends.
@@ -177,6 +178,15 @@ namespace TorsaNor.Tests
                 // Back on the message tab, a one-to-one chat offers no group settings.
                 Call(form, "pageControl1_ItemClick", null, new PageControlItemEventArgs(Field<PageControl>(form, "pageControl1").items[0]));
                 Assert.False(Field<Label>(form, "label7").Visible);
+
+                // A refresh rebuilds the list and leaves nothing selected; asking for more then asks nothing.
+                Call(form, "label9_Click", null, EventArgs.Empty);
+                Last<CommCallback<IFriendProfile[]>>("FriendshipGetFriendProfileList")(new CommCallbackEventArgs<IFriendProfile[]>(0, "", new IFriendProfile[0]));
+                Last<CommCallback<IGroupBaseInfo[]>>("GroupGetJoinedGroupList")(new CommCallbackEventArgs<IGroupBaseInfo[]>(0, "", new IGroupBaseInfo[0]));
+                Last<CommCallback<IConversation[]>>("GetConversation")(new CommCallbackEventArgs<IConversation[]>(0, "", new IConversation[0]));
+                int asked = im.Calls.Count(x => x.MethodName == "GetConversationMessage");
+                Call(form, "chatUI1_LoadMoreNews", chat, EventArgs.Empty);
+                Assert.Equal(asked, im.Calls.Count(x => x.MethodName == "GetConversationMessage"));
             }
         }
 

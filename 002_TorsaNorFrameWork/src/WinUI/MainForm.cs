@@ -1120,6 +1120,8 @@ namespace TorsaNor.FrameWork.WinUI
             if (im.Status != LoginStatus.Logined) return;
 
             IConversation conversation = this.conversationUI1.SelectConversation;
+            // A refresh that rebuilt the conversation list leaves nothing selected.
+            if (conversation == null) return;
             IMsg msg = chatUI1.MsgCollection.FirstOrDefault(x => x.Status == MessageStatus.Success);
             if (msg == null)
             {
@@ -1483,7 +1485,9 @@ namespace TorsaNor.FrameWork.WinUI
         {
             var conversation = this.conversationUI1.SelectConversation;
             chatUI1.MsgCollection.Remove(e.Msg);
-            cacheMsgCollection[conversation].Remove(e.Msg);
+            // A refresh that rebuilt the conversation list leaves nothing selected.
+            if (conversation != null && cacheMsgCollection.ContainsKey(conversation))
+                cacheMsgCollection[conversation].Remove(e.Msg);
 
             this.im.Send(e.Msg.Source);
         }
