@@ -108,8 +108,11 @@ namespace TorsaNor.Template.Todo
                 // exception.
                 if (ex.Response != null)
                 {
-                    System.IO.StreamReader reader = new System.IO.StreamReader(ex.Response.GetResponseStream());
-                    exception = new Exception(reader.ReadToEnd(), ex);
+                    using (WebResponse response = ex.Response)
+                    using (System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream()))
+                    {
+                        exception = new Exception(reader.ReadToEnd(), ex);
+                    }
                 }
                 else
                     exception = ex;
@@ -184,8 +187,11 @@ namespace TorsaNor.Template.Todo
             {
                 if (ex.Response != null)
                 {
-                    System.IO.StreamReader reader = new System.IO.StreamReader(ex.Response.GetResponseStream());
-                    exception = new Exception(reader.ReadToEnd(), ex);
+                    using (WebResponse response = ex.Response)
+                    using (System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream()))
+                    {
+                        exception = new Exception(reader.ReadToEnd(), ex);
+                    }
                 }
                 else
                     exception = ex;

@@ -977,12 +977,14 @@ namespace TorsaNor.FrameWork.WinUI
                             Image old = Clipboard.GetImage();
                             if (old != null) Clipboard.Clear();
 
-                            System.Diagnostics.Process p = new System.Diagnostics.Process();
-                            p.StartInfo.FileName = fullName;
-                            p.EnableRaisingEvents = true;
-                            p.Start();
-                            // This blocks the UI thread until the capture tool exits.
-                            p.WaitForExit();
+                            using (System.Diagnostics.Process p = new System.Diagnostics.Process())
+                            {
+                                p.StartInfo.FileName = fullName;
+                                p.EnableRaisingEvents = true;
+                                p.Start();
+                                // This blocks the UI thread until the capture tool exits.
+                                p.WaitForExit();
+                            }
 
                             Image image = Clipboard.GetImage();
                             if (image == null) {
@@ -1064,7 +1066,8 @@ namespace TorsaNor.FrameWork.WinUI
                         this.label1.Visible = true;
                         this.splitContainer3.Visible = true;
                        
-                        this.label7.Visible = true;
+                        // The group settings menu is shown only to the owner, as in UpdateGroupAdmin.
+                        this.label7.Visible = groupDetailInfoCache.ContainsKey(selectConversation.Id) && im.UserID == groupDetailInfoCache[selectConversation.Id]?.OwnerAccount;
                         panel3.Visible = true;
                         if (selectConversation.Type == ConversationType.Group)
                         {
@@ -1117,6 +1120,8 @@ namespace TorsaNor.FrameWork.WinUI
             if (im.Status != LoginStatus.Logined) return;
 
             IConversation conversation = this.conversationUI1.SelectConversation;
+            // A refresh that rebuilt the conversation list leaves nothing selected.
+            if (conversation == null) return;
             IMsg msg = chatUI1.MsgCollection.FirstOrDefault(x => x.Status == MessageStatus.Success);
             if (msg == null)
             {
@@ -1139,9 +1144,10 @@ namespace TorsaNor.FrameWork.WinUI
                         if (chatUIItem != null) chatUIItems.Add(chatUIItem);
                     }
 
-                    // Older messages go in front of the cache. This assumes the conversation
-                    // already has a cache entry from its first load.
-                    this.cacheMsgCollection[conversation].InsertRange(0, chatUIItems);
+                    // Older messages go in front of the cache. Without an entry (the first load
+                    // failed), the next selection fetches the messages from the server instead.
+                    if (this.cacheMsgCollection.ContainsKey(conversation))
+                        this.cacheMsgCollection[conversation].InsertRange(0, chatUIItems);
 
                     // The view is updated only if the user is still on the same conversation when
                     // the reply arrives.
@@ -1299,7 +1305,10 @@ namespace TorsaNor.FrameWork.WinUI
 
             {//用户列表区域
                 control = this.panel3;
-                e.Graphics.DrawLine(new Pen(this.borderColor),this.Width-control.Width-8,this.Height-8, this.Width - control.Width - 8,this.Height);
+                using (Pen pen = new Pen(this.borderColor))
+                {
+                    e.Graphics.DrawLine(pen,this.Width-control.Width-8,this.Height-8, this.Width - control.Width - 8,this.Height);
+                }
             }
         }
 
@@ -1357,8 +1366,10 @@ namespace TorsaNor.FrameWork.WinUI
             Image image = control.Tag as Image;
             if (image != null)
             {
-                image = ColorHelper.CutEllipse(image, new Rectangle(0, 0, image.Width, image.Height), image.Size);
-                e.Graphics.DrawImage(image, rect, new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
+                using (Image ellipse = ColorHelper.CutEllipse(image, new Rectangle(0, 0, image.Width, image.Height), image.Size))
+                {
+                    e.Graphics.DrawImage(ellipse, rect, new Rectangle(0, 0, ellipse.Width, ellipse.Height), GraphicsUnit.Pixel);
+                }
             }
             else
             {
@@ -1368,7 +1379,10 @@ namespace TorsaNor.FrameWork.WinUI
 
         private void label2_Paint(object sender, PaintEventArgs e)
         {
-            e.Graphics.DrawLine(new Pen(this.borderColor), 0, label2.Height - 1, label2.Width, label2.Height - 1);
+            using (Pen pen = new Pen(this.borderColor))
+            {
+                e.Graphics.DrawLine(pen, 0, label2.Height - 1, label2.Width, label2.Height - 1);
+            }
         }
 
         /// <summary>
@@ -1441,7 +1455,10 @@ namespace TorsaNor.FrameWork.WinUI
 
         private void panel3_Paint(object sender, PaintEventArgs e)
         {
-            e.Graphics.DrawRectangle(new Pen(borderColor), new Rectangle(0, -1, panel3.Width, panel3.Height+1));
+            using (Pen pen = new Pen(borderColor))
+            {
+                e.Graphics.DrawRectangle(pen, new Rectangle(0, -1, panel3.Width, panel3.Height+1));
+            }
         }
 
         private void listBox1_SelectedIndexChanged(object sender, EventArgs e)
@@ -1468,7 +1485,9 @@ namespace TorsaNor.FrameWork.WinUI
         {
             var conversation = this.conversationUI1.SelectConversation;
             chatUI1.MsgCollection.Remove(e.Msg);
-            cacheMsgCollection[conversation].Remove(e.Msg);
+            // A refresh that rebuilt the conversation list leaves nothing selected.
+            if (conversation != null && cacheMsgCollection.ContainsKey(conversation))
+                cacheMsgCollection[conversation].Remove(e.Msg);
 
             this.im.Send(e.Msg.Source);
         }
@@ -1887,14 +1906,19 @@ namespace TorsaNor.FrameWork.WinUI
                 Rectangle rectangle = new Rectangle(e.Bounds.X + 10, e.Bounds.Y + (e.Bounds.Height - itemHeight) / 2, itemHeight, itemHeight);
                 e.Graphics.DrawImage(applicationInfo.Icon, rectangle);
 
-                Font font= new Font("微软雅黑", 10.5f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(134)));
-                TextRenderer.DrawText(e.Graphics, applicationInfo.Caption , font, new Rectangle(e.Bounds.X + 50, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height), Color.Black, TextFormatFlags.VerticalCenter);
+                using (Font font= new Font("微软雅黑", 10.5f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(134))))
+                {
+                    TextRenderer.DrawText(e.Graphics, applicationInfo.Caption , font, new Rectangle(e.Bounds.X + 50, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height), Color.Black, TextFormatFlags.VerticalCenter);
+                }
             }
         }
 
         private void CustomForm_Paint(object sender, PaintEventArgs e)
         {
-            e.Graphics.DrawRectangle(new Pen(borderColor), new Rectangle(0, 0, CustomForm.Width, CustomForm.Height));
+            using (Pen pen = new Pen(borderColor))
+            {
+                e.Graphics.DrawRectangle(pen, new Rectangle(0, 0, CustomForm.Width, CustomForm.Height));
+            }
         }
 
         #region private method
