@@ -14,6 +14,7 @@ namespace TorsaNor.FrameWork.WinUI
         private const int WM_NCLBUTTONDOWN = 0xA1;// 按钮按下
         private const int WM_SETCURSOR = 0x0020;
         private const int WM_NCLBUTTONUP = 0xA2;
+        private const int WM_SYSCOMMAND = 0x0112;
         private const int SC_CLOSE = 0xF060;
 
         private Rectangle close_rect;
@@ -127,8 +128,9 @@ namespace TorsaNor.FrameWork.WinUI
                             {
                                 if (close_rect.Contains(mousePosition))
                                 {
-                                    // The button-up message is rewritten to carry SC_CLOSE before
-                                    // it goes to the base handler.
+                                    // The button-up message is rewritten into a system command
+                                    // carrying SC_CLOSE before it goes to the base handler.
+                                    m.Msg = WM_SYSCOMMAND;
                                     m.WParam = (System.IntPtr)SC_CLOSE;
                                 }
                             }
