@@ -156,7 +156,15 @@ namespace TorsaNor.Tests
                 // Coming back shows the first department again, not the one selected before.
                 Call(form, "Open", Field<PageControl>(form, "pageControl1").items[1]);
                 Assert.Equal("zhaoliu", Shown(members).Single());
-                Field<ContactSelectButton>(panel, "contactSelectButton1").SelectGroup = true;
+                // The switch, narrowed after it was drawn, takes a click on its new right half as 群组.
+                var switcher = Field<ContactSelectButton>(panel, "contactSelectButton1");
+                foreach (var width in new[] { 224, 160 })
+                {
+                    switcher.Width = width;
+                    using (var g = switcher.CreateGraphics()) Call(switcher, "OnPaint", new PaintEventArgs(g, switcher.ClientRectangle));
+                }
+                Call(switcher, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 100, 15, 0));
+                Assert.True(switcher.SelectGroup);
                 var groups = Field<Marmat.Forms.Skin.ListBox>(panel, "listBox1");
                 groups.SelectedItem = groups.Items.Cast<IGroupBaseInfo>().Single(g => g.Id == "team");
                 // A member sees the members, without the owner's add tile.

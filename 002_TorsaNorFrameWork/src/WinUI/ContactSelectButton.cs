@@ -73,17 +73,15 @@ namespace TorsaNor.FrameWork.WinUI
                     // With the default 224x31 size, innerRectangle is (1,1,220,27), rightRec is
                     // (110,2,110,25) and leftRec is (3,2,110,25).
                     Rectangle rightRec = new Rectangle(innerRectangle.Width / 2, innerRectangle.Y + 1, innerRectangle.Width / 2, innerRectangle.Height - 2);
-                    // Hit areas are stored only on the first paint. Later paints reuse those first
-                    // rectangles for mouse clicks.
-                    if (!selectRecs.ContainsKey("group"))
-                        selectRecs["group"] = rightRec;
+                    // Hit areas are stored on every paint, so clicks follow the current size.
+                    selectRecs["group"] = rightRec;
                     Rectangle leftRec = new Rectangle(innerRectangle.X + 2, innerRectangle.Y + 1, innerRectangle.Width / 2, innerRectangle.Height - 2);
-                    if (!selectRecs.ContainsKey("dep"))
-                        selectRecs["dep"] = leftRec;
+                    selectRecs["dep"] = leftRec;
                     using (var selctBrush = new SolidBrush(Color.FromArgb(255, 255, 255)))
                     {
                         // The white rounded fill marks whichever half is currently selected.
-                        e.Graphics.FillPath(selctBrush, (SelectGroup ? rightRec : leftRec).GetRoundPath(3));
+                        using (var path = (SelectGroup ? rightRec : leftRec).GetRoundPath(3))
+                            e.Graphics.FillPath(selctBrush, path);
                         var colorTemp = Color.Empty;
                         var colorFont = Color.Empty;
                         if (SelectGroup)
@@ -96,15 +94,17 @@ namespace TorsaNor.FrameWork.WinUI
                             colorFont = Color.Black;
                             colorTemp = Color.FromArgb(136, 140, 132);
                         }
-                        var font = new Font("微软雅黑", 9);
                         // Hovering over a half turns its label black, overriding the grey used for
                         // the unselected half.
                         if (rightRec.Contains(mouseLotn))
                             colorTemp = Color.Black;
                         else if (leftRec.Contains(mouseLotn))
                             colorFont = Color.Black;
-                        TextRenderer.DrawText(e.Graphics, "部门", font, leftRec, colorFont, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
-                        TextRenderer.DrawText(e.Graphics, "群组", font, rightRec, colorTemp, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                        using (var font = new Font("微软雅黑", 9))
+                        {
+                            TextRenderer.DrawText(e.Graphics, "部门", font, leftRec, colorFont, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                            TextRenderer.DrawText(e.Graphics, "群组", font, rightRec, colorTemp, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                        }
                     }
                 }
             }
