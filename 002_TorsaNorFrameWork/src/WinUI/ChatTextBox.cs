@@ -35,8 +35,15 @@ namespace TorsaNor.FrameWork.WinUI
         private void SetWatermark(string watermarkText)
         {
             // A wParam of 0 hides the hint while the box has focus. If the native handle is
-            // recreated, the hint is not sent again.
+            // recreated, OnHandleCreated sends the hint again.
             SendMessage(Handle, EM_SETCUEBANNER, 0, watermarkText);
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            if (watermarkText != null)
+                SetWatermark(watermarkText);
         }
         #endregion 方法
 

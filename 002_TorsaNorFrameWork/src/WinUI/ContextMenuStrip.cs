@@ -28,9 +28,11 @@ namespace TorsaNor.FrameWork.WinUI
             Brush brshBack = new SolidBrush(e.ToolStrip.BackColor);
             if (e.Item.Selected)
             {
+                brshBack.Dispose();
                 brshBack = new SolidBrush(Color.FromArgb(243, 243, 243));
             }
             e.Graphics.FillRectangle(brshBack, e.Item.ContentRectangle);
+            brshBack.Dispose();
         }
     }
 }
