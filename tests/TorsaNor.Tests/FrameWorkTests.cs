@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using IMethodCallMessage = System.Runtime.Remoting.Messaging.IMethodCallMessage;
 using ReturnMessage = System.Runtime.Remoting.Messaging.ReturnMessage;
 using System.Runtime.Remoting.Proxies;
@@ -166,6 +168,72 @@ namespace TorsaNor.Tests
             Configuration.OnConversationChange(args);
             Configuration.ConversationChange -= handler;
             Assert.Null(shown);
+        }
+
+        [Fact]
+        public void DrawnListsStripsAndScrollBarsAnswerWhereTheyDraw()
+        {
+            void Paint(Control c) { using (var g = c.CreateGraphics()) ExtensionTests.Call(c, "OnPaint", new PaintEventArgs(g, c.ClientRectangle)); }
+            int Scrolled(ScrollControl c, string name = "vertical_scroll_value") => (int)typeof(ScrollControl).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c);
+            MouseEventArgs At(int x, int y) => new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+
+            using (var form = new Form { ShowInTaskbar = false })
+            {
+                // Ten rows of 20 in a list 100 high: rows 0 to 4 show.
+                var list = new TorsaNor.FrameWork.WinUI.ListBox { Bounds = new Rectangle(0, 0, 100, 100) };
+                var wide = new ScrollControl { Bounds = new Rectangle(0, 100, 100, 60), AutoScrollMinSize = new Size(400, 0) };
+                var strip = new ChatToolStrip { Bounds = new Rectangle(0, 160, 150, 33) };
+                var ok = new Button { Top = 200 };
+                bool accepted = false;
+                ok.Click += (s, e) => accepted = true;
+                form.Controls.AddRange(new Control[] { list, wide, strip, ok });
+                form.AcceptButton = ok;
+                form.Show();
+                for (int i = 0; i < 10; i++) list.Items.Add(i);
+
+                // A selection before the first paint; Down past the last shown row scrolls it into view.
+                list.SelectedItem = list.Items[3];
+                Paint(list);
+                ExtensionTests.Call(list, "ProcessDialogKey", Keys.Down);
+                ExtensionTests.Call(list, "ProcessDialogKey", Keys.Down);
+                Assert.Equal((object)5, list.SelectedItem);
+                Assert.Equal(20, Scrolled(list));
+                // At the bottom (rows 5 to 9 shown) choosing a shown row keeps the scroll.
+                ExtensionTests.Call(list, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 0, 0, -120));
+                Paint(list);
+                list.SelectedItem = list.Items[6];
+                Assert.Equal(100, Scrolled(list));
+                // An equal number selects its row and scrolls to it, and Up goes on from there.
+                list.SelectedItem = 2;
+                Assert.Equal(40, Scrolled(list));
+                Paint(list);
+                ExtensionTests.Call(list, "ProcessDialogKey", Keys.Up);
+                Assert.Equal((object)1, list.SelectedItem);
+                // Enter reaches the form's accept button.
+                ExtensionTests.Call(list, "ProcessDialogKey", Keys.Enter);
+                Assert.True(accepted);
+                // A press on the track above the thumb (drawn in the right 9 pixels) pages up.
+                Paint(list);
+                ExtensionTests.Call(list, "OnMouseDown", At(95, 5));
+                Assert.Equal(0, Scrolled(list));
+                // A press on the bottom track right of the thumb pages right.
+                Paint(wide);
+                ExtensionTests.Call(wide, "OnMouseDown", At(80, 54));
+                Assert.Equal(100, Scrolled(wide, "horizontal_scroll_value"));
+
+                // An icon taken off the strip no longer answers where it was drawn.
+                foreach (var name in new[] { "a", "b" })
+                    strip.items.Add(new ChatToolStrip.Item { Name = name, Default = new Bitmap(16, 16) });
+                Paint(strip);
+                strip.items.RemoveAt(1);
+                Paint(strip);
+                ChatToolStrip.Item clicked = null;
+                strip.ItemClick += (s, e) => clicked = e.Item;
+                ExtensionTests.Call(strip, "OnMouseDown", At(44, 19));
+                Assert.Null(clicked);
+                ExtensionTests.Call(strip, "OnMouseDown", At(16, 19));
+                Assert.Equal("a", clicked?.Name);
+            }
         }
     }
 }

@@ -16,7 +16,7 @@ namespace TorsaNor.FrameWork.WinUI
 
         /// <summary>
         /// Hit-test rectangles are filled only during painting, so clicks land nowhere until the
-        /// first paint. Items removed from the list keep their old rectangles.
+        /// first paint. Each paint starts afresh, so items removed from the list lose theirs.
         /// </summary>
         private Dictionary<Item, Rectangle> item_rect = new Dictionary<Item, Rectangle>();
 
@@ -38,6 +38,7 @@ namespace TorsaNor.FrameWork.WinUI
             // The icon is centred vertically and shifted 3 pixels down. With a height of 33 this
             // gives y = 11.
             int y = (height - size.Width) / 2 + 3;
+            item_rect.Clear();
 
             foreach (var item in items)
             {

@@ -9,14 +9,14 @@ namespace TorsaNor.FrameWork.WinUI
 {
     /// <summary>
     /// List drawn entirely by this control over ScrollControl; item rectangles exist only for rows
-    /// painted in the last OnPaint, so hit tests and GetItemRectangle see visible rows only.
+    /// laid out in the last OnPaint, and only the visible ones lie inside the control for hit tests.
     /// </summary>
     public class ListBox : ScrollControl
     {
         object selectedItem;
         /// <summary>
         /// Keyed by item index, holding client coordinates already shifted by the scroll offset;
-        /// rebuilt on every paint.
+        /// rebuilt on every paint for every row.
         /// </summary>
         Dictionary<int, Rectangle> item_rect = new Dictionary<int, Rectangle>();
         int hotLight = -1;
@@ -47,18 +47,18 @@ namespace TorsaNor.FrameWork.WinUI
                     if (!Items.Contains(value)) throw new ArgumentException("当前赋予的值不在集合中。");
                     selectedItem = value;
 
-                    var index = Items.FindIndex(x => x == value);
-                    // Throws KeyNotFoundException when the item was not painted last time, for
-                    // example a row scrolled out of view or a list never painted yet.
-                    var rect = GetItemRectangle(index);
+                    var index = Items.IndexOf(value);
+                    // A row not laid out yet (a list never painted, or an item added since) gives
+                    // an empty rectangle and keeps the current scroll.
+                    item_rect.TryGetValue(index, out var rect);
 
-                    // rect is in client coordinates, while from and end are content offsets, so
-                    // the comparison mixes the two systems.
-                    var from = vertical_scroll_value;
+                    // rect is in client coordinates, so the view runs from 0 to the height and the
+                    // scroll moves by what the row sticks out.
+                    var from = 0;
                     var end = from + this.Height;
                     var current = vertical_scroll_value;
                     if (from > rect.Y)
-                        current = rect.Y;
+                        current += rect.Y;
                     else if (end < rect.Bottom)
                         current += rect.Bottom - end;
 
@@ -77,7 +77,7 @@ namespace TorsaNor.FrameWork.WinUI
 
         public string DisplayMember { get; set; }
         /// <summary>
-        /// Valid only for indexes painted in the last OnPaint; other indexes throw.
+        /// Valid only for indexes laid out in the last OnPaint; other indexes throw.
         /// </summary>
         public Rectangle GetItemRectangle(int index)
         {
@@ -89,8 +89,8 @@ namespace TorsaNor.FrameWork.WinUI
         }
         protected override void OnPaint(PaintEventArgs e)
         {
-            // Cleared first so that rows which scrolled out of view stop answering clicks and
-            // hover.
+            // Cleared first so that removed rows stop answering clicks and hover; rows out of view
+            // lie outside the control.
             item_rect.Clear();
             var y = 0;
             var from = vertical_scroll_value;
@@ -107,19 +107,19 @@ namespace TorsaNor.FrameWork.WinUI
                 }
 
                 var to = y + height;
+                var rect = new Rectangle(0, y - from, this.Width, height);
 
-                // Only rows overlapping the visible band are drawn and recorded. Example: with a
-                // scroll of 40, a height of 100 and rows of 20, rows 2 to 6 are drawn.
+                // Only rows overlapping the visible band are drawn; every row is recorded. Example:
+                // with a scroll of 40, a height of 100 and rows of 20, rows 2 to 6 are drawn.
                 if (to > from && y < from + this.Height)
                 {
                     // Hover is read from the live cursor position rather than hotLight, so a
                     // repaint shows whatever the cursor is over at that moment.
                     var location = this.PointToClient(Cursor.Position);
-                    var rect = new Rectangle(0, y - from, this.Width, height);
                     var state = DrawItemState.Default;
                     var forecolor = this.ForeColor;
                     var backcolor = this.BackColor;
-                    if (SelectedItem == item)
+                    if (Equals(SelectedItem, item))
                     {
                         state = DrawItemState.Selected;
                         forecolor = Color.White;
@@ -145,8 +145,8 @@ namespace TorsaNor.FrameWork.WinUI
                     {
                         DrawItem(this, dr);
                     }
-                    item_rect[i] = rect;
                 }
+                item_rect[i] = rect;
                 y += height;
             }
             // Total content height feeds the scrollbar and re-clamps the scroll value, so content
@@ -191,23 +191,22 @@ namespace TorsaNor.FrameWork.WinUI
         protected override bool ProcessDialogKey(Keys keyData)
         {
             var count = Items.Count;
-            if (count > 0)
+            if (count > 0 && (keyData == Keys.Down || keyData == Keys.Up))
             {
                 if (keyData == Keys.Down)
                 {
-                    var index = Items.FindIndex(x => x == SelectedItem);
-                    // With no selection FindIndex gives -1, so Down selects the first item.
+                    var index = Items.IndexOf(SelectedItem);
+                    // With no selection IndexOf gives -1, so Down selects the first item.
                     if (count - 1 > index)
                         SelectedItem = Items[index + 1];
                 }
                 else if (keyData == Keys.Up)
                 {
-                    var index = Items.FindIndex(x => x == SelectedItem);
+                    var index = Items.IndexOf(SelectedItem);
                     if (index > 0)
                         SelectedItem = Items[index - 1];
                 }
-                // Arrow and other dialog keys are consumed whenever the list has items, so Tab
-                // does not leave the control then.
+                // Only the arrows are consumed; Tab, Enter and Escape go on to the form.
                 return true;
             }
             else

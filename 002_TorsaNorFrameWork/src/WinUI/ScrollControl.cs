@@ -134,6 +134,7 @@ namespace TorsaNor.FrameWork.WinUI
                         if (vertical_scroll_rect.Contains(mouse_location) || drag_vertical_scroll)
                             bh = mouse_brush;
                         g.FillPath(bh, gp);
+                        gp.Dispose();
                     }
                     e.Graphics.DrawImage(bmp, this.Width - bmp.Width, 0);
                 }
@@ -167,6 +168,7 @@ namespace TorsaNor.FrameWork.WinUI
 
                         g.FillRectangle(Brushes.Red, rectf);
                         g.FillPath(default_brush, gp);
+                        gp.Dispose();
                     }
                     e.Graphics.DrawImage(bmp, 0, this.Height - bmp.Height);
                 }
@@ -246,9 +248,9 @@ namespace TorsaNor.FrameWork.WinUI
 
             if (drag_vertical_scroll)
             {
-                // Drag scale uses height minus 34 while painting uses the full height, so the
-                // thumb does not track the cursor one-to-one.
-                var pro = (this.Height - 34.0) / AutoScrollMinSize.Height;
+                // Drag scale uses the full height, as painting does, so the thumb tracks the
+                // cursor one-to-one.
+                var pro = (this.Height - 0.0) / AutoScrollMinSize.Height;
                 // Dividing by the ratio turns pixels moved into content offset; clamping happens
                 // in set_vertical_scroll_value.
                 var value = drag_vertical_scroll_value + (int)((e.Y - drag_vertical_scroll_location.Y) / pro);
@@ -299,9 +301,9 @@ namespace TorsaNor.FrameWork.WinUI
         protected Rectangle get_vertical_scroll_rectangle()
         {
             var scroll_size = new Size(8, 8);
-            // Strip sits flush against the right edge (10 plus 8 plus 1 inset) while a vertical
-            // bar is needed.
-            int vertical_scroll_left = this.Width - (VScroll ? 10 : 0) - scroll_size.Width - 1;
+            // Strip sits flush against the right edge (8 plus 1 inset), the column the thumb is
+            // drawn in.
+            int vertical_scroll_left = this.Width - scroll_size.Width - 1;
             var vertical_scroll_rect = new Rectangle(vertical_scroll_left, 0, scroll_size.Width + 1, this.Height);
 
             return vertical_scroll_rect;
@@ -309,8 +311,9 @@ namespace TorsaNor.FrameWork.WinUI
         protected Rectangle get_horizontal_scroll_rectangle()
         {
             var scroll_size = new Size(8, 8);
-            int vertical_scroll_left = this.Width - (VScroll ? 10 : 0) - scroll_size.Width - 1;
-            var vertical_scroll_rect = new Rectangle(0, vertical_scroll_left, this.Width, scroll_size.Height);
+            // Strip runs along the bottom edge (8 plus 2 inset), the row the thumb is drawn in.
+            int horizontal_scroll_top = this.Height - scroll_size.Height - 2;
+            var vertical_scroll_rect = new Rectangle(0, horizontal_scroll_top, this.Width, scroll_size.Height);
 
             return vertical_scroll_rect;
         }
