@@ -34,17 +34,24 @@ namespace TorsaNor.Tests
             var settings = JObject.Parse(File.ReadAllText(Path.Combine(bin, "appsettings.json")));
             AccessKey = (string)settings["AccessKey"];
             AccessSecret = (string)settings["AccessSecret"];
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Address = "http://127.0.0.1:" + port;
+            Address = FreeAddress();
+            int port = new Uri(Address).Port;
             server = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(bin, "ImServer.dll")}\" --urls {Address}")
             { UseShellExecute = false, RedirectStandardOutput = true });
             server.BeginOutputReadLine();
             for (var start = DateTime.Now; ; Thread.Sleep(100))
                 try { using (new TcpClient("127.0.0.1", port)) break; }
                 catch (SocketException) when (DateTime.Now - start < TimeSpan.FromSeconds(30) && !server.HasExited) { }
+        }
+
+        /// <summary>An http address on this machine at a port that nothing listens on.</summary>
+        internal static string FreeAddress()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return "http://127.0.0.1:" + port;
         }
 
         /// <summary>A 003 IM set up as the program does and logged in as <paramref name="user"/>.</summary>

@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR.Client;
@@ -222,10 +221,7 @@ namespace TorsaNor.Tests
         /// <summary>A server at <paramref name="address"/> that answers every call with code 500 and no data.</summary>
         private static HttpListener Refusing(out string address)
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            address = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            address = ImServerFixture.FreeAddress();
             var listener = new HttpListener();
             listener.Prefixes.Add(address + "/");
             listener.Start();
