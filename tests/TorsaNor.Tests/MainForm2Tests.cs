@@ -97,7 +97,7 @@ namespace TorsaNor.Tests
                 Assert.Contains(con, IMApp.MainForm.GetUnReadConversation());
                 Assert.Equal(IMApp.MainForm.GetUnReadConversation().Sum(c => c.UnReadNum), Field<Dictionary<string, int>>(form, "counts")["Conversation"]);
                 // The plug-in's panel has its own item on the strip.
-                Assert.IsType<TodoPanel>(Field<Dictionary<PageControl.Item, INavigationPanel>>(form, "panels").Values.OfType<NavigationPanel>().Single().Panel);
+                Assert.IsType<TodoPanel>(Field<Dictionary<FrameWork.WinUI.PageControl.Item, INavigationPanel>>(form, "panels").Values.OfType<NavigationPanel>().Single().Panel);
 
                 IMApp.MainForm.OpenConversation("zhangsan", ConversationType.C2C);
                 var chat = Field<ChatUI>(panel, "chatUI1");

@@ -48,7 +48,7 @@ namespace TorsaNor.Tests
                 form.Show();
                 Application.DoEvents();
                 var list = panel.Controls[0];
-                var pager = panel.Controls.OfType<PageContron>().Single();
+                var pager = panel.Controls.OfType<Template.Todo.PageControl>().Single();
                 Assert.Equal((10, 2), (list.Controls.Count, pager.PageCount));
 
                 pager.Refresh();

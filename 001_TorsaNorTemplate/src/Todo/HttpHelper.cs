@@ -49,7 +49,7 @@ namespace TorsaNor.Template.Todo
         /// <param name="action">请求url</param>
         /// <param name="args">参数 </param>
         /// <returns></returns>
-        public static HttpResult<T> HostPerform<T>(HttpType type, string action, System.Collections.Generic.Dictionary<string, object> args = null, string pam = null)
+        public static HttpResult<T> HostPerform<T>(HttpType type, string action, System.Collections.Generic.Dictionary<string, object> args = null, string body = null)
         {
             // Checked before building the URL, so a missing secret fails fast without any network
             // traffic.
@@ -83,17 +83,17 @@ namespace TorsaNor.Template.Todo
                         case HttpType.POST:
                             // A null body is sent as an empty string, so a POST carrying only
                             // query arguments still issues a request.
-                            result = wc.UploadString(uri, pam ?? string.Empty);
+                            result = wc.UploadString(uri, body ?? string.Empty);
                             break;
                         case HttpType.GET:
                             result = wc.DownloadString(uri);
                             break;
                         case HttpType.Upload:
-                            // Replaces the JSON content type set above; here pam is a local file
-                            // path rather than a request body.
+                            // Replaces the JSON content type set above; for an upload, body is the
+                            // path of the local file to send.
                             wc.Headers["Content-Type"] = "application/form-data";
-                            wc.QueryString["fname"] = System.IO.Path.GetFileName(pam);
-                            var file = wc.UploadFile(uri, pam);
+                            wc.QueryString["fname"] = System.IO.Path.GetFileName(body);
+                            var file = wc.UploadFile(uri, body);
                             result = System.Text.Encoding.UTF8.GetString(file);
                             break;
                         default:
@@ -135,7 +135,7 @@ namespace TorsaNor.Template.Todo
         /// <param name="action">请求url</param>
         /// <param name="args">参数 </param>
         /// <returns></returns>
-        public static async Task<HttpResult<T>> HostPerformAsync<T>(HttpType type, IM im, string action, System.Collections.Generic.Dictionary<string, object> args = null, string pam = null)
+        public static async Task<HttpResult<T>> HostPerformAsync<T>(HttpType type, IM im, string action, System.Collections.Generic.Dictionary<string, object> args = null, string body = null)
         {
             if (string.IsNullOrEmpty(im.AccessSecret))
                 throw new Exception("请设置服务端令牌");
@@ -167,15 +167,15 @@ namespace TorsaNor.Template.Todo
                         case HttpType.POST:
                             // Awaited without ConfigureAwait, so on the UI thread the continuation
                             // resumes there.
-                            result = await wc.UploadStringTaskAsync(uri, pam ?? string.Empty);
+                            result = await wc.UploadStringTaskAsync(uri, body ?? string.Empty);
                             break;
                         case HttpType.GET:
                             result = await wc.DownloadStringTaskAsync(uri);
                             break;
                         case HttpType.Upload:
                             wc.Headers["Content-Type"] = "application/form-data";
-                            wc.QueryString["fname"] = System.IO.Path.GetFileName(pam);
-                            var file = await wc.UploadFileTaskAsync(uri, pam);
+                            wc.QueryString["fname"] = System.IO.Path.GetFileName(body);
+                            var file = await wc.UploadFileTaskAsync(uri, body);
                             result = System.Text.Encoding.UTF8.GetString(file);
                             break;
                         default:

@@ -1,7 +1,7 @@
 namespace TorsaNor.Template.Todo
 {
     /// <summary>
-    /// Server-side paging reply; PageCount is meant to go to PageContron.PageCount.
+    /// Server-side paging reply; PageCount is meant to go to PageControl.PageCount.
     /// </summary>
     class PagingSearchResult
     {

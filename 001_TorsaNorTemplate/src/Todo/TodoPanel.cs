@@ -21,7 +21,7 @@ namespace TorsaNor.Template.Todo
         private readonly RadioButton completed = new RadioButton { Text = "已办", Appearance = Appearance.Button, Size = new Size(80, 28) };
         private readonly Panel list = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
         private readonly PictureBox empty = new PictureBox { Dock = DockStyle.Fill, SizeMode = PictureBoxSizeMode.CenterImage };
-        private readonly PageContron pager = new PageContron { Dock = DockStyle.Bottom };
+        private readonly PageControl pager = new PageControl { Dock = DockStyle.Bottom };
         private TodoEntity[] items = new TodoEntity[0];
 
         public TodoPanel()

@@ -12,7 +12,7 @@ namespace TorsaNor.Template.Todo
     /// Paging bar with previous and next buttons plus a "current / total" label; PageIndex is
     /// zero-based.
     /// </summary>
-    class PageContron : UserControl
+    class PageControl : UserControl
     {
         /// <summary>
         /// 当前页数 从0开始
@@ -70,7 +70,7 @@ namespace TorsaNor.Template.Todo
         private Point next_point = new Point(-1, -1);
         private bool back_next = false;
 
-        public PageContron()
+        public PageControl()
         {
             this.SetStyle(ControlStyles.ResizeRedraw, true);
             this.SetStyle(ControlStyles.Opaque, false);
@@ -81,25 +81,25 @@ namespace TorsaNor.Template.Todo
             InitializeComponent();
             Type type = this.GetType();
             // DoubleBuffered is protected on Control, so it is set through reflection.
-            PropertyInfo propert = type.GetProperty("DoubleBuffered", BindingFlags.NonPublic | BindingFlags.Instance);
-            propert.SetValue(this, true, null);
+            PropertyInfo property = type.GetProperty("DoubleBuffered", BindingFlags.NonPublic | BindingFlags.Instance);
+            property.SetValue(this, true, null);
         }
 
         private void InitializeComponent()
         {
             this.SuspendLayout();
 
-            this.Name = "PageContron";
+            this.Name = "PageControl";
             this.Size = new System.Drawing.Size(395, 40);
 
             // 事件绑定
-            this.Paint += PageContron_Paint;
+            this.Paint += PageControl_Paint;
 
             this.ResumeLayout(false);
 
         }
 
-        private void PageContron_Paint(object sender, PaintEventArgs e)
+        private void PageControl_Paint(object sender, PaintEventArgs e)
         {
             e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             e.Graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -139,9 +139,9 @@ namespace TorsaNor.Template.Todo
 
             // A 100-pixel box whose left edge starts 90 pixels from the right, so 10 pixels of it
             // fall outside the control.
-            Rectangle r3 = new Rectangle(Width - 100 + 10, 0, 100, Height);
+            Rectangle page_rec = new Rectangle(Width - 100 + 10, 0, 100, Height);
             // A total of 0 is shown as 1, so an empty result reads "1 / 1" instead of "1 / 0".
-            TextRenderer.DrawText(e.Graphics, string.Format("{0} / ", this.PageIndex + 1) + (PageCount == 0 ? 1 : PageCount).ToString(), this.Font, r3, Color.Gray, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            TextRenderer.DrawText(e.Graphics, string.Format("{0} / ", this.PageIndex + 1) + (PageCount == 0 ? 1 : PageCount).ToString(), this.Font, page_rec, Color.Gray, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
