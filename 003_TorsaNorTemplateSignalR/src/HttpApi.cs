@@ -11,12 +11,12 @@ namespace TorsaNor.Template.SignalR
         /// </summary>
         public void MemberSync(params IUserProfile[] users)
         {
-            var r = HttpMessageHelper.HostPerform<bool>(HttpType.POST, IMApp.Instance, "/api/member/sync", pam: JsonConvert.SerializeObject(users));
+            var r = HttpMessageHelper.HostPerform<bool>(HttpType.POST, IMApp.Instance, "/api/member/sync", body: JsonConvert.SerializeObject(users));
             if (r.Code != 0 || !r.Data) throw new Exception("同步用户失败！");
         }
         public void MemberSync(string pars)
         {
-            var r = HttpMessageHelper.HostPerform<bool>(HttpType.POST, IMApp.Instance, "/api/member/sync", pam: pars);
+            var r = HttpMessageHelper.HostPerform<bool>(HttpType.POST, IMApp.Instance, "/api/member/sync", body: pars);
             if (r.Code != 0 || !r.Data) throw new Exception("同步用户失败！");
         }
         /// <summary>
@@ -24,7 +24,7 @@ namespace TorsaNor.Template.SignalR
         /// </summary>
         public void DepartmentSync(string pars)
         {
-            var r = HttpMessageHelper.HostPerform<Object>(HttpType.POST, IMApp.Instance, "/api/department/sync", pam: pars);
+            var r = HttpMessageHelper.HostPerform<Object>(HttpType.POST, IMApp.Instance, "/api/department/sync", body: pars);
             if (r.Code != 0) throw new Exception("同步部门失败！");
         }
     }

@@ -94,9 +94,9 @@ namespace TorsaNor.Template.SignalR
 
         /// <summary>
         /// Runs a blocking request and deserializes the reply into HttpResult&lt;T&gt;. For POST,
-        /// pam is the JSON body; for Upload, it is the local file path.
+        /// body is the JSON text; for Upload, it is the local file path.
         /// </summary>
-        public static HttpResult<T> HostPerform<T>(HttpType type, Foundation.IM im, string action, Dictionary<string, object> args = null, string pam = null)
+        public static HttpResult<T> HostPerform<T>(HttpType type, Foundation.IM im, string action, Dictionary<string, object> args = null, string body = null)
         {
             // Fails before any network call when no secret is set, because every request carries
             // it as a header.
@@ -126,9 +126,9 @@ namespace TorsaNor.Template.SignalR
                     switch (type)
                     {
                         case HttpType.POST:
-                            // WebClient sends a POST when it uploads a string; a null pam is sent
-                            // as an empty body.
-                            result = wc.UploadString(url_string, pam == null ? string.Empty : pam);
+                            // WebClient sends a POST when it uploads a string; a null body is sent
+                            // as an empty string.
+                            result = wc.UploadString(url_string, body == null ? string.Empty : body);
                             break;
                         case HttpType.GET:
                             result = wc.DownloadString(url_string);
@@ -139,8 +139,8 @@ namespace TorsaNor.Template.SignalR
                             wc.Headers["Content-Type"] = "application/form-data";
                             // Passes the bare file name, without its directory, to the server as
                             // the "fname" query value.
-                            wc.QueryString["fname"] = System.IO.Path.GetFileName(pam);
-                            var file = wc.UploadFile(url_string, pam);
+                            wc.QueryString["fname"] = System.IO.Path.GetFileName(body);
+                            var file = wc.UploadFile(url_string, body);
                             result = System.Text.Encoding.UTF8.GetString(file);
                             break;
                         default:
@@ -173,7 +173,7 @@ namespace TorsaNor.Template.SignalR
         /// Async twin of HostPerform with the same headers, query building, error wrapping and
         /// reply parsing.
         /// </summary>
-        public static async Task<HttpResult<T>> HostPerformAsync<T>(HttpType type, Foundation.IM im, string action, Dictionary<string, object> args = null, string pam = null)
+        public static async Task<HttpResult<T>> HostPerformAsync<T>(HttpType type, Foundation.IM im, string action, Dictionary<string, object> args = null, string body = null)
         {
             if (string.IsNullOrEmpty(im.AccessSecret)) throw new Exception("请设置服务端令牌");
             var url_string = im.ServerAddress + action;
@@ -199,15 +199,15 @@ namespace TorsaNor.Template.SignalR
                     switch (type)
                     {
                         case HttpType.POST:
-                            result = await wc.UploadStringTaskAsync(url_string, pam == null ? string.Empty : pam);
+                            result = await wc.UploadStringTaskAsync(url_string, body == null ? string.Empty : body);
                             break;
                         case HttpType.GET:
                             result = await wc.DownloadStringTaskAsync(url_string);
                             break;
                         case HttpType.Upload:
                             wc.Headers["Content-Type"] = "application/form-data";
-                            wc.QueryString["fname"] = System.IO.Path.GetFileName(pam);
-                            var file = await wc.UploadFileTaskAsync(url_string, pam);
+                            wc.QueryString["fname"] = System.IO.Path.GetFileName(body);
+                            var file = await wc.UploadFileTaskAsync(url_string, body);
                             result = System.Text.Encoding.UTF8.GetString(file);
                             break;
                         default:

@@ -103,8 +103,8 @@ namespace TorsaNor.Template.SignalR
                 // from this user raises an exception and is not passed to OnMsgReceive.
                 connection.On<string>("ReceiveMessage", (message) =>
                 {
-                    var serializer = JsonConvert.DeserializeObject<JArray>(message);
-                    var msgs = serializer.Select(x => MessageHelper.BuildMessage(x.ToObject<JObject>())).ToArray();
+                    var array = JsonConvert.DeserializeObject<JArray>(message);
+                    var msgs = array.Select(x => MessageHelper.BuildMessage(x.ToObject<JObject>())).ToArray();
                     if (msgs.Where(x => x.IsFromSelf).Count() > 0)
                     {
                         throw new Exception("新消息来自于自己");
@@ -325,29 +325,29 @@ namespace TorsaNor.Template.SignalR
         public async void GetConversationMessage(string conv_id, ConversationType conv_type, CommCallback<IMessage[]> callback)
         {
             var msgStr = await connection.InvokeAsync<string>("GetConversationMessage", conv_id, null);
-            var jarray = JsonConvert.DeserializeObject<HttpResult<JArray>>(msgStr);
+            var result = JsonConvert.DeserializeObject<HttpResult<JArray>>(msgStr);
             // On a nonzero code the callback receives an empty array, never null.
             var messages = new IMessage[0];
-            if (jarray.Code == 0)
+            if (result.Code == 0)
             {
-                messages = jarray.Data.Select(x => MessageHelper.BuildMessage(x.ToObject<JObject>())).ToArray();
+                messages = result.Data.Select(x => MessageHelper.BuildMessage(x.ToObject<JObject>())).ToArray();
                 // The server's order is reversed before the messages reach the callback.
                 messages = messages.Reverse().ToArray();
             }
-            callback?.Invoke(new CommCallbackEventArgs<IMessage[]>(jarray.Code, jarray.Message, messages));
+            callback?.Invoke(new CommCallbackEventArgs<IMessage[]>(result.Code, result.Message, messages));
         }
         public async void GetConversationMessage(string conv_id, ConversationType conv_type, IMessage last_msg, int count, CommCallback<IMessage[]> callback)
         {
             // Paging continues from last_msg's Id, so last_msg must not be null.
             var msgStr = await connection.InvokeAsync<string>("GetConversationMessage", conv_id, last_msg.Id);
-            var jarray = JsonConvert.DeserializeObject<HttpResult<JArray>>(msgStr);
+            var result = JsonConvert.DeserializeObject<HttpResult<JArray>>(msgStr);
             var messages = new IMessage[0];
-            if (jarray.Code == 0)
+            if (result.Code == 0)
             {
-                messages = jarray.Data.Select(x => MessageHelper.BuildMessage(x.ToObject<JObject>())).ToArray();
+                messages = result.Data.Select(x => MessageHelper.BuildMessage(x.ToObject<JObject>())).ToArray();
                 messages = messages.Reverse().ToArray();
             }
-            callback?.Invoke(new CommCallbackEventArgs<IMessage[]>(jarray.Code, jarray.Message, messages));
+            callback?.Invoke(new CommCallbackEventArgs<IMessage[]>(result.Code, result.Message, messages));
         }
 
         public async void GetLoadHistory(string conv_id, ConversationType conversationType, string keyword, int page, CommCallback<LoadHistoryingEventArgs> callback)
@@ -386,7 +386,7 @@ namespace TorsaNor.Template.SignalR
 
         public async void SendFaceMsg(string conv_id, ConversationType conv_type, int index, CommCallback<IMessage> callback = null)
         {
-            var msg = new ServierMessage()
+            var msg = new ServerMessage()
             {
                 Body = new[]
                 { new MessageBodyInformation(MessageType.Face, new FaceMessageBody(index)) },
@@ -421,15 +421,15 @@ namespace TorsaNor.Template.SignalR
                 FileInfo file = new FileInfo(fileName);
                 if (file != null && file.Exists)
                 {
-                    var fill_body = new FileMessageBody()
+                    var file_body = new FileMessageBody()
                     {
                         FilePath = fileName,
-                        FileSize = long.Parse(file.Length.ToString()),
+                        FileSize = file.Length,
                         FileName = file.Name
                     };
-                    var msg = new ServierMessage()
+                    var msg = new ServerMessage()
                     {
-                        Body = new[] { new MessageBodyInformation(MessageType.File, fill_body) },
+                        Body = new[] { new MessageBodyInformation(MessageType.File, file_body) },
                         Sender = UserID,
                         ClientTime = DateTime.Now,
                         ConvId = conv_id,
@@ -446,7 +446,7 @@ namespace TorsaNor.Template.SignalR
                         args?.Callback(new CommCallbackEventArgs<IMessage>(result.Code, result.Message, msg));
                         return;
                     }
-                    fill_body.Url = result.Data;
+                    file_body.Url = result.Data;
                     var res_json = await connection.InvokeAsync<string>("SendMessage", JsonConvert.SerializeObject(msg));
                     var msg_result = JsonConvert.DeserializeObject<HttpResult<string>>(res_json);
                     args?.Callback(new CommCallbackEventArgs<IMessage>(msg_result.Code, msg_result.Message, msg));
@@ -459,7 +459,7 @@ namespace TorsaNor.Template.SignalR
             // Null text and text of only whitespace are refused.
             if (string.IsNullOrEmpty(message?.Trim())) throw new Exception("不能发送空消息");
 
-            var msg = new ServierMessage() { Body = new[] { new MessageBodyInformation(MessageType.Text, new TextMessageBody(message)) }, ConvType = conv_type, ConvId = conv_id, ClientTime = DateTime.Now, IsFromSelf = true };
+            var msg = new ServerMessage() { Body = new[] { new MessageBodyInformation(MessageType.Text, new TextMessageBody(message)) }, ConvType = conv_type, ConvId = conv_id, ClientTime = DateTime.Now, IsFromSelf = true };
             msg.Sender = UserID;
             var args = new MsgSendingEventArgs(msg);
             MsgSending?.Invoke(this, args);
@@ -523,7 +523,7 @@ namespace TorsaNor.Template.SignalR
                     image_body.ThumbPicHeight = image.Height;
                     image_body.ThumbPicWidth = image.Width;
                 }
-                var msg = new ServierMessage()
+                var msg = new ServerMessage()
                 {
                     Body = new[] { new MessageBodyInformation(MessageType.Image, image_body) },
                     Sender = UserID,
@@ -561,7 +561,7 @@ namespace TorsaNor.Template.SignalR
             // The template must carry a TemplateID; without one nothing is raised to MsgSending
             // and nothing is sent.
             if (string.IsNullOrEmpty(template.TemplateID)) throw new Exception("未提供 TemplateID");
-            var msg = new ServierMessage()
+            var msg = new ServerMessage()
             {
                 Body = new[]
                     { new MessageBodyInformation(MessageType.Template, template) },
@@ -598,8 +598,8 @@ namespace TorsaNor.Template.SignalR
             if (info.Exists)
             {
                 // The limit is in bytes: 28 MB is 28 * 1024 * 1024 = 29,360,128.
-                long kb = mb * 1024 * 1024;
-                if (info.Length > kb)
+                long bytes = mb * 1024 * 1024;
+                if (info.Length > bytes)
                 {
                     isSendMsg = false;
                 }
@@ -661,7 +661,7 @@ namespace TorsaNor.Template.SignalR
             {
                 // A face image must be at most 256 * 1024 = 262,144 bytes. Larger files are shrunk
                 // into a uniquely named file under the temp "thumbnail" folder, created if missing.
-                long len = Convert.ToInt64(256 * 1024 * 1.0d);
+                long len = 256 * 1024;
                 if (file.Length > len)
                 {
                     string tempPath = Path.Combine(Path.GetTempPath(), "thumbnail", Guid.NewGuid().ToString() + Path.GetExtension(path));
@@ -683,7 +683,7 @@ namespace TorsaNor.Template.SignalR
                         var thumbnail_info = new FileInfo(tempPath);
                         // One reduction pass only; if the result is still over 256 KB the update
                         // is abandoned with an exception.
-                        if (thumbnail_info.Length > 256 * 1024 * 1.0d)
+                        if (thumbnail_info.Length > len)
                             throw new Exception("图片过大");
                         path = tempPath;
                     }
@@ -722,8 +722,7 @@ namespace TorsaNor.Template.SignalR
                 // 将图片以字节流形式保存在缓冲区       
                 using (FileStream fs = File.OpenRead(path))
                 {
-                    int filelength = 0;
-                    filelength = (int)fs.Length;
+                    int filelength = (int)fs.Length;
                     Byte[] image = new Byte[filelength];
                     // The whole file is read into memory, and the image is built from that copy
                     // rather than from the file.
@@ -738,12 +737,12 @@ namespace TorsaNor.Template.SignalR
         {
             try
             {
-                Image.GetThumbnailImageAbort callb = new Image.GetThumbnailImageAbort(() => false);
+                Image.GetThumbnailImageAbort abort = new Image.GetThumbnailImageAbort(() => false);
                 int iNewWidth = Convert.ToInt32(img.Width * Percent);
                 int iNewHeight = Convert.ToInt32(img.Height * Percent);
                 // Width and height are scaled by the same factor, keeping the aspect ratio. The
                 // result is always saved as JPEG, whatever the path's extension.
-                Image bmpThumb = img.GetThumbnailImage(iNewWidth, iNewHeight, callb, new IntPtr());
+                Image bmpThumb = img.GetThumbnailImage(iNewWidth, iNewHeight, abort, new IntPtr());
                 bmpThumb.Save(targetFilePath, ImageFormat.Jpeg);
                 bmpThumb.Dispose();
                 return true;

@@ -16,7 +16,7 @@ namespace TorsaNor.Template.SignalR
         {
             // Copies the plain fields first; Body is JsonIgnore'd and is filled in from the raw
             // BodyStr array below.
-            var msg = json.ToObject<SignaIRMessage>();
+            var msg = json.ToObject<SignalRMessage>();
             List<MessageBodyInformation> list = new List<MessageBodyInformation>();
             foreach (var b in msg.BodyStr)
             {

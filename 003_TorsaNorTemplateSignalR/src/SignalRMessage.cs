@@ -10,7 +10,7 @@ namespace TorsaNor.Template.SignalR
     /// <summary>
     /// Message type with no JSON mapping of its own; ServerTime is ignored and Body is used as is.
     /// </summary>
-    public class ServierMessage : IMessage
+    public class ServerMessage : IMessage
     {
         public string Id { get; set; }
 
@@ -46,7 +46,7 @@ namespace TorsaNor.Template.SignalR
     /// Message as received from the server. Body is filled later by MessageHelper.BuildMessage from
     /// BodyStr.
     /// </summary>
-    public class SignaIRMessage : IMessage
+    public class SignalRMessage : IMessage
     {
         /// <summary>
         /// MinValue marks "not computed yet". The value is computed once on first read and cached.
