@@ -15,13 +15,11 @@ namespace TorsaNor.Foundation
 
         Image Icon { get; }
 
-        /// <summary>
-        /// Startup gets the container so the plug-in can register its services.
-        /// </summary>
         ApplicationTypeEnum Type { get; }
 
         /// <summary>
         /// 加载DLL
+        /// Startup gets the container so the plug-in can register its services.
         /// </summary>
         /// <param name="container"></param>
         void Startup(IApplicationContainer container);

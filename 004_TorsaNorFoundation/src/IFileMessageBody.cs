@@ -6,10 +6,10 @@ namespace TorsaNor.Foundation
         /// 本地文件。
         /// </summary>
         string FilePath { get; set; }
+        string FileName { get; set; }
         /// <summary>
         /// FileSize is a long so it can hold sizes above 2 GB.
         /// </summary>
-        string FileName { get; set; }
         long FileSize { get; set; }
         string Url { get; set; }
     }

@@ -1,10 +1,10 @@
 namespace TorsaNor.Foundation
 {
+    /// <summary>
+    /// Connection states.
+    /// </summary>
     public enum NetworkStatus
     {
-        /// <summary>
-        /// Connection states.
-        /// </summary>
         Connected,
         Disconnected,
         Connecting,
