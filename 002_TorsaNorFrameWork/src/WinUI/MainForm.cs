@@ -1080,14 +1080,14 @@ namespace TorsaNor.FrameWork.WinUI
                     }
                     // Workbench panels are always hidden when leaving the workbench tab, even with
                     // no conversation selected.
-                    HIdeCustomPanel();
+                    HideCustomPanel();
                     break;
                 case "contacts":
                     this.splitContainer1.Visible = true;
                     this.panel4.Visible = true;
                     this.conversationUI1.Visible = false;
                     this.contactControl1.Visible = true; 
-                    HIdeCustomPanel();
+                    HideCustomPanel();
                     break;
                 case "work":
                     this.splitContainer1.Visible = true;
@@ -1104,7 +1104,7 @@ namespace TorsaNor.FrameWork.WinUI
                         if (applicationInfo != null) customPanels[applicationInfo].Visible = true; 
                     }
 
-                    HIdeChatPanel();
+                    HideChatPanel();
                     break;
               
             }
@@ -1925,14 +1925,14 @@ namespace TorsaNor.FrameWork.WinUI
         /// <summary>
         /// 隐藏自定义面板
         /// </summary>
-        private void HIdeCustomPanel()
+        private void HideCustomPanel()
         {
             foreach (var item in customPanels)
             {
                 if (item.Value.Visible) item.Value.Visible = false;
             }
         }
-        private void HIdeChatPanel()
+        private void HideChatPanel()
         {
             this.label1.Visible = false;
             this.splitContainer3.Visible = false; 
@@ -2002,8 +2002,8 @@ namespace TorsaNor.FrameWork.WinUI
 
                 // The chat area and the other workbench panels are hidden, so only the chosen
                 // application's panel is visible.
-                HIdeChatPanel();
-                HIdeCustomPanel();
+                HideChatPanel();
+                HideCustomPanel();
                 customPanels[item].Visible = true;
             }
         }
