@@ -1553,12 +1553,12 @@ namespace TorsaNor.FrameWork.WinUI
                     UpdateGroupName();
                     break;
                 case "UpdateAvatr":
-                    UpdataAcatr();
+                    UpdateGroupAvatar();
                     break;
             }
         }
 
-        private void UpdataAcatr()
+        private void UpdateGroupAvatar()
         {
             ErrorForm form = new ErrorForm("暂不支持修改群头像", null);
             form.ShowDialog();
