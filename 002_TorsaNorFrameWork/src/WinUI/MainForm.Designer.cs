@@ -37,7 +37,7 @@ namespace TorsaNor.FrameWork.WinUI
         private ToolStripMenuItem AddUser;
         private ToolStripMenuItem Modify;
         private ToolStripMenuItem UpdateName;
-        private ToolStripMenuItem UpdateAvatr;
+        private ToolStripMenuItem UpdateAvatar;
         private Label label8;
         private ToolStripMenuItem ToolStripMenuItem;
         private Panel panel4;
@@ -108,7 +108,7 @@ namespace TorsaNor.FrameWork.WinUI
             this.AddUser = new System.Windows.Forms.ToolStripMenuItem();
             this.Modify = new System.Windows.Forms.ToolStripMenuItem();
             this.UpdateName = new System.Windows.Forms.ToolStripMenuItem();
-            this.UpdateAvatr = new System.Windows.Forms.ToolStripMenuItem();
+            this.UpdateAvatar = new System.Windows.Forms.ToolStripMenuItem();
             this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
             ((System.ComponentModel.ISupportInitialize)(this.splitContainer1)).BeginInit();
             this.splitContainer1.Panel1.SuspendLayout();
@@ -568,7 +568,7 @@ namespace TorsaNor.FrameWork.WinUI
             this.AddUser,
             this.Modify,
             this.UpdateName,
-            this.UpdateAvatr});
+            this.UpdateAvatar});
             this.contextMenuStrip2.Name = "contextMenuStrip2";
             this.contextMenuStrip2.ShowImageMargin = false;
             this.contextMenuStrip2.ShowItemToolTips = false;
@@ -596,12 +596,12 @@ namespace TorsaNor.FrameWork.WinUI
             this.UpdateName.Size = new System.Drawing.Size(220, 42);
             this.UpdateName.Text = "修改群名称";
             // 
-            // UpdateAvatr
+            // UpdateAvatar
             // 
-            this.UpdateAvatr.AutoSize = false;
-            this.UpdateAvatr.Name = "UpdateAvatr";
-            this.UpdateAvatr.Size = new System.Drawing.Size(220, 42);
-            this.UpdateAvatr.Text = "修改群头像";
+            this.UpdateAvatar.AutoSize = false;
+            this.UpdateAvatar.Name = "UpdateAvatar";
+            this.UpdateAvatar.Size = new System.Drawing.Size(220, 42);
+            this.UpdateAvatar.Text = "修改群头像";
             // 
             // MainForm
             // 

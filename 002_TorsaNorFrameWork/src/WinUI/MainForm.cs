@@ -1552,7 +1552,7 @@ namespace TorsaNor.FrameWork.WinUI
                 case "UpdateName":
                     UpdateGroupName();
                     break;
-                case "UpdateAvatr":
+                case "UpdateAvatar":
                     UpdateGroupAvatar();
                     break;
             }
