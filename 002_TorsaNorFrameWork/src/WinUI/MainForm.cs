@@ -793,7 +793,7 @@ namespace TorsaNor.FrameWork.WinUI
                             foreach (IGroupMemberInfo groupMemberInfo in args.ReturenValue)
                             {
 
-                                GroupMemberInfo gmi = new GroupMemberInfo()
+                                GroupMemberInfo member = new GroupMemberInfo()
                                 {
                                     JoinTime = groupMemberInfo.JoinTime,
                                     UserID = groupMemberInfo.UserID,
@@ -801,7 +801,7 @@ namespace TorsaNor.FrameWork.WinUI
                                     UserInfo = getUserProfile(groupMemberInfo.UserID)
                                 };
 
-                                groupMemberInfos.Add(gmi);
+                                groupMemberInfos.Add(member);
                             }
 
                             get_Member();
@@ -977,13 +977,13 @@ namespace TorsaNor.FrameWork.WinUI
                             Image old = Clipboard.GetImage();
                             if (old != null) Clipboard.Clear();
 
-                            using (System.Diagnostics.Process p = new System.Diagnostics.Process())
+                            using (System.Diagnostics.Process process = new System.Diagnostics.Process())
                             {
-                                p.StartInfo.FileName = fullName;
-                                p.EnableRaisingEvents = true;
-                                p.Start();
+                                process.StartInfo.FileName = fullName;
+                                process.EnableRaisingEvents = true;
+                                process.Start();
                                 // This blocks the UI thread until the capture tool exits.
-                                p.WaitForExit();
+                                process.WaitForExit();
                             }
 
                             Image image = Clipboard.GetImage();
@@ -1447,8 +1447,8 @@ namespace TorsaNor.FrameWork.WinUI
             else if (groupMemberInfo.MemberRole == GroupMemberRole.Admin)
             {
                 // The admin badge sits 8 px further left than the owner badge.
-                Rectangle r = new Rectangle(e.Bounds.Right - 16 - 8 - 8, e.Bounds.Y + (e.Bounds.Height - 16) / 2, 16, 16);
-                e.Graphics.DrawImage(Resources.group_admin, r, new Rectangle(0, 0, 16, 16), GraphicsUnit.Pixel);
+                Rectangle badgeRect = new Rectangle(e.Bounds.Right - 16 - 8 - 8, e.Bounds.Y + (e.Bounds.Height - 16) / 2, 16, 16);
+                e.Graphics.DrawImage(Resources.group_admin, badgeRect, new Rectangle(0, 0, 16, 16), GraphicsUnit.Pixel);
             }
 
         }
@@ -1468,11 +1468,11 @@ namespace TorsaNor.FrameWork.WinUI
 
         private void listBox1_DoubleClick(object sender, EventArgs e)
         {
-            GroupMemberInfo group = listBox1.SelectedItem as GroupMemberInfo;
+            GroupMemberInfo member = listBox1.SelectedItem as GroupMemberInfo;
             // Double-clicking yourself opens nothing.
-            if (group != null && group.UserID != im.UserID)
+            if (member != null && member.UserID != im.UserID)
             {
-                creationConversation(group.UserID, ConversationType.C2C, group.UserInfo.NickName, group.UserInfo.Face);
+                creationConversation(member.UserID, ConversationType.C2C, member.UserInfo.NickName, member.UserInfo.Face);
             }
 
         }
@@ -1508,10 +1508,10 @@ namespace TorsaNor.FrameWork.WinUI
         {
             if (im.Status != LoginStatus.Logined) return;
             string name;
-            GroupAddForm form1 = new GroupAddForm();
+            GroupAddForm groupAddForm = new GroupAddForm();
             // GroupAddForm returns the id, name and notice. The group is then created on the
             // server and opened locally only after a successful reply.
-            if (form1.ShowForm(out string id, out name, out string notification) == DialogResult.OK)
+            if (groupAddForm.ShowForm(out string id, out name, out string notification) == DialogResult.OK)
             {
                 im.GroupCreate(id, name, notification, (CommCallbackEventArgs<IGroupDetailInfo> args) =>
                 {
@@ -1665,7 +1665,7 @@ namespace TorsaNor.FrameWork.WinUI
                                 foreach (IGroupMemberInfo groupMemberInfo in args1.ReturenValue)
                                 {
 
-                                    GroupMemberInfo gmi = new GroupMemberInfo()
+                                    GroupMemberInfo member = new GroupMemberInfo()
                                     {
                                         JoinTime = groupMemberInfo.JoinTime,
                                         UserID = groupMemberInfo.UserID,
@@ -1673,7 +1673,7 @@ namespace TorsaNor.FrameWork.WinUI
                                         UserInfo = getUserProfile(groupMemberInfo.UserID)
                                     };
 
-                                    groupMemberInfos.Add(gmi);
+                                    groupMemberInfos.Add(member);
                                 }
                                 this.listBox1.Items.Clear();
                                 foreach (GroupMemberInfo groupMemberInfo in groupMemberInfoCache[ID])
@@ -1854,9 +1854,9 @@ namespace TorsaNor.FrameWork.WinUI
         {
             // Only the first dropped file is sent. It always goes through SendFile, whatever its
             // type.
-            string filenames = ((Array)e.Data.GetData(DataFormats.FileDrop)).GetValue(0).ToString();
+            string fileName = ((Array)e.Data.GetData(DataFormats.FileDrop)).GetValue(0).ToString();
             
-            SendFile(filenames);
+            SendFile(fileName);
         }
 
         private void chatUI1_DragEnter(object sender, DragEventArgs e)
@@ -1900,10 +1900,10 @@ namespace TorsaNor.FrameWork.WinUI
                     }
                 }
 
-                int itemHeight = 23;
+                int iconSize = 23;
                 // With the 34 px item height, the icon is offset (34 − 23) / 2 = 5 px from the row
                 // top.
-                Rectangle rectangle = new Rectangle(e.Bounds.X + 10, e.Bounds.Y + (e.Bounds.Height - itemHeight) / 2, itemHeight, itemHeight);
+                Rectangle rectangle = new Rectangle(e.Bounds.X + 10, e.Bounds.Y + (e.Bounds.Height - iconSize) / 2, iconSize, iconSize);
                 e.Graphics.DrawImage(applicationInfo.Icon, rectangle);
 
                 using (Font font= new Font("微软雅黑", 10.5f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(134))))
