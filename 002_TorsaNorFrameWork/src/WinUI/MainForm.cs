@@ -1507,11 +1507,10 @@ namespace TorsaNor.FrameWork.WinUI
         private void toolStripMenuItem2_Click(object sender, EventArgs e)
         {
             if (im.Status != LoginStatus.Logined) return;
-            string name;
             GroupAddForm groupAddForm = new GroupAddForm();
             // GroupAddForm returns the id, name and notice. The group is then created on the
             // server and opened locally only after a successful reply.
-            if (groupAddForm.ShowForm(out string id, out name, out string notification) == DialogResult.OK)
+            if (groupAddForm.ShowForm(out string id, out string name, out string notification) == DialogResult.OK)
             {
                 im.GroupCreate(id, name, notification, (CommCallbackEventArgs<IGroupDetailInfo> args) =>
                 {
@@ -1828,9 +1827,8 @@ namespace TorsaNor.FrameWork.WinUI
 
             void Complete()
             {
-                CommCallback<IContacts[]> commCallback = callback;
-                if (commCallback == null) return;
-                commCallback(new CommCallbackEventArgs<IContacts[]>(0, "", contactControl1.ContactCollection.ToArray()));
+                if (callback == null) return;
+                callback(new CommCallbackEventArgs<IContacts[]>(0, "", contactControl1.ContactCollection.ToArray()));
             }
             
         }
