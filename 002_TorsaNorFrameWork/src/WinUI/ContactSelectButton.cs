@@ -41,7 +41,7 @@ namespace TorsaNor.FrameWork.WinUI
         [Description("值变化之后调用")]
         public event EventHandler<bool> ValueChanged;
 
-        Point mouseLotn = Point.Empty;
+        Point mouseLocation = Point.Empty;
         [Description("是否选中了群组")]
         [DefaultValue(typeof(bool), "false")]
         public bool SelectGroup
@@ -77,11 +77,11 @@ namespace TorsaNor.FrameWork.WinUI
                     selectRecs["group"] = rightRec;
                     Rectangle leftRec = new Rectangle(innerRectangle.X + 2, innerRectangle.Y + 1, innerRectangle.Width / 2, innerRectangle.Height - 2);
                     selectRecs["dep"] = leftRec;
-                    using (var selctBrush = new SolidBrush(Color.FromArgb(255, 255, 255)))
+                    using (var selectBrush = new SolidBrush(Color.FromArgb(255, 255, 255)))
                     {
                         // The white rounded fill marks whichever half is currently selected.
                         using (var path = (SelectGroup ? rightRec : leftRec).GetRoundPath(3))
-                            e.Graphics.FillPath(selctBrush, path);
+                            e.Graphics.FillPath(selectBrush, path);
                         var colorTemp = Color.Empty;
                         var colorFont = Color.Empty;
                         if (SelectGroup)
@@ -96,9 +96,9 @@ namespace TorsaNor.FrameWork.WinUI
                         }
                         // Hovering over a half turns its label black, overriding the grey used for
                         // the unselected half.
-                        if (rightRec.Contains(mouseLotn))
+                        if (rightRec.Contains(mouseLocation))
                             colorTemp = Color.Black;
-                        else if (leftRec.Contains(mouseLotn))
+                        else if (leftRec.Contains(mouseLocation))
                             colorFont = Color.Black;
                         using (var font = new Font("微软雅黑", 9))
                         {
@@ -112,7 +112,7 @@ namespace TorsaNor.FrameWork.WinUI
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            this.mouseLotn = e.Location;
+            this.mouseLocation = e.Location;
             this.Refresh();
         }
         protected override void OnMouseDown(MouseEventArgs e)
