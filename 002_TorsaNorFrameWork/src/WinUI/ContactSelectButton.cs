@@ -82,28 +82,28 @@ namespace TorsaNor.FrameWork.WinUI
                         // The white rounded fill marks whichever half is currently selected.
                         using (var path = (SelectGroup ? rightRec : leftRec).GetRoundPath(3))
                             e.Graphics.FillPath(selectBrush, path);
-                        var colorTemp = Color.Empty;
-                        var colorFont = Color.Empty;
+                        var groupColor = Color.Empty;
+                        var departmentColor = Color.Empty;
                         if (SelectGroup)
                         {
-                            colorTemp = Color.Black;
-                            colorFont = Color.FromArgb(136, 140, 132);
+                            groupColor = Color.Black;
+                            departmentColor = Color.FromArgb(136, 140, 132);
                         }
                         else
                         {
-                            colorFont = Color.Black;
-                            colorTemp = Color.FromArgb(136, 140, 132);
+                            departmentColor = Color.Black;
+                            groupColor = Color.FromArgb(136, 140, 132);
                         }
                         // Hovering over a half turns its label black, overriding the grey used for
                         // the unselected half.
                         if (rightRec.Contains(mouseLocation))
-                            colorTemp = Color.Black;
+                            groupColor = Color.Black;
                         else if (leftRec.Contains(mouseLocation))
-                            colorFont = Color.Black;
+                            departmentColor = Color.Black;
                         using (var font = new Font("微软雅黑", 9))
                         {
-                            TextRenderer.DrawText(e.Graphics, "部门", font, leftRec, colorFont, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
-                            TextRenderer.DrawText(e.Graphics, "群组", font, rightRec, colorTemp, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                            TextRenderer.DrawText(e.Graphics, "部门", font, leftRec, departmentColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                            TextRenderer.DrawText(e.Graphics, "群组", font, rightRec, groupColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                         }
                     }
                 }
