@@ -177,13 +177,13 @@ namespace TorsaNor.FrameWork.WinUI
                         e.Graphics.DrawString(key.ToString(), this.font, brush, rect);
                     y += (this.font.Height + 8);
 
-                    foreach (var dic in index[key.ToString()])
+                    foreach (var item in index[key.ToString()])
                     {
                         Rectangle clip_rect = new Rectangle(0, y - scroll, width, height);
-                        item_rect[dic] = clip_rect;
+                        item_rect[item] = clip_rect;
                         y += clip_rect.Height;
                         PaintEventArgs eventArgs = new PaintEventArgs(e.Graphics, clip_rect);
-                        this.DrawItemBuilder(eventArgs, dic);
+                        this.DrawItemBuilder(eventArgs, item);
                     }
                 }
             }
@@ -307,7 +307,7 @@ namespace TorsaNor.FrameWork.WinUI
         {
             ContactItem focus_item = null;
             mouse_location = e.Location;
-            Cursor mouse = Cursors.Default;
+            Cursor cursor = Cursors.Default;
 
             if (!this.get_vertical_scroll_rectangle().Contains(e.Location))
             {
@@ -317,14 +317,14 @@ namespace TorsaNor.FrameWork.WinUI
                     if (item.Value.Contains(e.Location))
                     {
                         focus_item = item.Key;
-                        mouse = Cursors.Hand;
+                        cursor = Cursors.Hand;
                         break;
                     }
                 }
             }
 
-            if (this.Cursor != mouse)
-                this.Cursor = mouse;
+            if (this.Cursor != cursor)
+                this.Cursor = cursor;
 
             // Repaints only when the hovered item changes, which avoids a redraw on every mouse
             // move.
