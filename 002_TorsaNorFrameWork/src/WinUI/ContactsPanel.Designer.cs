@@ -253,14 +253,14 @@ namespace TorsaNor.FrameWork.WinUI
 
                 if (result.Code == 0)
                 {
-                    this.BuildDepeControl(result.ReturenValue);
+                    this.BuildDepartmentTree(result.ReturenValue);
                 }
             }));
             // The members shown follow the reloaded lists, as when the view is switched.
             this.ContactSelectButton1_ValueChanged(this, this.contactSelectButton1.SelectGroup);
         }
 
-        private void BuildDepeControl(IDepartmentItem[] deps)
+        private void BuildDepartmentTree(IDepartmentItem[] deps)
         {
             var e = new DepartmentBuildState() { deps = deps };
             var deps_root=e.deps.Where(x => string.IsNullOrEmpty(x.ParentID)).ToArray();
