@@ -640,9 +640,9 @@ namespace TorsaNor.FrameWork.WinUI
 
         private System.Drawing.Rectangle Button_rec = Rectangle.Empty;
 
-        private Point msg_btn = new Point(-1, -1);
+        private Point msg_btn_point = new Point(-1, -1);
         private Rectangle edit_group_rec = new Rectangle();
-        private Point edit_group_print = new Point(-1, -1);
+        private Point edit_group_point = new Point(-1, -1);
         private bool edit_group_select = false;
         private Rectangle delete_group_user_rec = new Rectangle();
 
@@ -681,7 +681,7 @@ namespace TorsaNor.FrameWork.WinUI
                         if (item.OwnerAccount == IMApp.Instance.UserID)
                         {
                             this.edit_group_rec = new Rectangle(rect_st.X + size_t.Width, rect_st.Y, size_t.Height, size_t.Height);
-                            if (this.edit_group_rec.Contains(this.edit_group_print))
+                            if (this.edit_group_rec.Contains(this.edit_group_point))
                             {
                                 using (var b = new SolidBrush(Color.FromArgb(233, 233, 233)))
                                 {
@@ -706,7 +706,7 @@ namespace TorsaNor.FrameWork.WinUI
                         var rect_btn = new Rectangle(rect_s.Width - 100 - 20, rect_s.Height - 40 - 10, 100, 40);
                         this.Button_rec = rect_btn;
                         var color = Color.Empty;
-                        if (rect_btn.Contains(this.msg_btn))
+                        if (rect_btn.Contains(this.msg_btn_point))
                             color = Color.FromArgb(91, 152, 255);
                         else
                             color = Color.FromArgb(51, 112, 255);
@@ -783,8 +783,8 @@ namespace TorsaNor.FrameWork.WinUI
 
         private void Panel2_MouseMove(object sender, MouseEventArgs e)
         {
-            this.msg_btn = e.Location;
-            this.edit_group_print = e.Location;
+            this.msg_btn_point = e.Location;
+            this.edit_group_point = e.Location;
             if (this.Button_rec.Contains(e.Location))
             {
                 if (this.need_inval)
