@@ -203,9 +203,9 @@ namespace TorsaNor.FrameWork.WinUI
         {
             public IDepartmentItem[] deps;
         };
-        private static void AppendChildDepartments(IDepartmentItem item, Marmat.Forms.Skin.TreeNode node, ref ContactsPanel.DepartmentBuildState e)
+        private static void AppendChildDepartments(IDepartmentItem item, Marmat.Forms.Skin.TreeNode node, ref ContactsPanel.DepartmentBuildState state)
         {
-            var deps_child = e.deps.Where(x => x.ParentID == item.Id).ToArray();
+            var deps_child = state.deps.Where(x => x.ParentID == item.Id).ToArray();
             if (deps_child.Count() > 0)
             {
                 foreach (var row in deps_child)
@@ -216,7 +216,7 @@ namespace TorsaNor.FrameWork.WinUI
                         Tag = row,
                     };
                     node.Nodes.Add(node_c);
-                    AppendChildDepartments(row, node_c, ref e);
+                    AppendChildDepartments(row, node_c, ref state);
                 }
             }
         }
@@ -262,8 +262,8 @@ namespace TorsaNor.FrameWork.WinUI
 
         private void BuildDepartmentTree(IDepartmentItem[] deps)
         {
-            var e = new DepartmentBuildState() { deps = deps };
-            var deps_root=e.deps.Where(x => string.IsNullOrEmpty(x.ParentID)).ToArray();
+            var state = new DepartmentBuildState() { deps = deps };
+            var deps_root=state.deps.Where(x => string.IsNullOrEmpty(x.ParentID)).ToArray();
             foreach (var item in deps_root)
             {
                 var node = new Marmat.Forms.Skin.TreeNode
@@ -273,7 +273,7 @@ namespace TorsaNor.FrameWork.WinUI
                 };
                 this.treeView1.Nodes.Add(node);
                 //  先一级一级的添加上。
-                AppendChildDepartments(item, node, ref e);
+                AppendChildDepartments(item, node, ref state);
             }
         }
 
@@ -301,8 +301,8 @@ namespace TorsaNor.FrameWork.WinUI
 
                         this.layoutView1.Items.Clear();
                         this.layoutView1.Items.AddRange(items);
-                        var items_ = items.Where(x => x.MemberRole == GroupMemberRole.GroupManager || x.MemberRole == GroupMemberRole.Admin);
-                        if (items_.Any(x => x.UserID == IMApp.Instance.UserID))
+                        var managers = items.Where(x => x.MemberRole == GroupMemberRole.GroupManager || x.MemberRole == GroupMemberRole.Admin);
+                        if (managers.Any(x => x.UserID == IMApp.Instance.UserID))
                             this.layoutView1.Items.Insert(0, "添加成员");
                     }
                     this.panel2.Refresh();
@@ -367,11 +367,11 @@ namespace TorsaNor.FrameWork.WinUI
                 });
                 var dlg = SystemCommand.GetService<IUserSelect>();
                 dlg.Init(false, contacts.ToArray());
-                if (dlg.Open(out IContacts[] selectes) == DialogResult.OK)
+                if (dlg.Open(out IContacts[] selected) == DialogResult.OK)
                 {
-                    if (selectes.Count() > 0)
+                    if (selected.Count() > 0)
                     {
-                        IMApp.Instance.GroupAddMember(g.Id, selectes.Select(x => x.Id).ToArray(), new CommCallback<string[]>((CommCallbackEventArgs<string[]> args) =>
+                        IMApp.Instance.GroupAddMember(g.Id, selected.Select(x => x.Id).ToArray(), new CommCallback<string[]>((CommCallbackEventArgs<string[]> args) =>
                         {
                             if (args.Code == 0)
                                 this.LoadGroupUsers();
@@ -504,9 +504,9 @@ namespace TorsaNor.FrameWork.WinUI
                 }
             }
 
-            var leave = e.Node.Level * this.treeView1.Indent;
+            var indent = e.Node.Level * this.treeView1.Indent;
             var rect_t = e.Bounds;
-            var rect_i = new Rectangle(leave + 10, (e.Bounds.Height - 16) / 2 + e.Bounds.Y, 16, 16);
+            var rect_i = new Rectangle(indent + 10, (e.Bounds.Height - 16) / 2 + e.Bounds.Y, 16, 16);
             Image icon;
             if (e.Node.Name == "未分配用户")
                 icon = TorsaNor.FrameWork.Properties.Resources.未分配用户;
@@ -515,7 +515,7 @@ namespace TorsaNor.FrameWork.WinUI
             else
                 icon = TorsaNor.FrameWork.Properties.Resources.无子集;
             e.Graphics.DrawImage(icon, rect_i);
-            rect_t.X += leave + 16 + 10;
+            rect_t.X += indent + 16 + 10;
             TextRenderer.DrawText(e.Graphics, e.Node.Text, def_font, rect_t, Color.Black, TextFormatFlags.VerticalCenter);
         }
 
@@ -690,9 +690,9 @@ namespace TorsaNor.FrameWork.WinUI
                                     e.Graphics.FillPath(b, path);
                                 }
                             }
-                            var rec_ = new Rectangle(this.edit_group_rec.X + (edit_group_rec.Width - 16) / 2, this.edit_group_rec.Y + (edit_group_rec.Height - 16) / 2, 16, 16);
+                            var edit_icon_rec = new Rectangle(this.edit_group_rec.X + (edit_group_rec.Width - 16) / 2, this.edit_group_rec.Y + (edit_group_rec.Height - 16) / 2, 16, 16);
 
-                            e.Graphics.DrawImage(TorsaNor.FrameWork.Properties.Resources.群组编辑, rec_);
+                            e.Graphics.DrawImage(TorsaNor.FrameWork.Properties.Resources.群组编辑, edit_icon_rec);
                         }
                         var rect_id = new Rectangle(y + head + 10, y + 5 + size_t.Height, rect_st.Width, size_t.Height);
                         TextRenderer.DrawText(e.Graphics, item.Id, def_font, rect_id, Color.Gray, TextFormatFlags.VerticalCenter);
