@@ -41,7 +41,7 @@ namespace TorsaNor.FrameWork.WinUI
         [Description("值变化之后调用")]
         public event EventHandler<bool> ValueChanged;
 
-        Point mouseLotn = Point.Empty;
+        Point mouseLocation = Point.Empty;
         [Description("是否选中了群组")]
         [DefaultValue(typeof(bool), "false")]
         public bool SelectGroup
@@ -77,33 +77,33 @@ namespace TorsaNor.FrameWork.WinUI
                     selectRecs["group"] = rightRec;
                     Rectangle leftRec = new Rectangle(innerRectangle.X + 2, innerRectangle.Y + 1, innerRectangle.Width / 2, innerRectangle.Height - 2);
                     selectRecs["dep"] = leftRec;
-                    using (var selctBrush = new SolidBrush(Color.FromArgb(255, 255, 255)))
+                    using (var selectBrush = new SolidBrush(Color.FromArgb(255, 255, 255)))
                     {
                         // The white rounded fill marks whichever half is currently selected.
                         using (var path = (SelectGroup ? rightRec : leftRec).GetRoundPath(3))
-                            e.Graphics.FillPath(selctBrush, path);
-                        var colorTemp = Color.Empty;
-                        var colorFont = Color.Empty;
+                            e.Graphics.FillPath(selectBrush, path);
+                        var groupColor = Color.Empty;
+                        var departmentColor = Color.Empty;
                         if (SelectGroup)
                         {
-                            colorTemp = Color.Black;
-                            colorFont = Color.FromArgb(136, 140, 132);
+                            groupColor = Color.Black;
+                            departmentColor = Color.FromArgb(136, 140, 132);
                         }
                         else
                         {
-                            colorFont = Color.Black;
-                            colorTemp = Color.FromArgb(136, 140, 132);
+                            departmentColor = Color.Black;
+                            groupColor = Color.FromArgb(136, 140, 132);
                         }
                         // Hovering over a half turns its label black, overriding the grey used for
                         // the unselected half.
-                        if (rightRec.Contains(mouseLotn))
-                            colorTemp = Color.Black;
-                        else if (leftRec.Contains(mouseLotn))
-                            colorFont = Color.Black;
+                        if (rightRec.Contains(mouseLocation))
+                            groupColor = Color.Black;
+                        else if (leftRec.Contains(mouseLocation))
+                            departmentColor = Color.Black;
                         using (var font = new Font("微软雅黑", 9))
                         {
-                            TextRenderer.DrawText(e.Graphics, "部门", font, leftRec, colorFont, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
-                            TextRenderer.DrawText(e.Graphics, "群组", font, rightRec, colorTemp, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                            TextRenderer.DrawText(e.Graphics, "部门", font, leftRec, departmentColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                            TextRenderer.DrawText(e.Graphics, "群组", font, rightRec, groupColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                         }
                     }
                 }
@@ -112,7 +112,7 @@ namespace TorsaNor.FrameWork.WinUI
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            this.mouseLotn = e.Location;
+            this.mouseLocation = e.Location;
             this.Refresh();
         }
         protected override void OnMouseDown(MouseEventArgs e)
