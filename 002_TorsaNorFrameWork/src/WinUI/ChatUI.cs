@@ -430,10 +430,10 @@ namespace TorsaNor.FrameWork.WinUI
                         _failureRectangle[e.Msg] = iconRectangle;
                         break;
                     case MessageStatus.Sending:
-                        Image Failureimage = loading_icon;
-                        e.Graphics.DrawImage(Failureimage,
-                            e.ClipRectangle.Left - Failureimage.Width - PADDING,
-                            e.ClipRectangle.Top + (e.ClipRectangle.Height - Failureimage.Height) / 2);
+                        Image loadingImage = loading_icon;
+                        e.Graphics.DrawImage(loadingImage,
+                            e.ClipRectangle.Left - loadingImage.Width - PADDING,
+                            e.ClipRectangle.Top + (e.ClipRectangle.Height - loadingImage.Height) / 2);
                         break;
                 }
             }
