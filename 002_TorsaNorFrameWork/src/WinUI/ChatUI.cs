@@ -676,8 +676,7 @@ namespace TorsaNor.FrameWork.WinUI
             }
             else
             {
-                IMsg msg = null;
-                msg = _failureRectangle.FirstOrDefault(x => x.Value.Contains(e.Location)).Key;
+                IMsg msg = _failureRectangle.FirstOrDefault(x => x.Value.Contains(e.Location)).Key;
                 if (msg != null)
                 {
                     ChatUIItemEventArgs args = new ChatUIItemEventArgs(msg);
