@@ -283,7 +283,7 @@ namespace TorsaNor.FrameWork.WinUI
 
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public GenericObjetCollection<Conversation> ConversationCollection => new GenericObjetCollection<Conversation>(this.Items);
+        public GenericObjectCollection<Conversation> ConversationCollection => new GenericObjectCollection<Conversation>(this.Items);
 
         private System.ComponentModel.IContainer components = null;
         protected override void Dispose(bool disposing)
@@ -317,7 +317,7 @@ namespace TorsaNor.FrameWork.WinUI
     /// 简单的通用泛型集合。
     /// </summary>
     /// <typeparam name="T">对象类型。</typeparam>
-    public class GenericObjetCollection<T> : IList<T>
+    public class GenericObjectCollection<T> : IList<T>
     {
         private ObjectCollection collection;
 
@@ -325,7 +325,7 @@ namespace TorsaNor.FrameWork.WinUI
         /// 从Winform自定义集合构建泛型集合。
         /// </summary>
         /// <param name="collection">集合。</param>
-        public GenericObjetCollection(ObjectCollection collection)
+        public GenericObjectCollection(ObjectCollection collection)
         {
             this.collection = collection;
         }
