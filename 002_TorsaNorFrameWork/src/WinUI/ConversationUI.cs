@@ -119,8 +119,8 @@ namespace TorsaNor.FrameWork.WinUI
             Size image_size = new Size(42, 42);
             // The same margin centres the avatar vertically and insets it horizontally. With the
             // 60px ItemHeight it is (60 - 42) / 2 = 9.
-            int y = (rect.Height - image_size.Height) / 2;
-            Rectangle picture_rect = new Rectangle(rect.Left + y, rect.Top + y, image_size.Width, image_size.Height);
+            int margin = (rect.Height - image_size.Height) / 2;
+            Rectangle picture_rect = new Rectangle(rect.Left + margin, rect.Top + margin, image_size.Width, image_size.Height);
             if (face == null)
             {
                 string name = conversation.NickName;
@@ -154,13 +154,13 @@ namespace TorsaNor.FrameWork.WinUI
             if (conversation.UnReadNum > 0)
             {
                 // The red dot sits over the avatar's top-right corner, offset 5px out each way.
-                Rectangle unread_rect = new Rectangle(rect.Left + y + image_size.Width - 5, rect.Top + y - 5, 10, 10);
+                Rectangle unread_rect = new Rectangle(rect.Left + margin + image_size.Width - 5, rect.Top + margin - 5, 10, 10);
                 e.Graphics.FillEllipse(Brushes.Red, unread_rect);
             }
             // 垂直居中
             int font_space = (rect.Height - (font.Height + font2.Height + 4)) / 2;
             // 绘制标题
-            Rectangle name_rect = new Rectangle(rect.Left + y + image_size.Width + space, rect.Top + font_space, rect.Width - rect.Left - image_size.Width - 60 - space * 3, font.Height);
+            Rectangle name_rect = new Rectangle(rect.Left + margin + image_size.Width + space, rect.Top + font_space, rect.Width - rect.Left - image_size.Width - 60 - space * 3, font.Height);
             TextRenderer.DrawText(e.Graphics, conversation.NickName ?? conversation.Id, font, name_rect, System.Drawing.Color.Black, TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
             // 绘制发送时间和发送状态
             if (conversation.LastMsg != null)
@@ -190,7 +190,7 @@ namespace TorsaNor.FrameWork.WinUI
 
             // 绘制消息内容
             font_space += font.Height;
-            name_rect = new Rectangle(rect.Left + y + image_size.Width + space, rect.Top + font_space, rect.Width - rect.Left - image_size.Width - space * 3, font.Height);
+            name_rect = new Rectangle(rect.Left + margin + image_size.Width + space, rect.Top + font_space, rect.Width - rect.Left - image_size.Width - space * 3, font.Height);
             // A pending draft replaces the last-message preview entirely, including the unread
             // count.
             if (this.draft_dic.ContainsKey(conversation))
