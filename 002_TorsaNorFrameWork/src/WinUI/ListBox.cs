@@ -129,11 +129,11 @@ namespace TorsaNor.FrameWork.WinUI
                         state = DrawItemState.HotLight;
                     }
 
-                    var dr = new DrawItemEventArgs(e.Graphics, this.Font, rect, i, state, forecolor, backcolor);
+                    var drawItemEventArgs = new DrawItemEventArgs(e.Graphics, this.Font, rect, i, state, forecolor, backcolor);
 
                     if (DrawItem == null)
                     {
-                        dr.DrawBackground();
+                        drawItemEventArgs.DrawBackground();
 
                         var text = item == null ? null : item.ToString();
                         if (item != null && !string.IsNullOrEmpty(DisplayMember))
@@ -143,7 +143,7 @@ namespace TorsaNor.FrameWork.WinUI
                     }
                     else
                     {
-                        DrawItem(this, dr);
+                        DrawItem(this, drawItemEventArgs);
                     }
                 }
                 item_rect[i] = rect;
