@@ -130,10 +130,10 @@ namespace TorsaNor.FrameWork.WinUI
                         rectf = new RectangleF(this.Width - bmp.Width + x, value, scroll_size.Width, pro_h);
 
                         vertical_scroll_rect = rectf;
-                        Brush bh = default_brush;
+                        Brush brush = default_brush;
                         if (vertical_scroll_rect.Contains(mouse_location) || drag_vertical_scroll)
-                            bh = mouse_brush;
-                        g.FillPath(bh, gp);
+                            brush = mouse_brush;
+                        g.FillPath(brush, gp);
                         gp.Dispose();
                     }
                     e.Graphics.DrawImage(bmp, this.Width - bmp.Width, 0);
