@@ -313,9 +313,9 @@ namespace TorsaNor.FrameWork.WinUI
             var scroll_size = new Size(8, 8);
             // Strip runs along the bottom edge (8 plus 2 inset), the row the thumb is drawn in.
             int horizontal_scroll_top = this.Height - scroll_size.Height - 2;
-            var vertical_scroll_rect = new Rectangle(0, horizontal_scroll_top, this.Width, scroll_size.Height);
+            var horizontal_scroll_rect = new Rectangle(0, horizontal_scroll_top, this.Width, scroll_size.Height);
 
-            return vertical_scroll_rect;
+            return horizontal_scroll_rect;
         }
         protected void set_vertical_scroll_value(int value)
         {
