@@ -124,10 +124,9 @@ namespace TorsaNor.FrameWork.WinUI
                         gp.FillMode = FillMode.Winding;
 
 
-                        var rectf = gp.GetBounds();
-                        // The hit rectangle is rebuilt in control coordinates; the path bounds
-                        // from GetBounds are discarded.
-                        rectf = new RectangleF(this.Width - bmp.Width + x, value, scroll_size.Width, pro_h);
+                        // The hit rectangle is built in control coordinates, not from the path
+                        // bounds.
+                        var rectf = new RectangleF(this.Width - bmp.Width + x, value, scroll_size.Width, pro_h);
 
                         vertical_scroll_rect = rectf;
                         Brush brush = default_brush;
@@ -162,8 +161,7 @@ namespace TorsaNor.FrameWork.WinUI
                         gp.FillMode = FillMode.Winding;
 
 
-                        var rectf = gp.GetBounds();
-                        rectf = new RectangleF(value, this.Height - bmp.Height, pro_w, scroll_size.Height);
+                        var rectf = new RectangleF(value, this.Height - bmp.Height, pro_w, scroll_size.Height);
                         horizontal_scroll_rect = rectf;
 
                         g.FillRectangle(Brushes.Red, rectf);
