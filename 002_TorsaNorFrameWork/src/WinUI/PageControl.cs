@@ -83,7 +83,7 @@ namespace TorsaNor.FrameWork.WinUI
             var setting_size = new Size(28, 28);
             // Horizontal inset that centres a 28-pixel icon. Example: width 60 with no padding
             // gives (60 - 28) / 2 = 16.
-            var dif = (maxWidth - setting_size.Width) / 2;
+            var inset = (maxWidth - setting_size.Width) / 2;
 
             var color = Color.FromArgb(30, 0, 0, 0);
 
@@ -102,8 +102,8 @@ namespace TorsaNor.FrameWork.WinUI
                     else if (mouse_location != default(Point) && rect.Contains(mouse_location))
                         image = item.Focus;
                 }
-                var x = rect.Left + dif;
-                var y = rect.Top + dif;
+                var x = rect.Left + inset;
+                var y = rect.Top + inset;
                 // Item images are drawn at their natural size; only the settings icon is forced to
                 // 28x28.
                 e.Graphics.DrawImage(image, x, y, image.Width, image.Height);
@@ -112,12 +112,12 @@ namespace TorsaNor.FrameWork.WinUI
             }
 
             // Anchored to the bottom edge with the same inset as the icons. Example: height 400
-            // and dif 16 gives a top of 400 - 28 - 32 = 340.
-            setting_rect = new Rectangle(0, this.Height - setting_size.Height - (dif * 2), maxWidth, maxWidth);
+            // and inset 16 gives a top of 400 - 28 - 32 = 340.
+            setting_rect = new Rectangle(0, this.Height - setting_size.Height - (inset * 2), maxWidth, maxWidth);
             var setting_image = global::TorsaNor.FrameWork.Properties.Resources.setting_default_icon;
             if (setting_rect.Contains(mouse_location))
                 setting_image = global::TorsaNor.FrameWork.Properties.Resources.setting_fous_icon;
-            e.Graphics.DrawImage(setting_image, setting_rect.Left + dif, setting_rect.Top + dif, setting_size.Width, setting_size.Height);
+            e.Graphics.DrawImage(setting_image, setting_rect.Left + inset, setting_rect.Top + inset, setting_size.Width, setting_size.Height);
 
 
             base.OnPaint(e);
