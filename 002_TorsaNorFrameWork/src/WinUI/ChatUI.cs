@@ -430,10 +430,10 @@ namespace TorsaNor.FrameWork.WinUI
                         _failureRectangle[e.Msg] = iconRectangle;
                         break;
                     case MessageStatus.Sending:
-                        Image Failureimage = loading_icon;
-                        e.Graphics.DrawImage(Failureimage,
-                            e.ClipRectangle.Left - Failureimage.Width - PADDING,
-                            e.ClipRectangle.Top + (e.ClipRectangle.Height - Failureimage.Height) / 2);
+                        Image loadingImage = loading_icon;
+                        e.Graphics.DrawImage(loadingImage,
+                            e.ClipRectangle.Left - loadingImage.Width - PADDING,
+                            e.ClipRectangle.Top + (e.ClipRectangle.Height - loadingImage.Height) / 2);
                         break;
                 }
             }
@@ -676,8 +676,7 @@ namespace TorsaNor.FrameWork.WinUI
             }
             else
             {
-                IMsg msg = null;
-                msg = _failureRectangle.FirstOrDefault(x => x.Value.Contains(e.Location)).Key;
+                IMsg msg = _failureRectangle.FirstOrDefault(x => x.Value.Contains(e.Location)).Key;
                 if (msg != null)
                 {
                     ChatUIItemEventArgs args = new ChatUIItemEventArgs(msg);

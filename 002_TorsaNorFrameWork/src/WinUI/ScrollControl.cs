@@ -124,16 +124,15 @@ namespace TorsaNor.FrameWork.WinUI
                         gp.FillMode = FillMode.Winding;
 
 
-                        var rectf = gp.GetBounds();
-                        // The hit rectangle is rebuilt in control coordinates; the path bounds
-                        // from GetBounds are discarded.
-                        rectf = new RectangleF(this.Width - bmp.Width + x, value, scroll_size.Width, pro_h);
+                        // The hit rectangle is built in control coordinates, not from the path
+                        // bounds.
+                        var rectf = new RectangleF(this.Width - bmp.Width + x, value, scroll_size.Width, pro_h);
 
                         vertical_scroll_rect = rectf;
-                        Brush bh = default_brush;
+                        Brush brush = default_brush;
                         if (vertical_scroll_rect.Contains(mouse_location) || drag_vertical_scroll)
-                            bh = mouse_brush;
-                        g.FillPath(bh, gp);
+                            brush = mouse_brush;
+                        g.FillPath(brush, gp);
                         gp.Dispose();
                     }
                     e.Graphics.DrawImage(bmp, this.Width - bmp.Width, 0);
@@ -162,8 +161,7 @@ namespace TorsaNor.FrameWork.WinUI
                         gp.FillMode = FillMode.Winding;
 
 
-                        var rectf = gp.GetBounds();
-                        rectf = new RectangleF(value, this.Height - bmp.Height, pro_w, scroll_size.Height);
+                        var rectf = new RectangleF(value, this.Height - bmp.Height, pro_w, scroll_size.Height);
                         horizontal_scroll_rect = rectf;
 
                         g.FillRectangle(Brushes.Red, rectf);
@@ -313,9 +311,9 @@ namespace TorsaNor.FrameWork.WinUI
             var scroll_size = new Size(8, 8);
             // Strip runs along the bottom edge (8 plus 2 inset), the row the thumb is drawn in.
             int horizontal_scroll_top = this.Height - scroll_size.Height - 2;
-            var vertical_scroll_rect = new Rectangle(0, horizontal_scroll_top, this.Width, scroll_size.Height);
+            var horizontal_scroll_rect = new Rectangle(0, horizontal_scroll_top, this.Width, scroll_size.Height);
 
-            return vertical_scroll_rect;
+            return horizontal_scroll_rect;
         }
         protected void set_vertical_scroll_value(int value)
         {
