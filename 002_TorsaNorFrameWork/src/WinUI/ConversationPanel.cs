@@ -1212,7 +1212,7 @@ namespace TorsaNor.FrameWork.WinUI
                 GroupUserPage.Invalidate();
             }
             else if (remove_bun_rec.Contains(e.Location))
-                RemvoeMember();
+                RemoveMember();
             else if (edit_group_rec.Contains(e.Location))
             {
                 GroupEditForm f = new GroupEditForm();
@@ -1535,7 +1535,7 @@ namespace TorsaNor.FrameWork.WinUI
         /// <summary>
         /// 删除群成员
         /// </summary>
-        private void RemvoeMember()
+        private void RemoveMember()
         {
             if (conversationUI1.SelectConversation == null ||
                     conversationUI1.SelectConversation.Type != ConversationType.Group)
