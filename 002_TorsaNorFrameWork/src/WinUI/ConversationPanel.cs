@@ -936,7 +936,7 @@ namespace TorsaNor.FrameWork.WinUI
                     e.Graphics.DrawRectangle(pen, e.Bounds);
                     if (e.Index == 0 && member == null)
                     {
-                        ls(true, e);
+                        DrawAddMemberItem(true, e);
                     }
                 }
             }
@@ -952,7 +952,7 @@ namespace TorsaNor.FrameWork.WinUI
                         pen.Dispose();
                         if (e.Index == 0 && member == null)
                         {
-                            ls(false, e);
+                            DrawAddMemberItem(false, e);
                         }
                     }
                 }
@@ -1624,7 +1624,7 @@ namespace TorsaNor.FrameWork.WinUI
 
         #endregion
 
-        private void ls(bool isFocus, DrawItemEventArgs e)
+        private void DrawAddMemberItem(bool isFocus, DrawItemEventArgs e)
         {
             Color color = Color.Empty;
             Image image = null;
@@ -1641,10 +1641,10 @@ namespace TorsaNor.FrameWork.WinUI
             Size size = TextRenderer.MeasureText("添加成员", def_font);
             // The plus icon is a square 2 px smaller than the text height, and icon plus text are
             // centred together in the tile.
-            int size2 = size.Height - 2;
-            Rectangle rectangle = new Rectangle(e.Bounds.X + (e.Bounds.Width - size.Width - size2) / 2, e.Bounds.Y + (e.Bounds.Height - size2) / 2, size2, size2);
+            int iconSize = size.Height - 2;
+            Rectangle rectangle = new Rectangle(e.Bounds.X + (e.Bounds.Width - size.Width - iconSize) / 2, e.Bounds.Y + (e.Bounds.Height - iconSize) / 2, iconSize, iconSize);
             e.Graphics.DrawImage(image, rectangle);
-            Rectangle textRect = new Rectangle(rectangle.X + size2, e.Bounds.Y, e.Bounds.Width - 30, e.Bounds.Height);
+            Rectangle textRect = new Rectangle(rectangle.X + iconSize, e.Bounds.Y, e.Bounds.Width - 30, e.Bounds.Height);
             TextRenderer.DrawText(e.Graphics, "添加成员", def_font, textRect, color, TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
         }
     }
