@@ -102,7 +102,7 @@ namespace TorsaNor.Tests
 
                 // The owner is not offered for removal.
                 var offered = Pick("zhaoliu");
-                Call(panel, "GroupUserPage_MouseDown", null, At(() => Field<Rectangle>(panel, "remove_bun_rec")));
+                Call(panel, "GroupUserPage_MouseDown", null, At(() => Field<Rectangle>(panel, "remove_btn_rec")));
                 Assert.Equal(new[] { "lisi", "wangwu", "zhaoliu" }, offered());
                 Assert.Equal(new[] { "zhangsan", "lisi", "wangwu" }, Members(im, "team"));
                 Assert.DoesNotContain("zhaoliu", Shown(members));

@@ -914,7 +914,7 @@ namespace TorsaNor.FrameWork.WinUI
         private Rectangle editBtnRec = new Rectangle();//解散群组按钮
         private Point edit_point = new Point(-1, -1);
         private bool is_edit_select = false;
-        private Rectangle remove_bun_rec = new Rectangle();//移除群组成员
+        private Rectangle remove_btn_rec = new Rectangle();//移除群组成员
         private Point remove_point = new Point(-1, -1);
         private bool remove_select = false;
         private Rectangle edit_group_rec = new Rectangle();//编辑群信息按钮
@@ -1068,18 +1068,18 @@ namespace TorsaNor.FrameWork.WinUI
                     TextRenderer.DrawText(e.Graphics, "解散群组", def_font, editBtnRec, color2, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                     // The remove button sits above the dissolve button: Y = 120 - 35 - 10 - 10 -
                     // 28 = 37, and 70 px wide, 10 px from the right edge.
-                    remove_bun_rec = new Rectangle(rectangle.Width - 70 - 10, rectangle.Height - editBtnRec.Height - 10 - 10 - 28, 70, 28);
+                    remove_btn_rec = new Rectangle(rectangle.Width - 70 - 10, rectangle.Height - editBtnRec.Height - 10 - 10 - 28, 70, 28);
                     Color color = Color.Empty;
-                    if (remove_bun_rec.Contains(remove_point))
+                    if (remove_btn_rec.Contains(remove_point))
                     {
                         using (var brush2 = new SolidBrush(Color.FromArgb(245, 108, 108)))
                         {
-                            e.Graphics.FillRectangle(brush2, remove_bun_rec);
+                            e.Graphics.FillRectangle(brush2, remove_btn_rec);
                             color = Color.White;
                         }
                     }
                     else color = Color.Gray;
-                    TextRenderer.DrawText(e.Graphics, "移除成员", def_font, remove_bun_rec, color, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                    TextRenderer.DrawText(e.Graphics, "移除成员", def_font, remove_btn_rec, color, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                 }
             }
         }
@@ -1147,7 +1147,7 @@ namespace TorsaNor.FrameWork.WinUI
                     GroupUserPage.Invalidate();
                 }
             }
-            if (remove_bun_rec.Contains(e.Location))
+            if (remove_btn_rec.Contains(e.Location))
             {
                 if (!remove_select)
                 {
@@ -1211,7 +1211,7 @@ namespace TorsaNor.FrameWork.WinUI
                 edit_point = new Point(-1, -1);
                 GroupUserPage.Invalidate();
             }
-            else if (remove_bun_rec.Contains(e.Location))
+            else if (remove_btn_rec.Contains(e.Location))
                 RemoveMember();
             else if (edit_group_rec.Contains(e.Location))
             {
