@@ -918,7 +918,7 @@ namespace TorsaNor.FrameWork.WinUI
         private Point remove_point = new Point(-1, -1);
         private bool remove_select = false;
         private Rectangle edit_group_rec = new Rectangle();//编辑群信息按钮
-        private Point edit_group_print = new Point(-1, -1);
+        private Point edit_group_point = new Point(-1, -1);
         private bool edit_group_select = false;//编辑群信息按钮
 
         private void LayoutView1_DrawItem(object sender, DrawItemEventArgs e)//绘制群组列表
@@ -1023,7 +1023,7 @@ namespace TorsaNor.FrameWork.WinUI
                     // The edit icon's square is as wide as the name text is high, and it sits
                     // directly after the name. Only the owner gets it.
                     edit_group_rec = new Rectangle(textRect_name.X + size_region.Width, textRect_name.Y, size_region.Height, size_region.Height);
-                    if (edit_group_rec.Contains(edit_group_print))
+                    if (edit_group_rec.Contains(edit_group_point))
                     {
                         using var brush = new SolidBrush(Color.FromArgb(233, 233, 233));
                         var rec = new Rectangle(edit_group_rec.X, edit_group_rec.Y, edit_group_rec.Width - 1, edit_group_rec.Height - 1);
@@ -1130,7 +1130,7 @@ namespace TorsaNor.FrameWork.WinUI
             // These points are read by GroupUserPage_Paint to choose the hover colours.
             edit_point = e.Location;
             remove_point = e.Location;
-            edit_group_print = e.Location;
+            edit_group_point = e.Location;
             if (editBtnRec.Contains(e.Location))
             {
                 if (!is_edit_select)
