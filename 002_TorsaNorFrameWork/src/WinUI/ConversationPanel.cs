@@ -848,9 +848,9 @@ namespace TorsaNor.FrameWork.WinUI
                 // resizes.
                 Btn_rec = new Rectangle(control.Width - 85 - 6, control.Height - 30 - 6, 85, 30);
                 Color color;
-                // btn_lot starts at (-1, -1), outside any rectangle, so the button is first drawn
+                // btn_point starts at (-1, -1), outside any rectangle, so the button is first drawn
                 // in its normal colour.
-                if (Btn_rec.Contains(btn_lot))
+                if (Btn_rec.Contains(btn_point))
                     color = Color.FromArgb(86, 178, 251);
                 else color = Color.FromArgb(66, 158, 251);
                 using (var brush = new SolidBrush(color))
@@ -865,12 +865,12 @@ namespace TorsaNor.FrameWork.WinUI
         }
 
         private Rectangle Btn_rec = new Rectangle();
-        private Point btn_lot = new Point(-1, -1);
+        private Point btn_point = new Point(-1, -1);
         private bool hasContains = false;
 
         private void panel4_MouseMove(object sender, MouseEventArgs e)
         {
-            btn_lot = e.Location;
+            btn_point = e.Location;
             if (Btn_rec.Contains(e.Location))
             {
                 // The panel is repainted only when the pointer crosses the button edge, not on
