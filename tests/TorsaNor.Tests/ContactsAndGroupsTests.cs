@@ -129,7 +129,7 @@ namespace TorsaNor.Tests
                 Assert.Equal("", Wait<CommCallbackEventArgs<IGroupDetailInfo>>(done => im.GroupGetGroupInfo("tab-group", x => done(x))).ReturenValue.Notification ?? "");
 
                 Answer<Form>(box => box.DialogResult = DialogResult.OK);
-                Call(panel, "GroupUserPage_MouseDown", null, At(() => Field<Rectangle>(panel, "editBtnRec")));
+                Call(panel, "GroupUserPage_MouseDown", null, At(() => Field<Rectangle>(panel, "dissolveBtnRec")));
                 Assert.Null(Members(im, "tab-group"));
                 Assert.Null(IMApp.MainForm.SelectConversation);
                 Assert.False(tabs.Visible);

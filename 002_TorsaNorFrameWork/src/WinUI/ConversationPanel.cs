@@ -911,9 +911,9 @@ namespace TorsaNor.FrameWork.WinUI
             }
         }
         #region 群成员
-        private Rectangle editBtnRec = new Rectangle();//解散群组按钮
-        private Point edit_point = new Point(-1, -1);
-        private bool is_edit_select = false;
+        private Rectangle dissolveBtnRec = new Rectangle();//解散群组按钮
+        private Point dissolve_point = new Point(-1, -1);
+        private bool is_dissolve_select = false;
         private Rectangle remove_btn_rec = new Rectangle();//移除群组成员
         private Point remove_point = new Point(-1, -1);
         private bool remove_select = false;
@@ -1048,10 +1048,10 @@ namespace TorsaNor.FrameWork.WinUI
             {
                 // The dissolve button is 100×35, inset 10 px from the bottom-right of the header.
                 // On a 680 px page it sits at (570, 75).
-                editBtnRec = new Rectangle(rectangle.Width - 100 - 10, rectangle.Height - 35 - 10, 100, 35);
+                dissolveBtnRec = new Rectangle(rectangle.Width - 100 - 10, rectangle.Height - 35 - 10, 100, 35);
                 Color color1 = Color.Empty;
                 Color color2 = Color.Empty;
-                if (editBtnRec.Contains(edit_point))
+                if (dissolveBtnRec.Contains(dissolve_point))
                 {
                     color1 = Color.FromArgb(245, 108, 108);
                     color2 = Color.White;
@@ -1064,11 +1064,11 @@ namespace TorsaNor.FrameWork.WinUI
 
                 using (var brush3 = new SolidBrush(color1))
                 {
-                    e.Graphics.FillRectangle(brush3, editBtnRec);
-                    TextRenderer.DrawText(e.Graphics, "解散群组", def_font, editBtnRec, color2, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                    e.Graphics.FillRectangle(brush3, dissolveBtnRec);
+                    TextRenderer.DrawText(e.Graphics, "解散群组", def_font, dissolveBtnRec, color2, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                     // The remove button sits above the dissolve button: Y = 120 - 35 - 10 - 10 -
                     // 28 = 37, and 70 px wide, 10 px from the right edge.
-                    remove_btn_rec = new Rectangle(rectangle.Width - 70 - 10, rectangle.Height - editBtnRec.Height - 10 - 10 - 28, 70, 28);
+                    remove_btn_rec = new Rectangle(rectangle.Width - 70 - 10, rectangle.Height - dissolveBtnRec.Height - 10 - 10 - 28, 70, 28);
                     Color color = Color.Empty;
                     if (remove_btn_rec.Contains(remove_point))
                     {
@@ -1128,22 +1128,22 @@ namespace TorsaNor.FrameWork.WinUI
         private void GroupUserPage_MouseMove(object sender, MouseEventArgs e)
         {
             // These points are read by GroupUserPage_Paint to choose the hover colours.
-            edit_point = e.Location;
+            dissolve_point = e.Location;
             remove_point = e.Location;
             edit_group_point = e.Location;
-            if (editBtnRec.Contains(e.Location))
+            if (dissolveBtnRec.Contains(e.Location))
             {
-                if (!is_edit_select)
+                if (!is_dissolve_select)
                 {
-                    is_edit_select = true;
+                    is_dissolve_select = true;
                     GroupUserPage.Invalidate();
                 }
             }
             else
             {
-                if (is_edit_select)
+                if (is_dissolve_select)
                 {
-                    is_edit_select = false;
+                    is_dissolve_select = false;
                     GroupUserPage.Invalidate();
                 }
             }
@@ -1188,7 +1188,7 @@ namespace TorsaNor.FrameWork.WinUI
             var groupInfo = GlobalData.GetGroupInfo(conversationUI1.SelectConversation.Id);
             // Dissolve, remove and edit act only for the group owner.
             if (groupInfo.OwnerAccount != IMApp.Instance.UserID) return;
-            if (editBtnRec.Contains(e.Location))//解散群组
+            if (dissolveBtnRec.Contains(e.Location))//解散群组
             {
                 DialogResult result = MessageBox.Show("确定要解散群组吗?", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
                 if (result == DialogResult.OK)
@@ -1208,7 +1208,7 @@ namespace TorsaNor.FrameWork.WinUI
                 }
                 // The hover point is reset after the confirmation box, because the pointer may
                 // have moved while it was open.
-                edit_point = new Point(-1, -1);
+                dissolve_point = new Point(-1, -1);
                 GroupUserPage.Invalidate();
             }
             else if (remove_btn_rec.Contains(e.Location))
