@@ -855,10 +855,10 @@ namespace TorsaNor.FrameWork.WinUI
                 else color = Color.FromArgb(66, 158, 251);
                 using (var brush = new SolidBrush(color))
                 {
-                    var rp = Btn_rec.GetRoundPath(5);
-                    e.Graphics.FillPath(brush, rp);
+                    var roundPath = Btn_rec.GetRoundPath(5);
+                    e.Graphics.FillPath(brush, roundPath);
                     using (var pen = new Pen(brush))
-                        e.Graphics.DrawPath(pen, rp);
+                        e.Graphics.DrawPath(pen, roundPath);
                     TextRenderer.DrawText(e.Graphics, "发送", Font, Btn_rec, Color.White);
                 }
             }
@@ -945,9 +945,9 @@ namespace TorsaNor.FrameWork.WinUI
                 using (var brush = new SolidBrush(Color.FromArgb(250, 250, 250)))
                 {
                     e.Graphics.FillRectangle(brush, e.Bounds);
-                    using (Brush brush2 = new LinearGradientBrush(e.Bounds, Color.FromArgb(235, 235, 235), Color.FromArgb(250, 250, 250), LinearGradientMode.ForwardDiagonal))
+                    using (Brush borderBrush = new LinearGradientBrush(e.Bounds, Color.FromArgb(235, 235, 235), Color.FromArgb(250, 250, 250), LinearGradientMode.ForwardDiagonal))
                     {
-                        var pen = new Pen(brush2);
+                        var pen = new Pen(borderBrush);
                         e.Graphics.DrawRectangle(pen, e.Bounds);
                         pen.Dispose();
                         if (e.Index == 0 && member == null)
@@ -1027,8 +1027,8 @@ namespace TorsaNor.FrameWork.WinUI
                     {
                         using var brush = new SolidBrush(Color.FromArgb(233, 233, 233));
                         var rec = new Rectangle(edit_group_rec.X, edit_group_rec.Y, edit_group_rec.Width - 1, edit_group_rec.Height - 1);
-                        var path3 = rec.GetRoundPath(2);
-                        e.Graphics.FillPath(brush, path3);
+                        var roundPath = rec.GetRoundPath(2);
+                        e.Graphics.FillPath(brush, roundPath);
                     }
                     var edit_rec = new Rectangle(edit_group_rec.X + (edit_group_rec.Width - 16) / 2, edit_group_rec.Y + (edit_group_rec.Height - 16) / 2, 16, 16);
                     e.Graphics.DrawImage(Resources.群组编辑, edit_rec);
@@ -1062,9 +1062,9 @@ namespace TorsaNor.FrameWork.WinUI
                     color2 = Color.FromArgb(160, 160, 160);
                 }
 
-                using (var brush3 = new SolidBrush(color1))
+                using (var dissolveBrush = new SolidBrush(color1))
                 {
-                    e.Graphics.FillRectangle(brush3, dissolveBtnRec);
+                    e.Graphics.FillRectangle(dissolveBrush, dissolveBtnRec);
                     TextRenderer.DrawText(e.Graphics, "解散群组", def_font, dissolveBtnRec, color2, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                     // The remove button sits above the dissolve button: Y = 120 - 35 - 10 - 10 -
                     // 28 = 37, and 70 px wide, 10 px from the right edge.
@@ -1072,9 +1072,9 @@ namespace TorsaNor.FrameWork.WinUI
                     Color color = Color.Empty;
                     if (remove_btn_rec.Contains(remove_point))
                     {
-                        using (var brush2 = new SolidBrush(Color.FromArgb(245, 108, 108)))
+                        using (var removeBrush = new SolidBrush(Color.FromArgb(245, 108, 108)))
                         {
-                            e.Graphics.FillRectangle(brush2, remove_btn_rec);
+                            e.Graphics.FillRectangle(removeBrush, remove_btn_rec);
                             color = Color.White;
                         }
                     }
