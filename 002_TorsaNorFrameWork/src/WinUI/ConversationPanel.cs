@@ -44,8 +44,8 @@ namespace TorsaNor.FrameWork.WinUI
 
             // DoubleBuffered is protected on Panel, so it is set through reflection to reduce
             // flicker on the custom-painted panels.
-            Type pad = panel4.GetType();
-            PropertyInfo p = pad.GetProperty("DoubleBuffered", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Type panel4Type = panel4.GetType();
+            PropertyInfo p = panel4Type.GetProperty("DoubleBuffered", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             p.SetValue(panel4, true, null);
 
             Type panelType = panel1.GetType();
@@ -1367,13 +1367,13 @@ namespace TorsaNor.FrameWork.WinUI
         #region 公有方法
         private void Init()
         {
-            var ti0 = new ChatToolStrip.Item()
+            var item = new ChatToolStrip.Item()
             {
                 Name = "send_face",
                 Caption = "表情",
                 Default = Resources.send_face
             };
-            chatToolStrip1.items.Add(ti0);
+            chatToolStrip1.items.Add(item);
             // The screenshot and picture items depend on the same AllowSendFile flag as the file
             // item. Screenshot also needs capture.exe next to the application.
             if (IMApp.Config.AllowSendFile)
@@ -1383,43 +1383,43 @@ namespace TorsaNor.FrameWork.WinUI
                 var path = Path.Combine(root_path, "capture.exe");
                 if (File.Exists(path))
                 {
-                    ti0 = new ChatToolStrip.Item()
+                    item = new ChatToolStrip.Item()
                     {
                         Name = "jietu",
                         Caption = "截图",
                         Default = Resources.jietu
                     };
-                    chatToolStrip1.items.Add(ti0);
+                    chatToolStrip1.items.Add(item);
                 }
                 //发送图片
-                ti0 = new ChatToolStrip.Item()
+                item = new ChatToolStrip.Item()
                 {
                     Name = "send_pic",
                     Caption = "发送图片",
                     Default = Resources.send_pic
                 };
-                chatToolStrip1.items.Add(ti0);
+                chatToolStrip1.items.Add(item);
             }
             if (IMApp.Config.AllowSendFile)
             {
                 //发送文件
-                ti0 = new ChatToolStrip.Item
+                item = new ChatToolStrip.Item
                 {
                     Name = "send_file",
                     Caption = "发送文件",
                     Default = Resources.send_file
                 };
-                chatToolStrip1.items.Add(ti0);
+                chatToolStrip1.items.Add(item);
             }
 
             //聊天记录
-            ti0 = new ChatToolStrip.Item
+            item = new ChatToolStrip.Item
             {
                 Name = "history",
                 Caption = "历史记录",
                 Default = Resources.history_icon
             };
-            chatToolStrip1.items.Add(ti0);
+            chatToolStrip1.items.Add(item);
         }
 
         /// <summary>
