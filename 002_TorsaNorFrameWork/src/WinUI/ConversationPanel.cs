@@ -1104,11 +1104,11 @@ namespace TorsaNor.FrameWork.WinUI
                     });
                     var contactSelector = SystemCommand.GetService<IUserSelect>();
                     contactSelector.Init(false, list.ToArray());
-                    if (contactSelector.Open(out IContacts[] result2) == DialogResult.OK)
+                    if (contactSelector.Open(out IContacts[] selectedContacts) == DialogResult.OK)
                     {
-                        if (result2.Count() > 0)
+                        if (selectedContacts.Count() > 0)
                         {
-                            IMApp.Instance.GroupAddMember(ID, result2.Select(x => x.Id).ToArray(), args =>
+                            IMApp.Instance.GroupAddMember(ID, selectedContacts.Select(x => x.Id).ToArray(), args =>
                             {
                                 if (args.Code == 0)
                                     LoadGroupUsers();
@@ -1547,10 +1547,10 @@ namespace TorsaNor.FrameWork.WinUI
             {
                 if (result.Code == 0)
                 {
-                    var u = result.ReturenValue.ToList();
+                    var members = result.ReturenValue.ToList();
                     // Managers are left out of the list of members that can be removed.
-                    u.RemoveAll(x => x.MemberRole == GroupMemberRole.GroupManager);
-                    var list = u.Select(x =>
+                    members.RemoveAll(x => x.MemberRole == GroupMemberRole.GroupManager);
+                    var list = members.Select(x =>
                     {
                         var user = GlobalData.GetUserProfile(x.UserID, false);
                         return new ContactItem()
@@ -1563,11 +1563,11 @@ namespace TorsaNor.FrameWork.WinUI
                     });
                     var contactSelector = SystemCommand.GetService<IUserSelect>();
                     contactSelector.Init(false, list.ToArray());
-                    if (contactSelector.Open(out IContacts[] result2) == DialogResult.OK)
+                    if (contactSelector.Open(out IContacts[] selectedContacts) == DialogResult.OK)
                     {
-                        if (result2.Count() > 0)
+                        if (selectedContacts.Count() > 0)
                         {
-                            IMApp.Instance.GroupDeleteMember(ID, result2.Select(x => x.Id).ToArray(), args =>
+                            IMApp.Instance.GroupDeleteMember(ID, selectedContacts.Select(x => x.Id).ToArray(), args =>
                             {
                                 if (args.Code == 0)
                                     LoadGroupUsers();
