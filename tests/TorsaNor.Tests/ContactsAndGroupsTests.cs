@@ -102,7 +102,7 @@ namespace TorsaNor.Tests
 
                 // The owner is not offered for removal.
                 var offered = Pick("zhaoliu");
-                Call(panel, "GroupUserPage_MouseDown", null, At(() => Field<Rectangle>(panel, "remove_bun_rec")));
+                Call(panel, "GroupUserPage_MouseDown", null, At(() => Field<Rectangle>(panel, "remove_btn_rec")));
                 Assert.Equal(new[] { "lisi", "wangwu", "zhaoliu" }, offered());
                 Assert.Equal(new[] { "zhangsan", "lisi", "wangwu" }, Members(im, "team"));
                 Assert.DoesNotContain("zhaoliu", Shown(members));
@@ -129,7 +129,7 @@ namespace TorsaNor.Tests
                 Assert.Equal("", Wait<CommCallbackEventArgs<IGroupDetailInfo>>(done => im.GroupGetGroupInfo("tab-group", x => done(x))).ReturenValue.Notification ?? "");
 
                 Answer<Form>(box => box.DialogResult = DialogResult.OK);
-                Call(panel, "GroupUserPage_MouseDown", null, At(() => Field<Rectangle>(panel, "editBtnRec")));
+                Call(panel, "GroupUserPage_MouseDown", null, At(() => Field<Rectangle>(panel, "dissolveBtnRec")));
                 Assert.Null(Members(im, "tab-group"));
                 Assert.Null(IMApp.MainForm.SelectConversation);
                 Assert.False(tabs.Visible);

@@ -44,8 +44,8 @@ namespace TorsaNor.FrameWork.WinUI
 
             // DoubleBuffered is protected on Panel, so it is set through reflection to reduce
             // flicker on the custom-painted panels.
-            Type pad = panel4.GetType();
-            PropertyInfo p = pad.GetProperty("DoubleBuffered", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Type panel4Type = panel4.GetType();
+            PropertyInfo p = panel4Type.GetProperty("DoubleBuffered", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             p.SetValue(panel4, true, null);
 
             Type panelType = panel1.GetType();
@@ -848,29 +848,29 @@ namespace TorsaNor.FrameWork.WinUI
                 // resizes.
                 Btn_rec = new Rectangle(control.Width - 85 - 6, control.Height - 30 - 6, 85, 30);
                 Color color;
-                // btn_lot starts at (-1, -1), outside any rectangle, so the button is first drawn
+                // btn_point starts at (-1, -1), outside any rectangle, so the button is first drawn
                 // in its normal colour.
-                if (Btn_rec.Contains(btn_lot))
+                if (Btn_rec.Contains(btn_point))
                     color = Color.FromArgb(86, 178, 251);
                 else color = Color.FromArgb(66, 158, 251);
                 using (var brush = new SolidBrush(color))
                 {
-                    var rp = Btn_rec.GetRoundPath(5);
-                    e.Graphics.FillPath(brush, rp);
+                    var roundPath = Btn_rec.GetRoundPath(5);
+                    e.Graphics.FillPath(brush, roundPath);
                     using (var pen = new Pen(brush))
-                        e.Graphics.DrawPath(pen, rp);
+                        e.Graphics.DrawPath(pen, roundPath);
                     TextRenderer.DrawText(e.Graphics, "发送", Font, Btn_rec, Color.White);
                 }
             }
         }
 
         private Rectangle Btn_rec = new Rectangle();
-        private Point btn_lot = new Point(-1, -1);
+        private Point btn_point = new Point(-1, -1);
         private bool hasContains = false;
 
         private void panel4_MouseMove(object sender, MouseEventArgs e)
         {
-            btn_lot = e.Location;
+            btn_point = e.Location;
             if (Btn_rec.Contains(e.Location))
             {
                 // The panel is repainted only when the pointer crosses the button edge, not on
@@ -911,14 +911,14 @@ namespace TorsaNor.FrameWork.WinUI
             }
         }
         #region 群成员
-        private Rectangle editBtnRec = new Rectangle();//解散群组按钮
-        private Point edit_point = new Point(-1, -1);
-        private bool is_edit_select = false;
-        private Rectangle remove_bun_rec = new Rectangle();//移除群组成员
+        private Rectangle dissolveBtnRec = new Rectangle();//解散群组按钮
+        private Point dissolve_point = new Point(-1, -1);
+        private bool is_dissolve_select = false;
+        private Rectangle remove_btn_rec = new Rectangle();//移除群组成员
         private Point remove_point = new Point(-1, -1);
         private bool remove_select = false;
         private Rectangle edit_group_rec = new Rectangle();//编辑群信息按钮
-        private Point edit_group_print = new Point(-1, -1);
+        private Point edit_group_point = new Point(-1, -1);
         private bool edit_group_select = false;//编辑群信息按钮
 
         private void LayoutView1_DrawItem(object sender, DrawItemEventArgs e)//绘制群组列表
@@ -936,7 +936,7 @@ namespace TorsaNor.FrameWork.WinUI
                     e.Graphics.DrawRectangle(pen, e.Bounds);
                     if (e.Index == 0 && member == null)
                     {
-                        ls(true, e);
+                        DrawAddMemberItem(true, e);
                     }
                 }
             }
@@ -945,14 +945,14 @@ namespace TorsaNor.FrameWork.WinUI
                 using (var brush = new SolidBrush(Color.FromArgb(250, 250, 250)))
                 {
                     e.Graphics.FillRectangle(brush, e.Bounds);
-                    using (Brush brush2 = new LinearGradientBrush(e.Bounds, Color.FromArgb(235, 235, 235), Color.FromArgb(250, 250, 250), LinearGradientMode.ForwardDiagonal))
+                    using (Brush borderBrush = new LinearGradientBrush(e.Bounds, Color.FromArgb(235, 235, 235), Color.FromArgb(250, 250, 250), LinearGradientMode.ForwardDiagonal))
                     {
-                        var pen = new Pen(brush2);
+                        var pen = new Pen(borderBrush);
                         e.Graphics.DrawRectangle(pen, e.Bounds);
                         pen.Dispose();
                         if (e.Index == 0 && member == null)
                         {
-                            ls(false, e);
+                            DrawAddMemberItem(false, e);
                         }
                     }
                 }
@@ -1023,12 +1023,12 @@ namespace TorsaNor.FrameWork.WinUI
                     // The edit icon's square is as wide as the name text is high, and it sits
                     // directly after the name. Only the owner gets it.
                     edit_group_rec = new Rectangle(textRect_name.X + size_region.Width, textRect_name.Y, size_region.Height, size_region.Height);
-                    if (edit_group_rec.Contains(edit_group_print))
+                    if (edit_group_rec.Contains(edit_group_point))
                     {
                         using var brush = new SolidBrush(Color.FromArgb(233, 233, 233));
                         var rec = new Rectangle(edit_group_rec.X, edit_group_rec.Y, edit_group_rec.Width - 1, edit_group_rec.Height - 1);
-                        var path3 = rec.GetRoundPath(2);
-                        e.Graphics.FillPath(brush, path3);
+                        var roundPath = rec.GetRoundPath(2);
+                        e.Graphics.FillPath(brush, roundPath);
                     }
                     var edit_rec = new Rectangle(edit_group_rec.X + (edit_group_rec.Width - 16) / 2, edit_group_rec.Y + (edit_group_rec.Height - 16) / 2, 16, 16);
                     e.Graphics.DrawImage(Resources.群组编辑, edit_rec);
@@ -1048,10 +1048,10 @@ namespace TorsaNor.FrameWork.WinUI
             {
                 // The dissolve button is 100×35, inset 10 px from the bottom-right of the header.
                 // On a 680 px page it sits at (570, 75).
-                editBtnRec = new Rectangle(rectangle.Width - 100 - 10, rectangle.Height - 35 - 10, 100, 35);
+                dissolveBtnRec = new Rectangle(rectangle.Width - 100 - 10, rectangle.Height - 35 - 10, 100, 35);
                 Color color1 = Color.Empty;
                 Color color2 = Color.Empty;
-                if (editBtnRec.Contains(edit_point))
+                if (dissolveBtnRec.Contains(dissolve_point))
                 {
                     color1 = Color.FromArgb(245, 108, 108);
                     color2 = Color.White;
@@ -1062,24 +1062,24 @@ namespace TorsaNor.FrameWork.WinUI
                     color2 = Color.FromArgb(160, 160, 160);
                 }
 
-                using (var brush3 = new SolidBrush(color1))
+                using (var dissolveBrush = new SolidBrush(color1))
                 {
-                    e.Graphics.FillRectangle(brush3, editBtnRec);
-                    TextRenderer.DrawText(e.Graphics, "解散群组", def_font, editBtnRec, color2, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                    e.Graphics.FillRectangle(dissolveBrush, dissolveBtnRec);
+                    TextRenderer.DrawText(e.Graphics, "解散群组", def_font, dissolveBtnRec, color2, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                     // The remove button sits above the dissolve button: Y = 120 - 35 - 10 - 10 -
                     // 28 = 37, and 70 px wide, 10 px from the right edge.
-                    remove_bun_rec = new Rectangle(rectangle.Width - 70 - 10, rectangle.Height - editBtnRec.Height - 10 - 10 - 28, 70, 28);
+                    remove_btn_rec = new Rectangle(rectangle.Width - 70 - 10, rectangle.Height - dissolveBtnRec.Height - 10 - 10 - 28, 70, 28);
                     Color color = Color.Empty;
-                    if (remove_bun_rec.Contains(remove_point))
+                    if (remove_btn_rec.Contains(remove_point))
                     {
-                        using (var brush2 = new SolidBrush(Color.FromArgb(245, 108, 108)))
+                        using (var removeBrush = new SolidBrush(Color.FromArgb(245, 108, 108)))
                         {
-                            e.Graphics.FillRectangle(brush2, remove_bun_rec);
+                            e.Graphics.FillRectangle(removeBrush, remove_btn_rec);
                             color = Color.White;
                         }
                     }
                     else color = Color.Gray;
-                    TextRenderer.DrawText(e.Graphics, "移除成员", def_font, remove_bun_rec, color, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+                    TextRenderer.DrawText(e.Graphics, "移除成员", def_font, remove_btn_rec, color, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                 }
             }
         }
@@ -1104,11 +1104,11 @@ namespace TorsaNor.FrameWork.WinUI
                     });
                     var contactSelector = SystemCommand.GetService<IUserSelect>();
                     contactSelector.Init(false, list.ToArray());
-                    if (contactSelector.Open(out IContacts[] result2) == DialogResult.OK)
+                    if (contactSelector.Open(out IContacts[] selectedContacts) == DialogResult.OK)
                     {
-                        if (result2.Count() > 0)
+                        if (selectedContacts.Count() > 0)
                         {
-                            IMApp.Instance.GroupAddMember(ID, result2.Select(x => x.Id).ToArray(), args =>
+                            IMApp.Instance.GroupAddMember(ID, selectedContacts.Select(x => x.Id).ToArray(), args =>
                             {
                                 if (args.Code == 0)
                                     LoadGroupUsers();
@@ -1128,26 +1128,26 @@ namespace TorsaNor.FrameWork.WinUI
         private void GroupUserPage_MouseMove(object sender, MouseEventArgs e)
         {
             // These points are read by GroupUserPage_Paint to choose the hover colours.
-            edit_point = e.Location;
+            dissolve_point = e.Location;
             remove_point = e.Location;
-            edit_group_print = e.Location;
-            if (editBtnRec.Contains(e.Location))
+            edit_group_point = e.Location;
+            if (dissolveBtnRec.Contains(e.Location))
             {
-                if (!is_edit_select)
+                if (!is_dissolve_select)
                 {
-                    is_edit_select = true;
+                    is_dissolve_select = true;
                     GroupUserPage.Invalidate();
                 }
             }
             else
             {
-                if (is_edit_select)
+                if (is_dissolve_select)
                 {
-                    is_edit_select = false;
+                    is_dissolve_select = false;
                     GroupUserPage.Invalidate();
                 }
             }
-            if (remove_bun_rec.Contains(e.Location))
+            if (remove_btn_rec.Contains(e.Location))
             {
                 if (!remove_select)
                 {
@@ -1188,7 +1188,7 @@ namespace TorsaNor.FrameWork.WinUI
             var groupInfo = GlobalData.GetGroupInfo(conversationUI1.SelectConversation.Id);
             // Dissolve, remove and edit act only for the group owner.
             if (groupInfo.OwnerAccount != IMApp.Instance.UserID) return;
-            if (editBtnRec.Contains(e.Location))//解散群组
+            if (dissolveBtnRec.Contains(e.Location))//解散群组
             {
                 DialogResult result = MessageBox.Show("确定要解散群组吗?", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
                 if (result == DialogResult.OK)
@@ -1208,11 +1208,11 @@ namespace TorsaNor.FrameWork.WinUI
                 }
                 // The hover point is reset after the confirmation box, because the pointer may
                 // have moved while it was open.
-                edit_point = new Point(-1, -1);
+                dissolve_point = new Point(-1, -1);
                 GroupUserPage.Invalidate();
             }
-            else if (remove_bun_rec.Contains(e.Location))
-                RemvoeMember();
+            else if (remove_btn_rec.Contains(e.Location))
+                RemoveMember();
             else if (edit_group_rec.Contains(e.Location))
             {
                 GroupEditForm f = new GroupEditForm();
@@ -1367,13 +1367,13 @@ namespace TorsaNor.FrameWork.WinUI
         #region 公有方法
         private void Init()
         {
-            var ti0 = new ChatToolStrip.Item()
+            var item = new ChatToolStrip.Item()
             {
                 Name = "send_face",
                 Caption = "表情",
                 Default = Resources.send_face
             };
-            chatToolStrip1.items.Add(ti0);
+            chatToolStrip1.items.Add(item);
             // The screenshot and picture items depend on the same AllowSendFile flag as the file
             // item. Screenshot also needs capture.exe next to the application.
             if (IMApp.Config.AllowSendFile)
@@ -1383,43 +1383,43 @@ namespace TorsaNor.FrameWork.WinUI
                 var path = Path.Combine(root_path, "capture.exe");
                 if (File.Exists(path))
                 {
-                    ti0 = new ChatToolStrip.Item()
+                    item = new ChatToolStrip.Item()
                     {
                         Name = "jietu",
                         Caption = "截图",
                         Default = Resources.jietu
                     };
-                    chatToolStrip1.items.Add(ti0);
+                    chatToolStrip1.items.Add(item);
                 }
                 //发送图片
-                ti0 = new ChatToolStrip.Item()
+                item = new ChatToolStrip.Item()
                 {
                     Name = "send_pic",
                     Caption = "发送图片",
                     Default = Resources.send_pic
                 };
-                chatToolStrip1.items.Add(ti0);
+                chatToolStrip1.items.Add(item);
             }
             if (IMApp.Config.AllowSendFile)
             {
                 //发送文件
-                ti0 = new ChatToolStrip.Item
+                item = new ChatToolStrip.Item
                 {
                     Name = "send_file",
                     Caption = "发送文件",
                     Default = Resources.send_file
                 };
-                chatToolStrip1.items.Add(ti0);
+                chatToolStrip1.items.Add(item);
             }
 
             //聊天记录
-            ti0 = new ChatToolStrip.Item
+            item = new ChatToolStrip.Item
             {
                 Name = "history",
                 Caption = "历史记录",
                 Default = Resources.history_icon
             };
-            chatToolStrip1.items.Add(ti0);
+            chatToolStrip1.items.Add(item);
         }
 
         /// <summary>
@@ -1535,7 +1535,7 @@ namespace TorsaNor.FrameWork.WinUI
         /// <summary>
         /// 删除群成员
         /// </summary>
-        private void RemvoeMember()
+        private void RemoveMember()
         {
             if (conversationUI1.SelectConversation == null ||
                     conversationUI1.SelectConversation.Type != ConversationType.Group)
@@ -1547,10 +1547,10 @@ namespace TorsaNor.FrameWork.WinUI
             {
                 if (result.Code == 0)
                 {
-                    var u = result.ReturenValue.ToList();
+                    var members = result.ReturenValue.ToList();
                     // Managers are left out of the list of members that can be removed.
-                    u.RemoveAll(x => x.MemberRole == GroupMemberRole.GroupManager);
-                    var list = u.Select(x =>
+                    members.RemoveAll(x => x.MemberRole == GroupMemberRole.GroupManager);
+                    var list = members.Select(x =>
                     {
                         var user = GlobalData.GetUserProfile(x.UserID, false);
                         return new ContactItem()
@@ -1563,11 +1563,11 @@ namespace TorsaNor.FrameWork.WinUI
                     });
                     var contactSelector = SystemCommand.GetService<IUserSelect>();
                     contactSelector.Init(false, list.ToArray());
-                    if (contactSelector.Open(out IContacts[] result2) == DialogResult.OK)
+                    if (contactSelector.Open(out IContacts[] selectedContacts) == DialogResult.OK)
                     {
-                        if (result2.Count() > 0)
+                        if (selectedContacts.Count() > 0)
                         {
-                            IMApp.Instance.GroupDeleteMember(ID, result2.Select(x => x.Id).ToArray(), args =>
+                            IMApp.Instance.GroupDeleteMember(ID, selectedContacts.Select(x => x.Id).ToArray(), args =>
                             {
                                 if (args.Code == 0)
                                     LoadGroupUsers();
@@ -1624,7 +1624,7 @@ namespace TorsaNor.FrameWork.WinUI
 
         #endregion
 
-        private void ls(bool isFocus, DrawItemEventArgs e)
+        private void DrawAddMemberItem(bool isFocus, DrawItemEventArgs e)
         {
             Color color = Color.Empty;
             Image image = null;
@@ -1641,10 +1641,10 @@ namespace TorsaNor.FrameWork.WinUI
             Size size = TextRenderer.MeasureText("添加成员", def_font);
             // The plus icon is a square 2 px smaller than the text height, and icon plus text are
             // centred together in the tile.
-            int size2 = size.Height - 2;
-            Rectangle rectangle = new Rectangle(e.Bounds.X + (e.Bounds.Width - size.Width - size2) / 2, e.Bounds.Y + (e.Bounds.Height - size2) / 2, size2, size2);
+            int iconSize = size.Height - 2;
+            Rectangle rectangle = new Rectangle(e.Bounds.X + (e.Bounds.Width - size.Width - iconSize) / 2, e.Bounds.Y + (e.Bounds.Height - iconSize) / 2, iconSize, iconSize);
             e.Graphics.DrawImage(image, rectangle);
-            Rectangle textRect = new Rectangle(rectangle.X + size2, e.Bounds.Y, e.Bounds.Width - 30, e.Bounds.Height);
+            Rectangle textRect = new Rectangle(rectangle.X + iconSize, e.Bounds.Y, e.Bounds.Width - 30, e.Bounds.Height);
             TextRenderer.DrawText(e.Graphics, "添加成员", def_font, textRect, color, TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
         }
     }
