@@ -25,9 +25,9 @@ namespace TorsaNor.FrameWork
             {
                 foreach (IContacts contact in contacts)
                 {
-                    // Zero acts as "no conversation type", so contacts that are neither a person
+                    // None acts as "no conversation type", so contacts that are neither a person
                     // nor a group are skipped.
-                    ConversationType ct = (ConversationType)0;
+                    ConversationType ct = ConversationType.None;
                     switch (contact.Type)
                     {
                         case ContactsType.Friend:
@@ -41,7 +41,7 @@ namespace TorsaNor.FrameWork
                     }
                     // One send per chosen contact, so a contact picked twice receives the message
                     // twice.
-                    if (ct != 0)
+                    if (ct != ConversationType.None)
                         IMApp.Instance.SendMsg(contact.Id, ct, message);
 
                 }
@@ -59,7 +59,7 @@ namespace TorsaNor.FrameWork
             {
                 foreach (IContacts contact in contacts)
                 {
-                    ConversationType ct = (ConversationType)0;
+                    ConversationType ct = ConversationType.None;
                     switch (contact.Type)
                     {
                         case ContactsType.Friend:
@@ -71,7 +71,7 @@ namespace TorsaNor.FrameWork
                         default:
                             break;
                     }
-                    if (ct != 0)
+                    if (ct != ConversationType.None)
                         IMApp.Instance.SendTemplate(contact.Id, ct, template);
                 }
             }
