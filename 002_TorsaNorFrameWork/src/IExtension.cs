@@ -27,22 +27,22 @@ namespace TorsaNor.FrameWork
                 {
                     // None acts as "no conversation type", so contacts that are neither a person
                     // nor a group are skipped.
-                    ConversationType ct = ConversationType.None;
+                    ConversationType conversationType = ConversationType.None;
                     switch (contact.Type)
                     {
                         case ContactsType.Friend:
-                            ct = ConversationType.C2C;
+                            conversationType = ConversationType.C2C;
                             break;
                         case ContactsType.Group:
-                            ct = ConversationType.Group;
+                            conversationType = ConversationType.Group;
                             break;
                         default:
                             break;
                     }
                     // One send per chosen contact, so a contact picked twice receives the message
                     // twice.
-                    if (ct != ConversationType.None)
-                        IMApp.Instance.SendMsg(contact.Id, ct, message);
+                    if (conversationType != ConversationType.None)
+                        IMApp.Instance.SendMsg(contact.Id, conversationType, message);
 
                 }
             }
@@ -59,20 +59,20 @@ namespace TorsaNor.FrameWork
             {
                 foreach (IContacts contact in contacts)
                 {
-                    ConversationType ct = ConversationType.None;
+                    ConversationType conversationType = ConversationType.None;
                     switch (contact.Type)
                     {
                         case ContactsType.Friend:
-                            ct = ConversationType.C2C;
+                            conversationType = ConversationType.C2C;
                             break;
                         case ContactsType.Group:
-                            ct = ConversationType.Group;
+                            conversationType = ConversationType.Group;
                             break;
                         default:
                             break;
                     }
-                    if (ct != ConversationType.None)
-                        IMApp.Instance.SendTemplate(contact.Id, ct, template);
+                    if (conversationType != ConversationType.None)
+                        IMApp.Instance.SendTemplate(contact.Id, conversationType, template);
                 }
             }
         }
