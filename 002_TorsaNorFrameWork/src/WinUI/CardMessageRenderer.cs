@@ -77,17 +77,17 @@ namespace TorsaNor.FrameWork.WinUI
                 height += interval;
             }
             height += interval;
-            // Each button row is 40 pixels high, as fontHeight is in OnPaint; e.g. three vertical
+            // Each button row is 40 pixels high, as buttonHeight is in OnPaint; e.g. three vertical
             // buttons add 120.
-            var height2 = 40;
+            var buttonHeight = 40;
             if (content.Orientation == ActionCardOrientation.Vertical)
             {
-                height += content.ButtonList.Count * height2;
+                height += content.ButtonList.Count * buttonHeight;
             }
             else if (content.Orientation == ActionCardOrientation.Horizontal)
             {
                 // Horizontal cards take a single 40-pixel row whatever the button count.
-                height += height2;
+                height += buttonHeight;
             }
             return new Size(width, height);
         }
@@ -102,7 +102,7 @@ namespace TorsaNor.FrameWork.WinUI
 
             int offset_height = 0;
             int offset_width = 10;
-            var fontHeight = 40;
+            var buttonHeight = 40;
 
             // Title text is inset 10 pixels on the left; a missing title is drawn as "undefined".
             Rectangle forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y, e.ClipRectangle.Width - offset_width, title_font.Height + interval * 3);
@@ -138,12 +138,12 @@ namespace TorsaNor.FrameWork.WinUI
             {
                 foreach (var item in content.ButtonList)
                 {
-                    forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width - offset_width, fontHeight);
+                    forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width - offset_width, buttonHeight);
                     // The button under the last mouse position is drawn blue as a hover highlight.
                     var pointColor = forCRect.Contains(point) ? Color.Blue : Color.Black;
                     TextRenderer.DrawText(e.Graphics, item.Title, title_font, forCRect, pointColor,
                         TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
-                    offset_height += fontHeight;
+                    offset_height += buttonHeight;
                     // No separator under the last button; Last() compares by reference, so a
                     // repeated button instance would also skip its line.
                     if (item != content.ButtonList.Last())
@@ -162,7 +162,7 @@ namespace TorsaNor.FrameWork.WinUI
                 if (content.ButtonList.Count == 1)
                 {
                     var item = content.ButtonList[0];
-                    forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width * 2, fontHeight);
+                    forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width * 2, buttonHeight);
                     var pointColor = forCRect.Contains(point) ? Color.Blue : Color.Black;
                     TextRenderer.DrawText(e.Graphics, item.Title, title_font, forCRect, pointColor,
                         TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
@@ -173,15 +173,15 @@ namespace TorsaNor.FrameWork.WinUI
                     // E.g. a 360 wide clip gives (360 - 20) / 2 = 170 per button.
                     var forCWidth = (e.ClipRectangle.Width - offset_width * 2) / 2;
                     var item = content.ButtonList[0];
-                    forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, forCWidth, fontHeight);
+                    forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, forCWidth, buttonHeight);
                     var pointColor = forCRect.Contains(point) ? Color.Blue : Color.Black;
                     TextRenderer.DrawText(e.Graphics, item.Title, title_font, forCRect, pointColor,
                         TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
 
-                    e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + offset_width + forCWidth, e.ClipRectangle.Y + offset_height, e.ClipRectangle.X + offset_width + forCWidth, e.ClipRectangle.Y + offset_height + fontHeight);
+                    e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + offset_width + forCWidth, e.ClipRectangle.Y + offset_height, e.ClipRectangle.X + offset_width + forCWidth, e.ClipRectangle.Y + offset_height + buttonHeight);
 
                     item = content.ButtonList[1];
-                    var forCRect1 = new Rectangle(e.ClipRectangle.X + offset_width + forCWidth, e.ClipRectangle.Y + offset_height, forCWidth, fontHeight);
+                    var forCRect1 = new Rectangle(e.ClipRectangle.X + offset_width + forCWidth, e.ClipRectangle.Y + offset_height, forCWidth, buttonHeight);
                     var pointColor1 = forCRect1.Contains(point) ? Color.Blue : Color.Black;
                     TextRenderer.DrawText(e.Graphics, item.Title, title_font, forCRect1, pointColor1,
                         TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
