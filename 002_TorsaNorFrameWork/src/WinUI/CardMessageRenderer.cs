@@ -105,10 +105,10 @@ namespace TorsaNor.FrameWork.WinUI
             var buttonHeight = 40;
 
             // Title text is inset 10 pixels on the left; a missing title is drawn as "undefined".
-            Rectangle forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y, e.ClipRectangle.Width - offset_width, title_font.Height + interval * 3);
-            offset_height += forCRect.Height;
+            Rectangle rect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y, e.ClipRectangle.Width - offset_width, title_font.Height + interval * 3);
+            offset_height += rect.Height;
             TextRenderer.DrawText(e.Graphics, string.IsNullOrEmpty(content.Title) ? "undefined" : content.Title, title_font,
-                forCRect, Color.Black, Color.Transparent,
+                rect, Color.Black, Color.Transparent,
                 TextFormatFlags.VerticalCenter);
             e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Right - offset_width, e.ClipRectangle.Y + offset_height);
 
@@ -123,10 +123,10 @@ namespace TorsaNor.FrameWork.WinUI
 
                 // Content is indented 20 on each side and measured at that width, so every line
                 // it wraps to fits the box.
-                forCRect = new Rectangle(e.ClipRectangle.X + offset_width * 2, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width * 4, measure.Height);
+                rect = new Rectangle(e.ClipRectangle.X + offset_width * 2, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width * 4, measure.Height);
                 using (SolidBrush wordBrush = new SolidBrush(Color.FromArgb(120, 120, 120)))
                 {
-                    e.Graphics.DrawString(content.Content, title_font, wordBrush, forCRect);
+                    e.Graphics.DrawString(content.Content, title_font, wordBrush, rect);
                 }
 
                 offset_height += 8 + measure.Height;
@@ -138,10 +138,10 @@ namespace TorsaNor.FrameWork.WinUI
             {
                 foreach (var item in content.ButtonList)
                 {
-                    forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width - offset_width, buttonHeight);
+                    rect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width - offset_width, buttonHeight);
                     // The button under the last mouse position is drawn blue as a hover highlight.
-                    var pointColor = forCRect.Contains(point) ? Color.Blue : Color.Black;
-                    TextRenderer.DrawText(e.Graphics, item.Title, title_font, forCRect, pointColor,
+                    var pointColor = rect.Contains(point) ? Color.Blue : Color.Black;
+                    TextRenderer.DrawText(e.Graphics, item.Title, title_font, rect, pointColor,
                         TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                     offset_height += buttonHeight;
                     // No separator under the last button; Last() compares by reference, so a
@@ -152,7 +152,7 @@ namespace TorsaNor.FrameWork.WinUI
                     }
                     // Rectangles are stored in control coordinates so OnMouseDown can match them
                     // against the mouse location.
-                    BTN_REC_DIC[item] = forCRect;
+                    BTN_REC_DIC[item] = rect;
                 }
             }
             else if (content.Orientation == ActionCardOrientation.Horizontal)
@@ -162,31 +162,31 @@ namespace TorsaNor.FrameWork.WinUI
                 if (content.ButtonList.Count == 1)
                 {
                     var item = content.ButtonList[0];
-                    forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width * 2, buttonHeight);
-                    var pointColor = forCRect.Contains(point) ? Color.Blue : Color.Black;
-                    TextRenderer.DrawText(e.Graphics, item.Title, title_font, forCRect, pointColor,
+                    rect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - offset_width * 2, buttonHeight);
+                    var pointColor = rect.Contains(point) ? Color.Blue : Color.Black;
+                    TextRenderer.DrawText(e.Graphics, item.Title, title_font, rect, pointColor,
                         TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
-                    BTN_REC_DIC[item] = forCRect;
+                    BTN_REC_DIC[item] = rect;
                 }
                 else if (content.ButtonList.Count > 1)
                 {
                     // E.g. a 360 wide clip gives (360 - 20) / 2 = 170 per button.
-                    var forCWidth = (e.ClipRectangle.Width - offset_width * 2) / 2;
+                    var buttonWidth = (e.ClipRectangle.Width - offset_width * 2) / 2;
                     var item = content.ButtonList[0];
-                    forCRect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, forCWidth, buttonHeight);
-                    var pointColor = forCRect.Contains(point) ? Color.Blue : Color.Black;
-                    TextRenderer.DrawText(e.Graphics, item.Title, title_font, forCRect, pointColor,
+                    rect = new Rectangle(e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, buttonWidth, buttonHeight);
+                    var pointColor = rect.Contains(point) ? Color.Blue : Color.Black;
+                    TextRenderer.DrawText(e.Graphics, item.Title, title_font, rect, pointColor,
                         TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
 
-                    e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + offset_width + forCWidth, e.ClipRectangle.Y + offset_height, e.ClipRectangle.X + offset_width + forCWidth, e.ClipRectangle.Y + offset_height + buttonHeight);
+                    e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + offset_width + buttonWidth, e.ClipRectangle.Y + offset_height, e.ClipRectangle.X + offset_width + buttonWidth, e.ClipRectangle.Y + offset_height + buttonHeight);
 
                     item = content.ButtonList[1];
-                    var forCRect1 = new Rectangle(e.ClipRectangle.X + offset_width + forCWidth, e.ClipRectangle.Y + offset_height, forCWidth, buttonHeight);
-                    var pointColor1 = forCRect1.Contains(point) ? Color.Blue : Color.Black;
-                    TextRenderer.DrawText(e.Graphics, item.Title, title_font, forCRect1, pointColor1,
+                    var secondRect = new Rectangle(e.ClipRectangle.X + offset_width + buttonWidth, e.ClipRectangle.Y + offset_height, buttonWidth, buttonHeight);
+                    var pointColor1 = secondRect.Contains(point) ? Color.Blue : Color.Black;
+                    TextRenderer.DrawText(e.Graphics, item.Title, title_font, secondRect, pointColor1,
                         TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
-                    BTN_REC_DIC[content.ButtonList[0]] = forCRect;
-                    BTN_REC_DIC[content.ButtonList[1]] = forCRect1;
+                    BTN_REC_DIC[content.ButtonList[0]] = rect;
+                    BTN_REC_DIC[content.ButtonList[1]] = secondRect;
                 }
             }
         }
