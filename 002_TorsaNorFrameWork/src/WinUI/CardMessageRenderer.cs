@@ -114,11 +114,11 @@ namespace TorsaNor.FrameWork.WinUI
 
             // These 8-pixel steps match the interval additions after the title in
             // GetItemBorderSize; the second one only comes with content.
-            offset_height += 8;
+            offset_height += interval;
 
             if (content.Content != null)
             {
-                offset_height += 8;
+                offset_height += interval;
                 var measure = graphics.MeasureString(content.Content, title_font, e.ClipRectangle.Width - offset_width * 4).ToSize();
 
                 // Content is indented 20 on each side and measured at that width, so every line
@@ -129,9 +129,9 @@ namespace TorsaNor.FrameWork.WinUI
                     e.Graphics.DrawString(content.Content, title_font, wordBrush, rect);
                 }
 
-                offset_height += 8 + measure.Height;
+                offset_height += interval + measure.Height;
             }
-            offset_height += 8;
+            offset_height += interval;
             e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + offset_width, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Right - offset_width, e.ClipRectangle.Y + offset_height);
 
             if (content.Orientation == ActionCardOrientation.Vertical)
