@@ -82,17 +82,17 @@ namespace TorsaNor.FrameWork.WinUI
             e.Graphics.FillRectangle(Brushes.White, e.ClipRectangle);
             var msg = ToValue(e.Msg);
 
-            var lszw_height = 0;
+            var offset_height = 0;
             var padding = 10;
             //标题
             var titleRectangle = new Rectangle(e.ClipRectangle.X + padding, e.ClipRectangle.Y, e.ClipRectangle.Width - padding, title_font.Height + 24);
-            lszw_height += titleRectangle.Height;
+            offset_height += titleRectangle.Height;
             TextRenderer.DrawText(e.Graphics, string.IsNullOrEmpty(msg.Title) ? "undefined" : msg.Title, title_font, titleRectangle, Color.Black, Color.Transparent, TextFormatFlags.VerticalCenter);
-            e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + padding, e.ClipRectangle.Y + lszw_height,
-                e.ClipRectangle.Right - padding, e.ClipRectangle.Y + lszw_height);
+            e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + padding, e.ClipRectangle.Y + offset_height,
+                e.ClipRectangle.Right - padding, e.ClipRectangle.Y + offset_height);
 
 
-            lszw_height += 8;
+            offset_height += 8;
 
 
 
@@ -100,37 +100,37 @@ namespace TorsaNor.FrameWork.WinUI
             {
                 foreach (var dicValue in msg.Data)
                 {
-                    lszw_height += 2;
-                    titleRectangle = new Rectangle(e.ClipRectangle.X + padding, e.ClipRectangle.Y + lszw_height, 100, title_font.Height);
+                    offset_height += 2;
+                    titleRectangle = new Rectangle(e.ClipRectangle.X + padding, e.ClipRectangle.Y + offset_height, 100, title_font.Height);
                     TextRenderer.DrawText(e.Graphics, dicValue.Key + ":", title_font, titleRectangle, Color.DarkGray, Color.Transparent, TextFormatFlags.Default);
 
                     // Keys get a fixed 100 pixel column and the value wraps in the width that is
                     // left.
                     var textSize = e.Graphics.MeasureString(dicValue.Value, title_font, e.ClipRectangle.Width - titleRectangle.Width - padding * 2).ToSize();
-                    titleRectangle = new Rectangle(titleRectangle.Right, e.ClipRectangle.Y + lszw_height, e.ClipRectangle.Width - titleRectangle.Width - padding * 2, textSize.Height);
+                    titleRectangle = new Rectangle(titleRectangle.Right, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Width - titleRectangle.Width - padding * 2, textSize.Height);
                     e.Graphics.DrawString(dicValue.Value, title_font, Brushes.Black, titleRectangle);
-                    lszw_height += Math.Max(title_font.Height, textSize.Height);
+                    offset_height += Math.Max(title_font.Height, textSize.Height);
                 }
-                lszw_height += interval;
+                offset_height += interval;
             }
 
             if (!string.IsNullOrEmpty(msg.Remark))
             {
-                lszw_height += interval;
+                offset_height += interval;
                 var textSize = e.Graphics.MeasureString(msg.Remark, title_font, e.ClipRectangle.Right - e.ClipRectangle.X - interval).ToSize();
-                titleRectangle = new Rectangle(e.ClipRectangle.X + padding, e.ClipRectangle.Y + lszw_height, e.ClipRectangle.Right - e.ClipRectangle.X - padding * 2, textSize.Height);
+                titleRectangle = new Rectangle(e.ClipRectangle.X + padding, e.ClipRectangle.Y + offset_height, e.ClipRectangle.Right - e.ClipRectangle.X - padding * 2, textSize.Height);
                 e.Graphics.DrawString(msg.Remark, title_font, Brushes.DarkGray, titleRectangle);
-                lszw_height += textSize.Height;
+                offset_height += textSize.Height;
             }
 
-            lszw_height += 16;
+            offset_height += 16;
 
-            e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + padding, e.ClipRectangle.Y + lszw_height,
-                e.ClipRectangle.Right - padding, e.ClipRectangle.Y + lszw_height);
+            e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + padding, e.ClipRectangle.Y + offset_height,
+                e.ClipRectangle.Right - padding, e.ClipRectangle.Y + offset_height);
 
-            lszw_height += 8;
+            offset_height += 8;
 
-            titleRectangle = new Rectangle(e.ClipRectangle.X + padding, e.ClipRectangle.Y + lszw_height,
+            titleRectangle = new Rectangle(e.ClipRectangle.X + padding, e.ClipRectangle.Y + offset_height,
                 e.ClipRectangle.Width, title_font.Height);
 
             var text = "查看详情";
@@ -147,7 +147,7 @@ namespace TorsaNor.FrameWork.WinUI
 
             var arrowimg = Resources.weixin_jiantou;
             titleRectangle = new Rectangle(e.ClipRectangle.Right - arrowimg.Width - padding,
-                e.ClipRectangle.Y + lszw_height + (titleRectangle.Height - arrowimg.Height) / 2,
+                e.ClipRectangle.Y + offset_height + (titleRectangle.Height - arrowimg.Height) / 2,
                 arrowimg.Width, arrowimg.Height);
             e.Graphics.DrawImage(arrowimg, titleRectangle);
 
