@@ -59,8 +59,8 @@ namespace TorsaNor.FrameWork.WinUI
             if (!string.IsNullOrEmpty(dicItemContent.Remark))
             {
                 height += interval;
-                var f = graphics.MeasureString(dicItemContent.Remark, title_font, width - 8).ToSize();
-                height += f.Height;
+                var remarkSize = graphics.MeasureString(dicItemContent.Remark, title_font, width - 8).ToSize();
+                height += remarkSize.Height;
             }
 
             height += 16;
