@@ -59,19 +59,19 @@ namespace TorsaNor.FrameWork.WinUI
             if (!string.IsNullOrEmpty(dicItemContent.Remark))
             {
                 height += interval;
-                var remarkSize = graphics.MeasureString(dicItemContent.Remark, title_font, width - 8).ToSize();
+                var remarkSize = graphics.MeasureString(dicItemContent.Remark, title_font, width - interval).ToSize();
                 height += remarkSize.Height;
             }
 
             height += 16;
 
-            height += 8;
+            height += interval;
 
 
 
             height += title_font.Height;
 
-            height += 8;
+            height += interval;
 
             return new Size(width, height);
         }
@@ -92,7 +92,7 @@ namespace TorsaNor.FrameWork.WinUI
                 e.ClipRectangle.Right - padding, e.ClipRectangle.Y + offset_height);
 
 
-            offset_height += 8;
+            offset_height += interval;
 
 
 
@@ -128,7 +128,7 @@ namespace TorsaNor.FrameWork.WinUI
             e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + padding, e.ClipRectangle.Y + offset_height,
                 e.ClipRectangle.Right - padding, e.ClipRectangle.Y + offset_height);
 
-            offset_height += 8;
+            offset_height += interval;
 
             titleRectangle = new Rectangle(e.ClipRectangle.X + padding, e.ClipRectangle.Y + offset_height,
                 e.ClipRectangle.Width, title_font.Height);
