@@ -88,12 +88,12 @@ namespace TorsaNor.FrameWork.WinUI
 
             if (!string.IsNullOrEmpty(msg.Uri))
             {
-                var drawComple = false;
+                var drawComplete = false;
                 Image image=null;
                 if (images.ContainsKey(msg.Uri))
                 {
                     image = images[msg.Uri];  
-                    drawComple = true;
+                    drawComplete = true;
                 }
                 else if (fallimages.Contains(msg.Uri))
                 {
@@ -151,7 +151,7 @@ namespace TorsaNor.FrameWork.WinUI
 
                 // Only an image taken from the cache is stretched over the full 300x120 area;
                 // loading and failure images keep their aspect ratio.
-                if (drawComple)
+                if (drawComplete)
                 {
                     e.Graphics.DrawImage(image, new Rectangle(e.ClipRectangle.Location, ImageSize),
                         new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
