@@ -23,8 +23,8 @@ namespace TorsaNor.FrameWork.WinUI
         /// instance shares them.
         /// </summary>
         private static readonly Dictionary<string, Image> images = new Dictionary<string, Image>();
-        private static readonly List<string> fallimages = new List<string>();
-        private static readonly List<string> downmsgs = new List<string>();
+        private static readonly List<string> failedUris = new List<string>();
+        private static readonly List<string> downloadingUris = new List<string>();
         private static readonly Font font = new Font("微软雅黑", 10.5f);
         private static readonly Size ImageSize = new Size(300,120);
         private readonly Bitmap loading;
@@ -95,11 +95,11 @@ namespace TorsaNor.FrameWork.WinUI
                     image = images[msg.Uri];  
                     drawComplete = true;
                 }
-                else if (fallimages.Contains(msg.Uri))
+                else if (failedUris.Contains(msg.Uri))
                 {
                     image = failure;
                 }
-                else if (downmsgs.Contains(msg.Uri))
+                else if (downloadingUris.Contains(msg.Uri))
                 {
                     image = loading;
                 }
@@ -107,14 +107,14 @@ namespace TorsaNor.FrameWork.WinUI
                 {
                     // An address that is malformed or relative cannot be requested, so it fails at
                     // once.
-                    fallimages.Add(msg.Uri);
+                    failedUris.Add(msg.Uri);
                     image = failure;
                 }
                 else if (!images.ContainsKey(msg.Uri))
                 {
                     // The URI is marked as pending before the request starts, so later repaints
                     // show the loading image and do not request it again.
-                    downmsgs.Add(msg.Uri);
+                    downloadingUris.Add(msg.Uri);
                     var wc = new WebClient { Proxy = null };
                     wc.DownloadDataAsync(uri);
                     image = loading;
@@ -123,11 +123,11 @@ namespace TorsaNor.FrameWork.WinUI
                     wc.DownloadDataCompleted +=
                         (sender, args) =>
                         {
-                            downmsgs.Remove(msg.Uri);
+                            downloadingUris.Remove(msg.Uri);
                             wc.Dispose();
                             if (args.Error != null)
                             {
-                                fallimages.Add(msg.Uri); 
+                                failedUris.Add(msg.Uri); 
                                 image = failure;
                             }
                             else
@@ -140,7 +140,7 @@ namespace TorsaNor.FrameWork.WinUI
                                 }
                                 catch (Exception)
                                 {
-                                    fallimages.Add(msg.Uri);
+                                    failedUris.Add(msg.Uri);
                                     image = failure;
                                 } 
                             }
