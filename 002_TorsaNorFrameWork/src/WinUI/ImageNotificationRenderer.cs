@@ -78,7 +78,7 @@ namespace TorsaNor.FrameWork.WinUI
         {
             base.OnPaint(e);
             e.Graphics.FillRectangle(Brushes.White, e.ClipRectangle);
-            var lszw_height = 0;
+            var offset_height = 0;
 
 
             var msg = ToValue(e.Msg);
@@ -178,28 +178,28 @@ namespace TorsaNor.FrameWork.WinUI
 
             // The text starts below the image band even when there is no URI and nothing was drawn
             // there.
-            lszw_height += ImageSize.Height;
-            lszw_height += 8;
+            offset_height += ImageSize.Height;
+            offset_height += 8;
 
             var stringFormat = new StringFormat();
             stringFormat.FormatFlags = StringFormatFlags.NoClip;
             var textSize = e.Graphics.MeasureString(msg.Text, font, e.ClipRectangle.Width - interval, stringFormat).ToSize();
-            var textRectangle = new Rectangle(e.ClipRectangle.Left + interval, e.ClipRectangle.Top + lszw_height, e.ClipRectangle.Width - interval, textSize.Height);
+            var textRectangle = new Rectangle(e.ClipRectangle.Left + interval, e.ClipRectangle.Top + offset_height, e.ClipRectangle.Width - interval, textSize.Height);
             using (Brush b = new SolidBrush(Color.Black))
             {
                 e.Graphics.DrawString(msg.Text, font, b, textRectangle, stringFormat);
             }
             stringFormat.Dispose();
 
-            lszw_height += textRectangle.Height;
+            offset_height += textRectangle.Height;
 
-            lszw_height += 8;
-            e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + 8, e.ClipRectangle.Y + lszw_height,
-                e.ClipRectangle.Right - 8, e.ClipRectangle.Y + lszw_height);
+            offset_height += 8;
+            e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + 8, e.ClipRectangle.Y + offset_height,
+                e.ClipRectangle.Right - 8, e.ClipRectangle.Y + offset_height);
 
-            lszw_height += 8;
+            offset_height += 8;
 
-            textRectangle = new Rectangle(e.ClipRectangle.X + interval, e.ClipRectangle.Y + lszw_height,
+            textRectangle = new Rectangle(e.ClipRectangle.X + interval, e.ClipRectangle.Y + offset_height,
                 e.ClipRectangle.Width - interval * 2, font.Height);
 
             // Default caption used when the template has no CommandText.
@@ -216,7 +216,7 @@ namespace TorsaNor.FrameWork.WinUI
             using (var arrowimg = Resources.weixin_jiantou)
             {
                 textRectangle = new Rectangle(e.ClipRectangle.Right - arrowimg.Width - interval,
-                    e.ClipRectangle.Y + lszw_height + (textRectangle.Height - arrowimg.Height) / 2,
+                    e.ClipRectangle.Y + offset_height + (textRectangle.Height - arrowimg.Height) / 2,
                     arrowimg.Width, arrowimg.Height);
                 e.Graphics.DrawImage(arrowimg, textRectangle);
             }
