@@ -123,10 +123,10 @@ namespace TorsaNor.FrameWork.WinUI
             {
                 var zoomImage = Convert.ToDecimal(Math.Max(Math.Min(body.ThumbPicWidth,image.Width),Math.Min(body.ThumbPicHeight,image.Height))) / Convert.ToDecimal(Math.Max(e.ClipRectangle.Width,e.ClipRectangle.Height));
                 if (zoomImage < 1) zoomImage = 1;
-                var lszw = new Size(Convert.ToInt32(image.Width / zoomImage), Convert.ToInt32(image.Height / zoomImage));
-                var xx = e.ClipRectangle.X + (e.ClipRectangle.Width - lszw.Width) / 2;
-                var yy = e.ClipRectangle.Y + (e.ClipRectangle.Height - lszw.Height) / 2;
-                e.Graphics.DrawImage(image, new Rectangle(xx, yy, lszw.Width, lszw.Height), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
+                var scaledSize = new Size(Convert.ToInt32(image.Width / zoomImage), Convert.ToInt32(image.Height / zoomImage));
+                var x = e.ClipRectangle.X + (e.ClipRectangle.Width - scaledSize.Width) / 2;
+                var y = e.ClipRectangle.Y + (e.ClipRectangle.Height - scaledSize.Height) / 2;
+                e.Graphics.DrawImage(image, new Rectangle(x, y, scaledSize.Width, scaledSize.Height), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
             }
 
             //画动画，这一句是重点

@@ -167,12 +167,12 @@ namespace TorsaNor.FrameWork.WinUI
 
 					var zoomImage = Convert.ToDecimal(Math.Max(Math.Min(ImageSize.Width, image.Width), Math.Min(ImageSize.Height, image.Height))) / Convert.ToDecimal(Math.Max(e.ClipRectangle.Width, e.ClipRectangle.Height));
 					if (zoomImage < 1) zoomImage = 1;
-					var lszw = new Size(Convert.ToInt32(image.Width / zoomImage), Convert.ToInt32(image.Height / zoomImage));
-					var xx = e.ClipRectangle.X + (e.ClipRectangle.Width - lszw.Width) / 2;
+					var scaledSize = new Size(Convert.ToInt32(image.Width / zoomImage), Convert.ToInt32(image.Height / zoomImage));
+					var x = e.ClipRectangle.X + (e.ClipRectangle.Width - scaledSize.Width) / 2;
 					// The image is centred vertically inside the 120 pixel image band, not the
 					// whole item.
-					var yy = e.ClipRectangle.Y + (ImageSize.Height - lszw.Height) / 2;
-					e.Graphics.DrawImage(image, new Rectangle(xx, yy, lszw.Width, lszw.Height), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
+					var y = e.ClipRectangle.Y + (ImageSize.Height - scaledSize.Height) / 2;
+					e.Graphics.DrawImage(image, new Rectangle(x, y, scaledSize.Width, scaledSize.Height), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
                 }
             }
 
