@@ -63,13 +63,13 @@ namespace TorsaNor.FrameWork.WinUI
             stringFormat.Dispose();
             height += textSize.Height;
 
-            height += 8;
-            height += 8;
+            height += interval;
+            height += interval;
 
 
             height += font.Height;
 
-            height += 8;
+            height += interval;
 
             return new Size(maxWidth, height);
         }
@@ -179,7 +179,7 @@ namespace TorsaNor.FrameWork.WinUI
             // The text starts below the image band even when there is no URI and nothing was drawn
             // there.
             offset_height += ImageSize.Height;
-            offset_height += 8;
+            offset_height += interval;
 
             var stringFormat = new StringFormat();
             stringFormat.FormatFlags = StringFormatFlags.NoClip;
@@ -193,11 +193,11 @@ namespace TorsaNor.FrameWork.WinUI
 
             offset_height += textRectangle.Height;
 
-            offset_height += 8;
-            e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + 8, e.ClipRectangle.Y + offset_height,
-                e.ClipRectangle.Right - 8, e.ClipRectangle.Y + offset_height);
+            offset_height += interval;
+            e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + interval, e.ClipRectangle.Y + offset_height,
+                e.ClipRectangle.Right - interval, e.ClipRectangle.Y + offset_height);
 
-            offset_height += 8;
+            offset_height += interval;
 
             textRectangle = new Rectangle(e.ClipRectangle.X + interval, e.ClipRectangle.Y + offset_height,
                 e.ClipRectangle.Width - interval * 2, font.Height);
