@@ -185,9 +185,9 @@ namespace TorsaNor.FrameWork.WinUI
             stringFormat.FormatFlags = StringFormatFlags.NoClip;
             var textSize = e.Graphics.MeasureString(msg.Text, font, e.ClipRectangle.Width - interval, stringFormat).ToSize();
             var textRectangle = new Rectangle(e.ClipRectangle.Left + interval, e.ClipRectangle.Top + offset_height, e.ClipRectangle.Width - interval, textSize.Height);
-            using (Brush b = new SolidBrush(Color.Black))
+            using (Brush brush = new SolidBrush(Color.Black))
             {
-                e.Graphics.DrawString(msg.Text, font, b, textRectangle, stringFormat);
+                e.Graphics.DrawString(msg.Text, font, brush, textRectangle, stringFormat);
             }
             stringFormat.Dispose();
 

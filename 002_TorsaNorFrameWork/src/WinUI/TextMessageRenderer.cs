@@ -49,13 +49,13 @@ namespace TorsaNor.FrameWork.WinUI
                 useFont = new Font(useFont.Name, useFont.Size, FontStyle.Underline);
             }
 
-            using (Brush b = new SolidBrush(useColor))
+            using (Brush brush = new SolidBrush(useColor))
             using (var stringFormat = new StringFormat())
             {
                 stringFormat.FormatFlags = StringFormatFlags.NoClip;
 
                 var body = msg.Source.Body[0].Content as ITextMessageBody;
-                e.Graphics.DrawString(body.Text, useFont, b, e.ClipRectangle, stringFormat);
+                e.Graphics.DrawString(body.Text, useFont, brush, e.ClipRectangle, stringFormat);
             }
             if (msg.IsURL)
                 useFont.Dispose();
