@@ -71,11 +71,11 @@ namespace TorsaNor.FrameWork.WinUI
                     try
                     {
                        fsRead = new FileStream(temp_img_path, FileMode.Open, FileAccess.Read, FileShare.Read);
-                        BinaryReader r = new BinaryReader(fsRead);
-                        r.BaseStream.Seek(0, SeekOrigin.Begin); 
+                        BinaryReader reader = new BinaryReader(fsRead);
+                        reader.BaseStream.Seek(0, SeekOrigin.Begin); 
                         // The file is copied into memory first so that the image does not keep the
                         // file open after the stream is closed.
-                        byte[] data = r.ReadBytes((int)r.BaseStream.Length); //当成byte类型读取
+                        byte[] data = reader.ReadBytes((int)reader.BaseStream.Length); //当成byte类型读取
                         MemoryStream stream = new MemoryStream(data);
                         msg.Image = Image.FromStream(stream);
                         // Animated images must be registered with ImageAnimator before
