@@ -154,13 +154,13 @@ namespace TorsaNor.FrameWork.WinUI
             if (e.Button == MouseButtons.Left)
             {
                 var body = msg.Source.Body[0].Content as IImageMessageBody;
-                var fm = new PicturesShowForm();
+                var form = new PicturesShowForm();
                 // The extra 80 pixels of height leave room around the picture in the viewer.
                 var size = new Size(body.ThumbPicWidth, body.ThumbPicHeight+ 80);
-                fm.MinimumSize = size;
+                form.MinimumSize = size;
                 if (!string.IsNullOrEmpty(msg.Source.Id))
-                    fm.ShowImage(body);
-                else fm.ShowImage(body.ThumbUrl);
+                    form.ShowImage(body);
+                else form.ShowImage(body.ThumbUrl);
             }
         }
 
