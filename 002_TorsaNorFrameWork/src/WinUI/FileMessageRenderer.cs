@@ -92,13 +92,13 @@ namespace TorsaNor.FrameWork.WinUI
 
             if (fileMsg.DownloadStatus == FileDownloadStatus.DuringDownload)
             {
-                int Progress = e.ClipRectangle.Width;
+                int progressWidth = e.ClipRectangle.Width;
                 // Progress is a percentage, so 50 on a 295-wide card draws a green bar 147 pixels
                 // long over the divider.
-                Progress = (int)((fileMsg.Progress / 100f) * Progress);
-                using (Pen pen1 = new Pen(Color.Green, 2f))
+                progressWidth = (int)((fileMsg.Progress / 100f) * progressWidth);
+                using (Pen progressPen = new Pen(Color.Green, 2f))
                 {
-                    e.Graphics.DrawLine(pen1, e.ClipRectangle.Left, offset, e.ClipRectangle.Left + Progress, offset);
+                    e.Graphics.DrawLine(progressPen, e.ClipRectangle.Left, offset, e.ClipRectangle.Left + progressWidth, offset);
                 }
             }
 
