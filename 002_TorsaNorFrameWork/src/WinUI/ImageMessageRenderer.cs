@@ -71,11 +71,11 @@ namespace TorsaNor.FrameWork.WinUI
                     try
                     {
                        fsRead = new FileStream(temp_img_path, FileMode.Open, FileAccess.Read, FileShare.Read);
-                        BinaryReader r = new BinaryReader(fsRead);
-                        r.BaseStream.Seek(0, SeekOrigin.Begin); 
+                        BinaryReader reader = new BinaryReader(fsRead);
+                        reader.BaseStream.Seek(0, SeekOrigin.Begin); 
                         // The file is copied into memory first so that the image does not keep the
                         // file open after the stream is closed.
-                        byte[] data = r.ReadBytes((int)r.BaseStream.Length); //当成byte类型读取
+                        byte[] data = reader.ReadBytes((int)reader.BaseStream.Length); //当成byte类型读取
                         MemoryStream stream = new MemoryStream(data);
                         msg.Image = Image.FromStream(stream);
                         // Animated images must be registered with ImageAnimator before
@@ -123,10 +123,10 @@ namespace TorsaNor.FrameWork.WinUI
             {
                 var zoomImage = Convert.ToDecimal(Math.Max(Math.Min(body.ThumbPicWidth,image.Width),Math.Min(body.ThumbPicHeight,image.Height))) / Convert.ToDecimal(Math.Max(e.ClipRectangle.Width,e.ClipRectangle.Height));
                 if (zoomImage < 1) zoomImage = 1;
-                var lszw = new Size(Convert.ToInt32(image.Width / zoomImage), Convert.ToInt32(image.Height / zoomImage));
-                var xx = e.ClipRectangle.X + (e.ClipRectangle.Width - lszw.Width) / 2;
-                var yy = e.ClipRectangle.Y + (e.ClipRectangle.Height - lszw.Height) / 2;
-                e.Graphics.DrawImage(image, new Rectangle(xx, yy, lszw.Width, lszw.Height), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
+                var scaledSize = new Size(Convert.ToInt32(image.Width / zoomImage), Convert.ToInt32(image.Height / zoomImage));
+                var x = e.ClipRectangle.X + (e.ClipRectangle.Width - scaledSize.Width) / 2;
+                var y = e.ClipRectangle.Y + (e.ClipRectangle.Height - scaledSize.Height) / 2;
+                e.Graphics.DrawImage(image, new Rectangle(x, y, scaledSize.Width, scaledSize.Height), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
             }
 
             //画动画，这一句是重点
@@ -154,13 +154,13 @@ namespace TorsaNor.FrameWork.WinUI
             if (e.Button == MouseButtons.Left)
             {
                 var body = msg.Source.Body[0].Content as IImageMessageBody;
-                var fm = new PicturesShowForm();
+                var form = new PicturesShowForm();
                 // The extra 80 pixels of height leave room around the picture in the viewer.
                 var size = new Size(body.ThumbPicWidth, body.ThumbPicHeight+ 80);
-                fm.MinimumSize = size;
+                form.MinimumSize = size;
                 if (!string.IsNullOrEmpty(msg.Source.Id))
-                    fm.ShowImage(body);
-                else fm.ShowImage(body.ThumbUrl);
+                    form.ShowImage(body);
+                else form.ShowImage(body.ThumbUrl);
             }
         }
 

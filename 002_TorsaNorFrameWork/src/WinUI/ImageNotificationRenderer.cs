@@ -23,8 +23,8 @@ namespace TorsaNor.FrameWork.WinUI
         /// instance shares them.
         /// </summary>
         private static readonly Dictionary<string, Image> images = new Dictionary<string, Image>();
-        private static readonly List<string> fallimages = new List<string>();
-        private static readonly List<string> downmsgs = new List<string>();
+        private static readonly List<string> failedUris = new List<string>();
+        private static readonly List<string> downloadingUris = new List<string>();
         private static readonly Font font = new Font("微软雅黑", 10.5f);
         private static readonly Size ImageSize = new Size(300,120);
         private readonly Bitmap loading;
@@ -63,13 +63,13 @@ namespace TorsaNor.FrameWork.WinUI
             stringFormat.Dispose();
             height += textSize.Height;
 
-            height += 8;
-            height += 8;
+            height += interval;
+            height += interval;
 
 
             height += font.Height;
 
-            height += 8;
+            height += interval;
 
             return new Size(maxWidth, height);
         }
@@ -78,7 +78,7 @@ namespace TorsaNor.FrameWork.WinUI
         {
             base.OnPaint(e);
             e.Graphics.FillRectangle(Brushes.White, e.ClipRectangle);
-            var lszw_height = 0;
+            var offset_height = 0;
 
 
             var msg = ToValue(e.Msg);
@@ -88,18 +88,18 @@ namespace TorsaNor.FrameWork.WinUI
 
             if (!string.IsNullOrEmpty(msg.Uri))
             {
-                var drawComple = false;
+                var drawComplete = false;
                 Image image=null;
                 if (images.ContainsKey(msg.Uri))
                 {
                     image = images[msg.Uri];  
-                    drawComple = true;
+                    drawComplete = true;
                 }
-                else if (fallimages.Contains(msg.Uri))
+                else if (failedUris.Contains(msg.Uri))
                 {
                     image = failure;
                 }
-                else if (downmsgs.Contains(msg.Uri))
+                else if (downloadingUris.Contains(msg.Uri))
                 {
                     image = loading;
                 }
@@ -107,14 +107,14 @@ namespace TorsaNor.FrameWork.WinUI
                 {
                     // An address that is malformed or relative cannot be requested, so it fails at
                     // once.
-                    fallimages.Add(msg.Uri);
+                    failedUris.Add(msg.Uri);
                     image = failure;
                 }
                 else if (!images.ContainsKey(msg.Uri))
                 {
                     // The URI is marked as pending before the request starts, so later repaints
                     // show the loading image and do not request it again.
-                    downmsgs.Add(msg.Uri);
+                    downloadingUris.Add(msg.Uri);
                     var wc = new WebClient { Proxy = null };
                     wc.DownloadDataAsync(uri);
                     image = loading;
@@ -123,11 +123,11 @@ namespace TorsaNor.FrameWork.WinUI
                     wc.DownloadDataCompleted +=
                         (sender, args) =>
                         {
-                            downmsgs.Remove(msg.Uri);
+                            downloadingUris.Remove(msg.Uri);
                             wc.Dispose();
                             if (args.Error != null)
                             {
-                                fallimages.Add(msg.Uri); 
+                                failedUris.Add(msg.Uri); 
                                 image = failure;
                             }
                             else
@@ -140,7 +140,7 @@ namespace TorsaNor.FrameWork.WinUI
                                 }
                                 catch (Exception)
                                 {
-                                    fallimages.Add(msg.Uri);
+                                    failedUris.Add(msg.Uri);
                                     image = failure;
                                 } 
                             }
@@ -151,7 +151,7 @@ namespace TorsaNor.FrameWork.WinUI
 
                 // Only an image taken from the cache is stretched over the full 300x120 area;
                 // loading and failure images keep their aspect ratio.
-                if (drawComple)
+                if (drawComplete)
                 {
                     e.Graphics.DrawImage(image, new Rectangle(e.ClipRectangle.Location, ImageSize),
                         new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
@@ -167,39 +167,39 @@ namespace TorsaNor.FrameWork.WinUI
 
 					var zoomImage = Convert.ToDecimal(Math.Max(Math.Min(ImageSize.Width, image.Width), Math.Min(ImageSize.Height, image.Height))) / Convert.ToDecimal(Math.Max(e.ClipRectangle.Width, e.ClipRectangle.Height));
 					if (zoomImage < 1) zoomImage = 1;
-					var lszw = new Size(Convert.ToInt32(image.Width / zoomImage), Convert.ToInt32(image.Height / zoomImage));
-					var xx = e.ClipRectangle.X + (e.ClipRectangle.Width - lszw.Width) / 2;
+					var scaledSize = new Size(Convert.ToInt32(image.Width / zoomImage), Convert.ToInt32(image.Height / zoomImage));
+					var x = e.ClipRectangle.X + (e.ClipRectangle.Width - scaledSize.Width) / 2;
 					// The image is centred vertically inside the 120 pixel image band, not the
 					// whole item.
-					var yy = e.ClipRectangle.Y + (ImageSize.Height - lszw.Height) / 2;
-					e.Graphics.DrawImage(image, new Rectangle(xx, yy, lszw.Width, lszw.Height), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
+					var y = e.ClipRectangle.Y + (ImageSize.Height - scaledSize.Height) / 2;
+					e.Graphics.DrawImage(image, new Rectangle(x, y, scaledSize.Width, scaledSize.Height), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
                 }
             }
 
             // The text starts below the image band even when there is no URI and nothing was drawn
             // there.
-            lszw_height += ImageSize.Height;
-            lszw_height += 8;
+            offset_height += ImageSize.Height;
+            offset_height += interval;
 
             var stringFormat = new StringFormat();
             stringFormat.FormatFlags = StringFormatFlags.NoClip;
             var textSize = e.Graphics.MeasureString(msg.Text, font, e.ClipRectangle.Width - interval, stringFormat).ToSize();
-            var textRectangle = new Rectangle(e.ClipRectangle.Left + interval, e.ClipRectangle.Top + lszw_height, e.ClipRectangle.Width - interval, textSize.Height);
-            using (Brush b = new SolidBrush(Color.Black))
+            var textRectangle = new Rectangle(e.ClipRectangle.Left + interval, e.ClipRectangle.Top + offset_height, e.ClipRectangle.Width - interval, textSize.Height);
+            using (Brush brush = new SolidBrush(Color.Black))
             {
-                e.Graphics.DrawString(msg.Text, font, b, textRectangle, stringFormat);
+                e.Graphics.DrawString(msg.Text, font, brush, textRectangle, stringFormat);
             }
             stringFormat.Dispose();
 
-            lszw_height += textRectangle.Height;
+            offset_height += textRectangle.Height;
 
-            lszw_height += 8;
-            e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + 8, e.ClipRectangle.Y + lszw_height,
-                e.ClipRectangle.Right - 8, e.ClipRectangle.Y + lszw_height);
+            offset_height += interval;
+            e.Graphics.DrawLine(Pens.Gainsboro, e.ClipRectangle.X + interval, e.ClipRectangle.Y + offset_height,
+                e.ClipRectangle.Right - interval, e.ClipRectangle.Y + offset_height);
 
-            lszw_height += 8;
+            offset_height += interval;
 
-            textRectangle = new Rectangle(e.ClipRectangle.X + interval, e.ClipRectangle.Y + lszw_height,
+            textRectangle = new Rectangle(e.ClipRectangle.X + interval, e.ClipRectangle.Y + offset_height,
                 e.ClipRectangle.Width - interval * 2, font.Height);
 
             // Default caption used when the template has no CommandText.
@@ -216,7 +216,7 @@ namespace TorsaNor.FrameWork.WinUI
             using (var arrowimg = Resources.weixin_jiantou)
             {
                 textRectangle = new Rectangle(e.ClipRectangle.Right - arrowimg.Width - interval,
-                    e.ClipRectangle.Y + lszw_height + (textRectangle.Height - arrowimg.Height) / 2,
+                    e.ClipRectangle.Y + offset_height + (textRectangle.Height - arrowimg.Height) / 2,
                     arrowimg.Width, arrowimg.Height);
                 e.Graphics.DrawImage(arrowimg, textRectangle);
             }
