@@ -48,8 +48,6 @@ namespace TorsaNor.FrameWork.WinUI
             PropertyInfo p = panel4Type.GetProperty("DoubleBuffered", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             p.SetValue(panel4, true, null);
 
-            Type panelType = panel1.GetType();
-            PropertyInfo PROP = panelType.GetProperty("DoubleBuffered", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             p.SetValue(panel1, true, null);
 
             // Creates the window handle now, so the Invoke calls in the login and kicked-offline
@@ -57,7 +55,7 @@ namespace TorsaNor.FrameWork.WinUI
             // exists.
             CreateHandle();
             IMApp.Instance.Logined += Instance_Logined;
-            IMApp.Instance.KickedOffline += Instance_LoggedOut; ;
+            IMApp.Instance.KickedOffline += Instance_LoggedOut;
             IMApp.Instance.MsgSending += IMMsgSending;
             // Pushes arrive on the connection's thread; the list and chat are changed on the UI thread.
             IMApp.Instance.OnMsgReceive += m => BeginInvoke(new Action(() => IMonMsgReceive(m)));

@@ -111,7 +111,7 @@ namespace TorsaNor.FrameWork.WinUI
         }
 
         /// <summary>
-        /// Only LOGINED enables the chat controls. LOGINING and every other status disable them and
+        /// Only Logined enables the chat controls. Logging and every other status disable them and
         /// show the re-login link.
         /// </summary>
         private void UpdateLoginStatus()
