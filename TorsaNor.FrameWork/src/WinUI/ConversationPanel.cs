@@ -47,7 +47,6 @@ namespace TorsaNor.FrameWork.WinUI
             Type panel4Type = panel4.GetType();
             PropertyInfo p = panel4Type.GetProperty("DoubleBuffered", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             p.SetValue(panel4, true, null);
-
             p.SetValue(panel1, true, null);
 
             // Creates the window handle now, so the Invoke calls in the login and kicked-offline
